@@ -1,0 +1,128 @@
+using System;
+using Vector.ODXToolset.ODX201Model;
+using Vector.ODX201Rules;
+
+namespace Vector.ODX201AsamRuleSet
+{
+    /// <summary>
+    /// Rule Asam054: PHYSICAL-DIMENSION-REF, FACTOR-SI-TO-UNIT and OFFSET-SI-TO-UNIT in a UNIT must
+    /// be all present or all absent.
+    /// </summary>
+    class Asam054:Rule
+    {
+        #region Methods
+        internal Asam054() : base(
+             "Asam054",
+             IssueLevel.HighPriority,
+            "Not all three elements are defines simultaneously. At least one of the elements is missing: PHYSICAL-DIMENSION-REF, FACTOR-SI-TO-UNIT, OFFSET-SI-TO-UNIT",
+             "PHYSICAL-DIMENSION-REF, FACTOR-SI-TO-UNIT, OFFSET-SI-TO-UNIT: If one of these elements exists within the UNIT, the both remaining elements must also exist within the UNIT.",
+            "The UNIT cannot be evaluated properly",
+            "Please add the missing elements."
+                 )
+        { }
+        /// <see cref="Vector.ODX201Rules.Rule"/>
+        public override void Apply(Context context)
+        {
+            context.Publisher.OnRule(this);
+            VOdxElement currItem = context.FocusOdxNode;
+
+            VOdxElement focusOdxContainer = context.FocusOdxNode;
+            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", base.Id, focusOdxContainer.GetXPath(VXPathType.LogicalLink)));
+
+            VUnit value = context.FocusOdxNode as VUnit;
+            // A UNIT with none of the three elements passes.
+            if (value != null)
+            {
+                // Each present element triggers a check of the other two; the first block that
+                // finds a gap publishes and returns, so a UNIT yields at most one issue.
+                if (value.HasPhysicalDimensionRef())
+                {
+                    string checkElement = "";
+                    if (!value.HasFactorSiToUnit())
+                    {
+                        checkElement += "FACTOR-SI-TO-UNIT";
+                    }
+                    if (!value.HasOffsetSiToUnit())
+                    {
+                        // Joins two missing names, e.g. "FACTOR-SI-TO-UNIT and OFFSET-SI-TO-UNIT
+                        // is missing".
+                        if (string.IsNullOrEmpty(checkElement) != true)
+                        {
+                            checkElement += " and ";
+                        }
+                        checkElement += "OFFSET-SI-TO-UNIT";
+                    }
+                    if (string.IsNullOrEmpty(checkElement) != true)
+                    {
+                        checkElement += " is missing";
+                        string internalDetail = checkElement;
+                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, internalDetail, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                        context.Publisher.OnIssue(newIssue);
+                        return;
+                    }                    
+                }
+                // Reached only when PHYSICAL-DIMENSION-REF is absent or both companions exist, so
+                // here PHYSICAL-DIMENSION-REF is always reported as missing if it is absent.
+                if (value.HasFactorSiToUnit())
+                {
+                    string checkElement = "";
+                    if (!value.HasPhysicalDimensionRef())
+                    {
+                        checkElement += "PHYSICAL-DIMENSION-REF";
+                    }
+                    if (!value.HasOffsetSiToUnit())
+                    {
+                        if (string.IsNullOrEmpty(checkElement) != true)
+                        {
+                            checkElement += " and ";
+                        }
+                        checkElement += "OFFSET-SI-TO-UNIT";
+                    }
+                    if (string.IsNullOrEmpty(checkElement) != true)
+                    {
+                        checkElement += " is missing";
+                        string internalDetail = checkElement;
+                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, internalDetail, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                        context.Publisher.OnIssue(newIssue);
+                        return;
+                    }
+                }
+                // Reached only when neither earlier block found a gap; a UNIT holding only
+                // OFFSET-SI-TO-UNIT gets "PHYSICAL-DIMENSION-REF and FACTOR-SI-TO-UNIT is
+                // missing".
+                if (value.HasOffsetSiToUnit())
+                {
+                    string checkElement = "";
+                    if (!value.HasPhysicalDimensionRef())
+                    {
+                        checkElement += "PHYSICAL-DIMENSION-REF";
+                    }
+                    if (!value.HasFactorSiToUnit())
+                    {
+                        if (string.IsNullOrEmpty(checkElement) != true)
+                        {
+                            checkElement += " and ";
+                        }
+                        checkElement += "FACTOR-SI-TO-UNIT";
+                    }
+                    if (string.IsNullOrEmpty(checkElement) != true)
+                    {
+                        checkElement += " is missing";
+                        string internalDetail = checkElement;
+                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, internalDetail, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                        context.Publisher.OnIssue(newIssue);
+                        return;
+                    }
+                }
+            }
+       }
+
+        /// <see cref="Vector.ODX201Rules.Rule.RegisterInConfiguration"/>
+       public override void RegisterInConfiguration(Configuration configuration)
+       {
+           configuration.Rules[VOdxTagEnum.UNIT].Add(this);
+       }
+
+        #endregion
+    }
+}
