@@ -73,7 +73,7 @@ namespace Vector.ODX201AsamRuleSet
 						{
 							// A proxy gives either a service or a single ECU job; when it gives
 							// neither, null is passed on and ignored.
-							VDiagComm diagComm = diagCommProxy.GetAsDiagService() ?? diagCommProxy.GetAsSingleEcuJob();
+							VDiagComm diagComm = (VDiagComm)diagCommProxy.GetAsDiagService() ?? diagCommProxy.GetAsSingleEcuJob();
 							// HashSet keeps a DIAG-COMM that arrives through both the view and a
 							// shared-data link from being counted twice.
 							AddDiagCommToList(diagComm, diagClassDict);

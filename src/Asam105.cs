@@ -64,7 +64,7 @@ namespace Vector.ODX201AsamRuleSet
 					{
 						foreach (IDiagCommProxy diagCommProxy in efl.GetEcuSharedData().DiagCommProxyCollection())
 						{
-							VDiagComm diagComm = diagCommProxy.GetAsDiagService() ?? diagCommProxy.GetAsSingleEcuJob();
+							VDiagComm diagComm = (VDiagComm)diagCommProxy.GetAsDiagService() ?? diagCommProxy.GetAsSingleEcuJob();
 							AddDiagCommToList(diagComm, defaultFaultReadList);
 						}
 					}

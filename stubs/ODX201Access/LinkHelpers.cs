@@ -1,0 +1,377 @@
+// Stand-in for the model helper library (Vector.ODX201Access): resolving links to DIAG-COMMs, DOPs, TABLEs and PARAMs.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+
+using Vector.ODXToolset.ODX201Model;
+
+namespace Vector.ODX201Access
+{
+    /// <summary>
+    /// Resolves references: an ODX-LINK by ID over all loaded files, an SNREF by SHORT-NAME in the given
+    /// layer (with what it inherits and imports), or in the layer that holds the link when none is given.
+    /// Every method returns null for a null or unresolved link or a target of another kind.
+    /// </summary>
+    public static class LinkResolveHelper
+    {
+        /// <summary>A DIAG-COMM-REF by ID, a DIAG-COMM-SNREF among the DIAG-COMMs visible in the layer.</summary>
+        public static VDiagComm GetDiagCommFromLink(VOdxlink link, VDiagLayer diagLayer)
+        {
+            if (link == null)
+            {
+                return null;
+            }
+            if (link.IsOdxlink())
+            {
+                return ModelNavigation.Target(link) as VDiagComm;
+            }
+            VDiagLayer scope = diagLayer ?? VOdxLinkUtil.GetLayer(link);
+            if (!link.IsSnref() || scope == null)
+            {
+                return null;
+            }
+            return DiagCommViewCache.Instance().GetDiagCommView(scope).Find(link.GetSnrefShortName());
+        }
+
+        /// <summary>A DOP-REF by ID, a DOP-SNREF among the DOPs of the layer's scope.</summary>
+        public static VDopBase GetDopBaseFromLink(VOdxlink link, VDiagLayer layer = null)
+        {
+            return ModelNavigation.Resolve<VDopBase>(link, layer);
+        }
+
+        public static VDataObjectProp GetDataObjectPropFromLink(VOdxlink link, VDiagLayer diagLayer)
+        {
+            return GetDopBaseFromLink(link, diagLayer) as VDataObjectProp;
+        }
+
+        public static VDiagLayer GetParentLayerFromParentRef(VParentRef parentRef)
+        {
+            return ModelNavigation.Target(parentRef) as VDiagLayer;
+        }
+
+        public static VTable GetTableFromLink(VOdxlink link, VDiagLayer layer)
+        {
+            return ModelNavigation.Resolve<VTable>(link, layer);
+        }
+
+        /// <summary>
+        /// The TABLE-KEY a TABLE-KEY-REF points at (the same object the PARAMS of its container hold); an SNREF
+        /// is looked up among the PARAMs of the context element first, then in the layer.
+        /// </summary>
+        public static VTableKey GetTableKeyFromLink(VOdxlink link, VOdxElement context, VDiagLayer diagLayer)
+        {
+            if (link != null && link.IsSnref())
+            {
+                string shortName = link.GetSnrefShortName();
+                VTableKey local = ModelNavigation.Params(context).OfType<VTableKey>()
+                    .FirstOrDefault(param => ModelNavigation.ShortName(param) == shortName);
+                if (local != null)
+                {
+                    return local;
+                }
+            }
+            return ModelNavigation.Resolve<VTableKey>(link, diagLayer);
+        }
+    }
+
+    /// <summary>The DOP a PARAM references through DOP-REF or DOP-SNREF, resolved in a layer.</summary>
+    public class DopOfParamGetter
+    {
+        private readonly VDiagLayer diagLayer;
+
+        public DopOfParamGetter(VDiagLayer diagLayer)
+        {
+            this.diagLayer = diagLayer;
+        }
+
+        /// <summary>The PARAM's DATA-OBJECT-PROP; null for no DOP, an unresolved one or another DOP kind.</summary>
+        public VDataObjectProp GetDataObjectPropForParam(VParam param)
+        {
+            return GetDop(param) as VDataObjectProp;
+        }
+
+        /// <summary>The PARAM's DTC-DOP, or null.</summary>
+        public VDtcDop GetDtcDopForParam(VParam param)
+        {
+            return GetDop(param) as VDtcDop;
+        }
+
+        private VDopBase GetDop(VParam param)
+        {
+            return LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(param), diagLayer);
+        }
+    }
+
+    public static class MuxManager
+    {
+        /// <summary>The DATA-OBJECT-PROP the SWITCH-KEY's DATA-OBJECT-PROP-REF points at, or null.</summary>
+        public static VDataObjectProp GetDataObjectPropFor(VSwitchKey switchKey)
+        {
+            return ModelNavigation.Resolve<VDopBase>(ModelNavigation.ChildLink(switchKey, "DATA-OBJECT-PROP-REF"), null) as VDataObjectProp;
+        }
+    }
+
+    public static class ModelHelpers
+    {
+        /// <summary>The nearest ancestor that carries the tag (as its own tag or a base tag), or null.</summary>
+        public static VOdxElement GetParentElement(VOdxElement element, VOdxTagEnum tag)
+        {
+            for (VOdxElement ancestor = element == null ? null : element.GetParent(); ancestor != null; ancestor = ancestor.GetParent())
+            {
+                if (ancestor.GetOdxTags().Contains(tag))
+                {
+                    return ancestor;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The PARAMS of a REQUEST, response, STRUCTURE or ENV-DATA; null for other elements.</summary>
+        public static VParamCollection GetParamCollection(VOdxElement element)
+        {
+            if (element == null || !(element is VRequest || element is VResponse || element is VBasicStructure || element.Xml.Element("PARAMS") != null))
+            {
+                return null;
+            }
+            return new VParamCollection(ModelNavigation.Params(element));
+        }
+
+        /// <summary>
+        /// The bit length of the DOP's coded value: BIT-LENGTH of a STANDARD-LENGTH-TYPE, MAX-LENGTH bytes of a
+        /// MIN-MAX-LENGTH-TYPE; 0 when the DIAG-CODED-TYPE does not give it.
+        /// </summary>
+        public static uint GetDopBitLength(VDataObjectProp dop)
+        {
+            XElement codedType = dop == null ? null : dop.ChildXml("DIAG-CODED-TYPE");
+            switch (ModelNavigation.XsiType(codedType))
+            {
+                case "STANDARD-LENGTH-TYPE":
+                    return ParseUInt(codedType.Element("BIT-LENGTH"));
+                case "MIN-MAX-LENGTH-TYPE":
+                    return ParseUInt(codedType.Element("MAX-LENGTH")) * 8;
+                default:
+                    return 0;
+            }
+        }
+
+        private static uint ParseUInt(XElement element)
+        {
+            uint value;
+            return element != null && uint.TryParse(element.Value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : 0;
+        }
+    }
+
+    /// <summary>
+    /// Collects the ENV-DATA-DESCs a response uses: those its PARAMs reference through DOP-REF/DOP-SNREF,
+    /// directly or inside the STRUCTUREs, FIELDs and MUX cases they reference, resolved in a layer.
+    /// </summary>
+    public class EnvDataDescGetterCache
+    {
+        private static readonly EnvDataDescGetterCache instance = new EnvDataDescGetterCache();
+
+        private readonly ConditionalWeakTable<VResponse, Dictionary<object, HashSet<VEnvDataDesc>>> cache =
+            new ConditionalWeakTable<VResponse, Dictionary<object, HashSet<VEnvDataDesc>>>();
+
+        private EnvDataDescGetterCache()
+        {
+        }
+
+        public static EnvDataDescGetterCache Instance()
+        {
+            return instance;
+        }
+
+        /// <summary>The ENV-DATA-DESCs of the response in the layer's scope; never null.</summary>
+        public HashSet<VEnvDataDesc> GetEnvDataDescs(VResponse response, VDiagLayer diagLayer)
+        {
+            if (response == null)
+            {
+                return new HashSet<VEnvDataDesc>();
+            }
+            VDiagLayer scope = diagLayer ?? VOdxLinkUtil.GetLayer(response);
+            Dictionary<object, HashSet<VEnvDataDesc>> perLayer = cache.GetValue(response, key => new Dictionary<object, HashSet<VEnvDataDesc>>());
+            lock (perLayer)
+            {
+                object key = (object)scope ?? response;
+                HashSet<VEnvDataDesc> envDataDescs;
+                if (!perLayer.TryGetValue(key, out envDataDescs))
+                {
+                    envDataDescs = new HashSet<VEnvDataDesc>();
+                    CollectFromParams(response, scope, envDataDescs, new HashSet<VOdxElement>());
+                    perLayer.Add(key, envDataDescs);
+                }
+                return envDataDescs;
+            }
+        }
+
+        private static void CollectFromParams(VOdxElement container, VDiagLayer scope, HashSet<VEnvDataDesc> result, HashSet<VOdxElement> visited)
+        {
+            foreach (VParam param in ModelNavigation.Params(container))
+            {
+                Collect(LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(param), scope), scope, result, visited);
+            }
+        }
+
+        private static void Collect(VOdxElement dop, VDiagLayer scope, HashSet<VEnvDataDesc> result, HashSet<VOdxElement> visited)
+        {
+            if (dop == null || !visited.Add(dop))
+            {
+                return;
+            }
+            if (dop is VEnvDataDesc)
+            {
+                result.Add((VEnvDataDesc)dop);
+            }
+            else if (dop is VStructure)
+            {
+                CollectFromParams(dop, scope, result, visited);
+            }
+            else if (dop is VField)
+            {
+                Collect(ModelNavigation.Target(ModelNavigation.ChildLink(dop, "BASIC-STRUCTURE-REF")), scope, result, visited);
+                Collect(ModelNavigation.Target(ModelNavigation.ChildLink(dop, "ENV-DATA-DESC-REF")), scope, result, visited);
+            }
+            else if (dop is VMux)
+            {
+                IEnumerable<VOdxElement> cases = ModelNavigation.Items(dop, "CASES").Concat(dop.Children().Where(child => child is VDefaultCase));
+                foreach (VOdxElement muxCase in cases)
+                {
+                    Collect(ModelNavigation.Target(ModelNavigation.ChildLink(muxCase, "STRUCTURE-REF")), scope, result, visited);
+                }
+            }
+        }
+    }
+
+    /// <summary>Decides whether an IN-PARAM-IF-SNREF names a REQUEST PARAM of a DIAG-SERVICE or an INPUT-PARAM of a SINGLE-ECU-JOB.</summary>
+    public class InParamIfValidator
+    {
+        private readonly VDiagComm diagComm;
+        private readonly VOdxlink link;
+
+        public InParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VInParamIfLink link)
+        {
+            this.diagComm = diagComm;
+            this.link = link;
+        }
+
+        /// <summary>The SHORT-NAME the SNREF names.</summary>
+        public string GetShortname()
+        {
+            return link == null ? null : link.GetSnrefShortName();
+        }
+
+        public bool IsValid()
+        {
+            string shortName = GetShortname();
+            if (shortName == null)
+            {
+                return false;
+            }
+            if (diagComm is VDiagService)
+            {
+                VOdxElement request = ModelNavigation.Target(ModelNavigation.ChildLink(diagComm, "REQUEST-REF"));
+                return ModelNavigation.Params(request).Any(param => ModelNavigation.ShortName(param) == shortName);
+            }
+            if (diagComm is VSingleEcuJob)
+            {
+                return ModelNavigation.Items(diagComm, "INPUT-PARAMS").Any(param => ModelNavigation.ShortName(param) == shortName);
+            }
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Decides whether an OUT-PARAM-IF-SNREF names a PARAM of the POS-RESPONSEs of a DIAG-SERVICE or an
+    /// OUTPUT-PARAM of a SINGLE-ECU-JOB. With allPosResponses false one POS-RESPONSE holding it is enough;
+    /// with true every resolved POS-RESPONSE must hold it.
+    /// </summary>
+    public class OutParamIfValidator
+    {
+        private readonly VDiagComm diagComm;
+        private readonly VOdxlink link;
+        private readonly bool allPosResponses;
+
+        public OutParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VOutParamIfLink link, bool allPosResponses)
+        {
+            this.diagComm = diagComm;
+            this.link = link;
+            this.allPosResponses = allPosResponses;
+        }
+
+        /// <summary>The SHORT-NAME the SNREF names.</summary>
+        public string GetShortname()
+        {
+            return link == null ? null : link.GetSnrefShortName();
+        }
+
+        public bool IsValid()
+        {
+            string shortName = GetShortname();
+            if (shortName == null)
+            {
+                return false;
+            }
+            if (diagComm is VDiagService)
+            {
+                List<VOdxElement> posResponses = ModelNavigation.Items(diagComm, "POS-RESPONSE-REFS").OfType<VOdxlink>()
+                    .Select(ModelNavigation.Target).Where(response => response != null).ToList();
+                if (posResponses.Count == 0)
+                {
+                    return false;
+                }
+                Func<VOdxElement, bool> holdsParam =
+                    response => ModelNavigation.Params(response).Any(param => ModelNavigation.ShortName(param) == shortName);
+                return allPosResponses ? posResponses.All(holdsParam) : posResponses.Any(holdsParam);
+            }
+            if (diagComm is VSingleEcuJob)
+            {
+                return ModelNavigation.Items(diagComm, "OUTPUT-PARAMS").Any(param => ModelNavigation.ShortName(param) == shortName);
+            }
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Looks for a PARAM with a given SHORT-NAME in a REQUEST, response or STRUCTURE, also inside the
+    /// STRUCTUREs its PARAMs reference (DOP-REF, or DOP-SNREF resolved in the layer).
+    /// </summary>
+    public class FindParamShortnameTraverser
+    {
+        private readonly string shortName;
+        private readonly VDiagLayer diagLayer;
+        private readonly HashSet<VOdxElement> visited = new HashSet<VOdxElement>();
+
+        public FindParamShortnameTraverser(string shortName, VDiagLayer diagLayer)
+        {
+            this.shortName = shortName;
+            this.diagLayer = diagLayer;
+        }
+
+        public bool Found { get; private set; }
+
+        public void DispatchOdxElement(VOdxElement element)
+        {
+            if (element == null || Found || !visited.Add(element))
+            {
+                return;
+            }
+            if (element is VParam)
+            {
+                if (ModelNavigation.ShortName(element) == shortName)
+                {
+                    Found = true;
+                    return;
+                }
+                DispatchOdxElement(LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(element), diagLayer) as VStructure);
+                return;
+            }
+            foreach (VParam param in ModelNavigation.Params(element))
+            {
+                DispatchOdxElement(param);
+            }
+        }
+    }
+}

@@ -1,0 +1,196 @@
+// Stand-in for the model helper library (Vector.ODX201Access): byte and bit positions and bit lengths of the PARAMs of a PDU.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Vector.ODXToolset.ODX201Model;
+
+namespace Vector.ODX201Access
+{
+    /// <summary>
+    /// Positions the PARAMs of one PARAMS collection. A PARAM without BYTE-POSITION follows the end of the
+    /// PARAM before it (the first one starts at byte 0), as far as the positions and bit lengths before it are
+    /// known; a PARAM without BIT-POSITION starts at bit 0.
+    /// </summary>
+    public class ParamPositioner
+    {
+        private readonly List<KeyValuePair<string, ParamPosition>> positions = new List<KeyValuePair<string, ParamPosition>>();
+
+        /// <summary>
+        /// With measureStructures, the bit length of a PARAM whose DOP is a STRUCTURE without BYTE-SIZE is measured
+        /// from the STRUCTURE's own PARAMs; otherwise only a BYTE-SIZE gives a STRUCTURE a length.
+        /// </summary>
+        public ParamPositioner(VParamCollection parameters, VDiagLayer diagLayer, bool measureStructures)
+            : this(parameters, diagLayer, measureStructures, new HashSet<VOdxElement>())
+        {
+        }
+
+        private ParamPositioner(IEnumerable<VParam> parameters, VDiagLayer diagLayer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
+        {
+            int? nextBytePosition = 0;
+            foreach (VParam param in parameters ?? Enumerable.Empty<VParam>())
+            {
+                int? bytePosition = OdxValueReader.Int(param.Xml, "BYTE-POSITION");
+                int? bitPosition = OdxValueReader.Int(param.Xml, "BIT-POSITION");
+                int bitLength = GetBitLength(param, diagLayer, measureStructures, structuresInProgress);
+                int? effectiveBytePosition = bytePosition ?? nextBytePosition;
+                int effectiveBitPosition = bitPosition ?? 0;
+                positions.Add(new KeyValuePair<string, ParamPosition>(param.GetShortName(),
+                    new ParamPosition(bytePosition, bitPosition, bitLength, effectiveBytePosition, effectiveBitPosition)));
+                nextBytePosition = effectiveBytePosition.HasValue && bitLength > 0
+                    ? effectiveBytePosition.Value + (effectiveBitPosition + bitLength + 7) / 8
+                    : (int?)null;
+            }
+        }
+
+        /// <summary>The position of the first PARAM with that SHORT-NAME; an unknown position when there is none.</summary>
+        public ParamPosition GetParamPositionByShortname(string shortName)
+        {
+            foreach (KeyValuePair<string, ParamPosition> position in positions)
+            {
+                if (position.Key == shortName)
+                {
+                    return position.Value;
+                }
+            }
+            return new ParamPosition(null, null, 0, null, 0);
+        }
+
+        /// <summary>
+        /// The bit length of a PARAM: BIT-LENGTH of a RESERVED, BYTE-LENGTH * 8 of a MATCHING-REQUEST-PARAM, the
+        /// STANDARD-LENGTH-TYPE of its own DIAG-CODED-TYPE (CODED-CONST, NRC-CONST) or of its DOP (through
+        /// DOP-REF/DOP-SNREF, or the KEY-DOP of the TABLE of a TABLE-KEY); 0 where it is not fixed or not known.
+        /// </summary>
+        private static int GetBitLength(VParam param, VDiagLayer layer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
+        {
+            XElement xml = param.Xml;
+            switch (OdxValueReader.XsiType(xml))
+            {
+                case "RESERVED":
+                    return OdxValueReader.Int(xml, "BIT-LENGTH") ?? 0;
+                case "MATCHING-REQUEST-PARAM":
+                    return (OdxValueReader.Int(xml, "BYTE-LENGTH") ?? 0) * 8;
+                case "TABLE-KEY":
+                    VTable table = OdxValueReader.ResolveChild<VTable>(param, layer, "TABLE-REF", "TABLE-SNREF");
+                    if (table == null)
+                    {
+                        VTableRow row = OdxValueReader.ResolveChild<VTableRow>(param, layer, "TABLE-ROW-REF", "TABLE-ROW-SNREF");
+                        table = row == null ? null : row.GetAncestor<VTable>();
+                    }
+                    return table == null ? 0 : GetDopBitLength(OdxValueReader.ResolveChild<VDopBase>(table, layer, "KEY-DOP-REF"), layer, measureStructures, structuresInProgress);
+            }
+            if (xml.Element("DIAG-CODED-TYPE") != null)
+            {
+                return OdxValueReader.GetCodedBitLength(xml.Element("DIAG-CODED-TYPE"));
+            }
+            return GetDopBitLength(OdxValueReader.GetDopOfParam(param, layer), layer, measureStructures, structuresInProgress);
+        }
+
+        private static int GetDopBitLength(VDopBase dop, VDiagLayer layer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
+        {
+            if (dop == null)
+            {
+                return 0;
+            }
+            if (dop.Xml.Element("DIAG-CODED-TYPE") != null)
+            {
+                return OdxValueReader.GetCodedBitLength(dop.Xml.Element("DIAG-CODED-TYPE"));
+            }
+            if (!(dop is VBasicStructure))
+            {
+                return 0;
+            }
+            int? byteSize = OdxValueReader.Int(dop.Xml, "BYTE-SIZE");
+            if (byteSize.HasValue)
+            {
+                return byteSize.Value * 8;
+            }
+            if (!measureStructures || !structuresInProgress.Add(dop))
+            {
+                return 0;
+            }
+            // The structure ends where its furthest PARAM ends; unknown when any PARAM cannot be placed.
+            List<VParam> parameters = OdxValueReader.Child(dop.Xml, "PARAMS") == null ? new List<VParam>()
+                : OdxValueReader.Child(dop.Xml, "PARAMS").Elements("PARAM").Select(p => dop.Model.GetElement(p) as VParam).Where(p => p != null).ToList();
+            ParamPositioner inner = new ParamPositioner(parameters, layer, true, structuresInProgress);
+            structuresInProgress.Remove(dop);
+            int end = 0;
+            foreach (KeyValuePair<string, ParamPosition> entry in inner.positions)
+            {
+                ParamPosition position = entry.Value;
+                if (!position.HasCalculatableBytePosition() || !position.HasBitLength())
+                {
+                    return 0;
+                }
+                end = Math.Max(end, (position.CalculatedBytePosition * 8 + position.CalculatedBitPosition + position.BitLength + 7) / 8 * 8);
+            }
+            return end;
+        }
+    }
+
+    /// <summary>
+    /// The position of one PARAM: BYTE-POSITION and BIT-POSITION as given, and the calculated ones (the given
+    /// ones where present, else derived from the PARAMs before it).
+    /// </summary>
+    public class ParamPosition
+    {
+        private readonly int? bytePosition;
+        private readonly int? bitPosition;
+        private readonly int? calculatedBytePosition;
+
+        internal ParamPosition(int? bytePosition, int? bitPosition, int bitLength, int? calculatedBytePosition, int calculatedBitPosition)
+        {
+            this.bytePosition = bytePosition;
+            this.bitPosition = bitPosition;
+            this.calculatedBytePosition = calculatedBytePosition;
+            BitLength = bitLength;
+            CalculatedBitPosition = calculatedBitPosition;
+        }
+
+        /// <summary>The bit length; 0 when unknown or not fixed.</summary>
+        public int BitLength { get; }
+
+        public int BitPosition
+        {
+            get { return bitPosition ?? 0; }
+        }
+
+        public int BytePosition
+        {
+            get { return bytePosition ?? 0; }
+        }
+
+        public int CalculatedBitPosition { get; }
+
+        public int CalculatedBytePosition
+        {
+            get { return calculatedBytePosition ?? 0; }
+        }
+
+        public bool HasBitLength()
+        {
+            return BitLength > 0;
+        }
+
+        public bool HasBitPosition()
+        {
+            return bitPosition.HasValue;
+        }
+
+        public bool HasBytePosition()
+        {
+            return bytePosition.HasValue;
+        }
+
+        /// <summary>True when the byte position is known, so the bit position (given, or 0) is too.</summary>
+        public bool HasCalculatableBitPosition()
+        {
+            return calculatedBytePosition.HasValue;
+        }
+
+        public bool HasCalculatableBytePosition()
+        {
+            return calculatedBytePosition.HasValue;
+        }
+    }
+}

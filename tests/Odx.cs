@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Vector.ODX201AsamRuleSet.Example;
+using Vector.ODX201Rules;
+using Vector.ODXToolset.ODX201Model;
+
+using Xunit;
+
+namespace Vector.ODX201AsamRuleSet.Tests
+{
+    /// <summary>Writes small ODX documents to files and checks them as the example host does.</summary>
+    internal static class Odx
+    {
+        public const string Xsi = "xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"";
+
+        /// <summary>A DIAG-LAYER-CONTAINER document "DLC" around the given layers.</summary>
+        public static string Container(string layers)
+        {
+            return "<ODX " + Xsi + " MODEL-VERSION=\"2.0.1\"><DIAG-LAYER-CONTAINER ID=\"DLC\"><SHORT-NAME>DLC</SHORT-NAME>" + layers
+                   + "</DIAG-LAYER-CONTAINER></ODX>";
+        }
+
+        /// <summary>A container with one BASE-VARIANT "BV" holding the given content.</summary>
+        public static string BaseVariant(string content)
+        {
+            return Container("<BASE-VARIANTS><BASE-VARIANT ID=\"BV\"><SHORT-NAME>BV</SHORT-NAME>" + content + "</BASE-VARIANT></BASE-VARIANTS>");
+        }
+
+        /// <summary>Checks the documents with every rule of the ASAM rule set.</summary>
+        public static IList<Issue> Check(params string[] documents)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "odx-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                List<string> files = new List<string>();
+                for (int i = 0; i < documents.Length; i++)
+                {
+                    string file = Path.Combine(folder, "doc" + i + ".odx");
+                    File.WriteAllText(file, documents[i]);
+                    files.Add(file);
+                }
+                List<string> failures = new List<string>();
+                IList<Issue> issues = OdxChecker.Check(VOdxModel.Load(files), new AsamRuleSetProvider(), failures.Add);
+                Assert.Empty(failures);
+                return issues;
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>The details of the issues of one rule.</summary>
+        public static List<string> Details(IList<Issue> issues, string ruleId)
+        {
+            return issues.Where(issue => issue.Id == ruleId).Select(issue => issue.Details).ToList();
+        }
+    }
+}
