@@ -29,19 +29,18 @@ namespace Vector.ODX201AsamRuleSet
 
             string shortName = GetShortName(odxElement);
 
-            // An empty or missing SHORT-NAME is reported here. Execution then falls through to the
-            // pattern check below, which receives the same null or empty value.
+            // An empty or missing SHORT-NAME is reported here, and only once: the pattern check
+            // below is not run on it.
             if (string.IsNullOrEmpty(shortName))
             {
                 string issueDetails = "SHORT-NAME is missing";
                 Issue issue = new Issue(this.IssueLevel, this.Id, this.Message, this.Description, this.Implications, this.CorrectiveAction, issueDetails, odxElement.OdxFileInfo.FileName, odxElement.GetXPath(VXPathType.FILE_XPATH), odxElement, context.ElementContext);
 
                 context.Publisher.OnIssue(issue);
+                return;
             }
 
-            // This check runs for every element, including one already reported as missing above.
-            // Any extra issue it raises therefore depends on how MatchRegexShortname treats null
-            // and empty input.
+            // This check runs for every element that has a SHORT-NAME.
             if (false == ODX201Access.RegexHelper.MatchRegexShortname(shortName))
             {
                 string issueDetails = String.Format("SHORT-NAME '{0}' does not match the naming convention", shortName);
@@ -142,7 +141,6 @@ namespace Vector.ODX201AsamRuleSet
             configuration.Rules[VOdxTagEnum.ODX_LENGTH_KEY].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_LIBRARY].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_LOGICAL_LINK].Add(this);
-            configuration.Rules[VOdxTagEnum.ODX_MEM].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_MODEL_YEAR].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_MULTIPLE_ECU_JOB_SPEC].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_MUX].Add(this);
@@ -157,7 +155,6 @@ namespace Vector.ODX201AsamRuleSet
             configuration.Rules[VOdxTagEnum.ODX_STATE_CHART].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_STATE_TRANSITION].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_STRUCTURE].Add(this);
-            configuration.Rules[VOdxTagEnum.ODX_SWITCH_KEY].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_SYSTEM].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_TABLE_ENTRY].Add(this);
             configuration.Rules[VOdxTagEnum.ODX_TEAM_MEMBER].Add(this);

@@ -47,14 +47,12 @@ namespace Vector.ODX201AsamRuleSet
         }
 
         /// <summary>
-        /// PROTOCOL layers are registered too. They pass only if their own inherited layers contain
-        /// a VProtocol.
+        /// Only the variants are registered: a PROTOCOL is itself the PROTOCOL of its hierarchy.
         /// </summary>
         public override void RegisterInConfiguration(Configuration configuration)
         {
             configuration.Rules[VOdxTagEnum.EcuVariantTag].Add(this);
             configuration.Rules[VOdxTagEnum.BaseVariantTag].Add(this);
-            configuration.Rules[VOdxTagEnum.ProtocolTag].Add(this);
         }
     }
 }

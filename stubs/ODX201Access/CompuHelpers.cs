@@ -211,8 +211,7 @@ namespace Vector.ODX201Access
             XElement upper = constraint.Element("UPPER-LIMIT");
             LimitX lowerLimit = lower == null ? null : new LimitX(dop.Model.GetElement(lower) as VLimit, dataType, VDiagCodedType.VEncoding.UNDEFINED);
             LimitX upperLimit = upper == null ? null : new LimitX(dop.Model.GetElement(upper) as VLimit, dataType, VDiagCodedType.VEncoding.UNDEFINED);
-            return (lowerLimit == null || !lowerLimit.IsValid || value >= lowerLimit) &&
-                   (upperLimit == null || !upperLimit.IsValid || value <= upperLimit);
+            return value.IsWithin(lowerLimit, upperLimit);
         }
 
         /// <summary>Whether the internal value is a value of the coded type and fits its bit length; integers are rounded.</summary>

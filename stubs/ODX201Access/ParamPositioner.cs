@@ -17,11 +17,12 @@ namespace Vector.ODX201Access
         private readonly List<KeyValuePair<string, ParamPosition>> positions = new List<KeyValuePair<string, ParamPosition>>();
 
         /// <summary>
-        /// With measureStructures, the bit length of a PARAM whose DOP is a STRUCTURE without BYTE-SIZE is measured
-        /// from the STRUCTURE's own PARAMs; otherwise only a BYTE-SIZE gives a STRUCTURE a length.
+        /// A PARAM whose DOP is a STRUCTURE (or ENV-DATA) gets its BYTE-SIZE, or else the length measured from the
+        /// STRUCTURE's own PARAMs, as bit length; with ignoreComplexDops it gets none (0), so only DIAG-CODED-TYPEs,
+        /// BIT-LENGTH and BYTE-LENGTH give lengths.
         /// </summary>
-        public ParamPositioner(VParamCollection parameters, VDiagLayer diagLayer, bool measureStructures)
-            : this(parameters, diagLayer, measureStructures, new HashSet<VOdxElement>())
+        public ParamPositioner(VParamCollection parameters, VDiagLayer diagLayer, bool ignoreComplexDops)
+            : this(parameters, diagLayer, !ignoreComplexDops, new HashSet<VOdxElement>())
         {
         }
 
@@ -96,7 +97,7 @@ namespace Vector.ODX201Access
             {
                 return OdxValueReader.GetCodedBitLength(dop.Xml.Element("DIAG-CODED-TYPE"));
             }
-            if (!(dop is VBasicStructure))
+            if (!measureStructures || !(dop is VBasicStructure))
             {
                 return 0;
             }
@@ -105,7 +106,7 @@ namespace Vector.ODX201Access
             {
                 return byteSize.Value * 8;
             }
-            if (!measureStructures || !structuresInProgress.Add(dop))
+            if (!structuresInProgress.Add(dop))
             {
                 return 0;
             }

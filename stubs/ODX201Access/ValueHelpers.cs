@@ -1,6 +1,5 @@
 // Stand-in for the model helper library (Vector.ODX201Access): byte-array arithmetic, typed limits, data types and SCALE-CONSTR ranges.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -159,6 +158,12 @@ namespace Vector.ODX201Access
         internal bool IsValid
         {
             get { return valid; }
+        }
+
+        /// <summary>True when this value is at or above lower and at or below upper; a null or unreadable bound does not bound.</summary>
+        internal bool IsWithin(LimitX lower, LimitX upper)
+        {
+            return (ReferenceEquals(lower, null) || !lower.valid || this >= lower) && (ReferenceEquals(upper, null) || !upper.valid || this <= upper);
         }
 
         public static bool operator <(LimitX a, LimitX b)
@@ -454,7 +459,7 @@ namespace Vector.ODX201Access
             }
             LimitX lower = GetBound(internalConstr, "LOWER-LIMIT", dataType, encoding, bitLength);
             LimitX upper = GetBound(internalConstr, "UPPER-LIMIT", dataType, encoding, bitLength);
-            return (lower == null || !lower.IsValid || value >= lower) && (upper == null || !upper.IsValid || value <= upper);
+            return value.IsWithin(lower, upper);
         }
 
         private static LimitX GetBound(VInternalConstr internalConstr, string name, VDiagCodedType.VDataType dataType, VDiagCodedType.VEncoding encoding, uint bitLength)

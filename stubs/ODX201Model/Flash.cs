@@ -497,8 +497,8 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    [OdxElement("INTERN-FLASHDATA")]
-    [OdxElement("EXTERN-FLASHDATA")]
+    [OdxElement("FLASHDATA", "INTERN-FLASHDATA")]
+    [OdxElement("FLASHDATA", "EXTERN-FLASHDATA")]
     public class VFlashdata : VQualified
     {
         public VDataformat GetDataformat()
@@ -713,7 +713,8 @@ namespace Vector.ODXToolset.ODX201Model
             A_BYTEFIELD,
             BYTEFIELD = A_BYTEFIELD,
             A_UINT32,
-            RAW
+            /// <summary>The unsigned number kind, checked as UINT32 content (Asam075).</summary>
+            RAW = A_UINT32
         }
 
         public string GetBaseMember()
