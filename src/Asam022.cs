@@ -42,11 +42,11 @@ namespace Vector.ODX201AsamRuleSet
 			VCommRelationCollection commrelations = diagvariable.CommRelationCollection();
 			foreach (VCommRelation commrelation in commrelations)
 			{
-				// A COMM-RELATION without the IN/OUT SNREF choice ends the whole check, so later
-				// COMM-RELATIONs of the same variable are not examined.
+				// A COMM-RELATION without the IN/OUT SNREF choice has nothing to check; the later
+				// COMM-RELATIONs of the same variable are still examined.
 				if (!commrelation.HasInParamIfSnrefOutParamIfSnrefChoice())
 				{
-					return;
+					continue;
 				}
 				// The link is resolved against the layer being checked, so inherited DIAG-COMMs
 				// can be found; an unresolvable link produces no issue here.

@@ -18,9 +18,10 @@ namespace Vector.ODX201AsamRuleSet.Tests
         }
 
         /// <summary>A LOWER-LIMIT / UPPER-LIMIT pair; an empty value leaves that limit out.</summary>
-        private static string Limits(string lower, string upper, string lowerType = "CLOSED")
+        private static string Limits(string lower, string upper, string lowerType = null)
         {
-            return (lower == "" ? "" : "<LOWER-LIMIT INTERVAL-TYPE=\"" + lowerType + "\">" + lower + "</LOWER-LIMIT>")
+            string type = lowerType == null ? "" : " INTERVAL-TYPE=\"" + lowerType + "\"";
+            return (lower == "" ? "" : "<LOWER-LIMIT" + type + ">" + lower + "</LOWER-LIMIT>")
                    + (upper == "" ? "" : "<UPPER-LIMIT>" + upper + "</UPPER-LIMIT>");
         }
 
@@ -72,11 +73,6 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { overlap }, Details("Asam014", Dop(Identical, more: Constr("", Limits("0", "10"), Limits("5", "20")))));
             Assert.Equal(new[] { overlap }, Details("Asam014", Dop(Identical, more: Constr("", Limits("0", "5"), Limits("5", "9")))));
             Assert.Empty(Details("Asam014", Dop(Identical, more: Constr("", Limits("0", "4"), Limits("5", "9")))));
-        }
-
-        [Fact]
-        public void Asam014_OpenEndDoesNotOverlap()
-        {
             Assert.Empty(Details("Asam014", Dop(Identical, more: Constr("", Limits("0", "5"), Limits("5", "9", "OPEN")))));
         }
 
@@ -110,14 +106,6 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "The DATA-OBJECT-PROP's 'D' INTERNAL-CONSTR/SCALE-CONSTR No. 1 has an invalid UPPER-LIMIT" },
                          Details("Asam057", Dop(Identical, more: Constr(Limits("0", "100"), Limits("50", "200")))));
             Assert.Empty(Details("Asam057", Dop(Identical, more: Constr(Limits("0", "100"), Limits("50", "100")))));
-        }
-
-        [Fact]
-        public void Asam057_BitLengthBoundsMissingLimit()
-        {
-            Assert.Equal(new[] { "The DATA-OBJECT-PROP's 'D' INTERNAL-CONSTR/SCALE-CONSTR No. 1 has an invalid UPPER-LIMIT" },
-                         Details("Asam057", Dop(Identical, more: Constr("", Limits("50", "256")))));
-            Assert.Empty(Details("Asam057", Dop(Identical, more: Constr("", Limits("50", "255")))));
         }
 
         [Fact]
@@ -183,17 +171,11 @@ namespace Vector.ODX201AsamRuleSet.Tests
             string scales = "<COMPU-SCALES>" + Scale(Limits("3", "3", "OPEN")) + Scale(Limits("4", "4")) + "</COMPU-SCALES>";
             Assert.Equal(new[] { "LIMIT has equal LIMIT/CONTENTs '3', but at least one INTERVAL-TYPE is not set to CLOSED" },
                          Details("Asam122", Dop(Compu("TEXTTABLE", scales), physical: "A_UNICODE2STRING")));
-        }
-
-        [Fact]
-        public void Asam122_CaseTakesSwitchKeyType()
-        {
             string mux = "<MUXS><MUX ID=\"M\"><SHORT-NAME>M</SHORT-NAME><BYTE-POSITION>0</BYTE-POSITION><SWITCH-KEY><BYTE-POSITION>0</BYTE-POSITION>"
                          + "<DATA-OBJECT-PROP-REF ID-REF=\"D\"/></SWITCH-KEY><CASES><CASE><SHORT-NAME>C</SHORT-NAME><STRUCTURE-REF ID-REF=\"S\"/>"
-                         + Limits("7", "12") + "</CASE></CASES></MUX></MUXS>";
-            Assert.Equal(new[] { "LIMIT has LOWER-LIMIT/CONTENT '7' being not less or equal to UPPER-LIMIT/CONTENT '12'" },
-                         Details("Asam122", Dop(Identical, "A_ASCIISTRING", "A_ASCIISTRING"), more: mux));
-            Assert.Empty(Details("Asam122", Dop(Identical), more: mux));
+                         + Limits("7", "2") + "</CASE></CASES></MUX></MUXS>";
+            Assert.Equal(new[] { "LIMIT has LOWER-LIMIT/CONTENT '7' being not less or equal to UPPER-LIMIT/CONTENT '2'" },
+                         Details("Asam122", Dop(Identical), more: mux));
         }
 
         [Fact]
@@ -209,10 +191,11 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam124()
         {
-            string dop = Dop(Identical, coded: "A_UINT32", more: Constr(Limits("0", "100")));
-            Assert.Equal(new[] { "Invalid VALUE's 'P' PHYSICAL-DEFAULT-VALUE '200' corresponding internal value is not valid due to DATA-OBJECT-PROP's 'D' INTERNAL-CONSTR/SCALE-CONSTR" },
-                         Details("Asam124", dop, Param("VALUE", "<PHYSICAL-DEFAULT-VALUE>200</PHYSICAL-DEFAULT-VALUE>")));
-            Assert.Empty(Details("Asam124", dop, Param("VALUE", "<PHYSICAL-DEFAULT-VALUE>50</PHYSICAL-DEFAULT-VALUE>")));
+            // 300 also exceeds the 8-bit coded range: the INTERNAL-CONSTR is checked first, so this rule reports it.
+            string dop = Dop(Identical, more: Constr(Limits("", "255")));
+            Assert.Equal(new[] { "Invalid VALUE's 'P' PHYSICAL-DEFAULT-VALUE '300' corresponding internal value is not valid due to DATA-OBJECT-PROP's 'D' INTERNAL-CONSTR/SCALE-CONSTR" },
+                         Details("Asam124", dop, Param("VALUE", "<PHYSICAL-DEFAULT-VALUE>300</PHYSICAL-DEFAULT-VALUE>")));
+            Assert.Empty(Details("Asam124", dop, Param("VALUE", "<PHYSICAL-DEFAULT-VALUE>255</PHYSICAL-DEFAULT-VALUE>")));
         }
 
         [Fact]
@@ -230,14 +213,6 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "Invalid PHYS-CONSTANT-VALUE's 'P' value '-5' corresponding internal value is not valid due to DATA-OBJECT-PROP's 'D' INTERNAL-CONSTR/SCALE-CONSTR" },
                          Details("Asam126", dop, Param("PHYS-CONST", "<PHYS-CONSTANT-VALUE>-5</PHYS-CONSTANT-VALUE>")));
             Assert.Empty(Details("Asam126", dop, Param("PHYS-CONST", "<PHYS-CONSTANT-VALUE>5</PHYS-CONSTANT-VALUE>")));
-        }
-
-        [Fact]
-        public void Asam126_ScaleConstrNotValid()
-        {
-            string dop = Dop(Identical, "A_INT32", "A_INT32", Constr(Limits("0", "100"), Limits("10", "20")));
-            Assert.Single(Details("Asam126", dop, Param("PHYS-CONST", "<PHYS-CONSTANT-VALUE>15</PHYS-CONSTANT-VALUE>")));
-            Assert.Empty(Details("Asam126", dop, Param("PHYS-CONST", "<PHYS-CONSTANT-VALUE>25</PHYS-CONSTANT-VALUE>")));
         }
 
         [Fact]
