@@ -97,14 +97,14 @@ namespace Vector.ODX201AsamRuleSet.Tests
         }
 
         /// <summary>A POS-RESPONSE "PR" with PARAM "DtcParam" (DTC-DOP "DD" of that physical type) and PARAM "Env" (ENV-DATA-DESC "ED" naming paramSnref).</summary>
-        private static IList<Issue> CheckEnvDataDesc(string physicalType, string paramSnref)
+        private static IList<Issue> CheckEnvDataDesc(string physicalType, string paramSnref, string envDop = "ED", string fields = "")
         {
             string dictionary = "<DTC-DOPS><DTC-DOP ID=\"DD\"><SHORT-NAME>DD</SHORT-NAME><PHYSICAL-TYPE BASE-DATA-TYPE=\"" + physicalType + "\"/>"
                                 + "<DTCS/></DTC-DOP></DTC-DOPS><ENV-DATA-DESCS><ENV-DATA-DESC ID=\"ED\"><SHORT-NAME>ED</SHORT-NAME>"
-                                + "<PARAM-SNREF SHORT-NAME=\"" + paramSnref + "\"/><ENV-DATAS/></ENV-DATA-DESC></ENV-DATA-DESCS>";
+                                + "<PARAM-SNREF SHORT-NAME=\"" + paramSnref + "\"/><ENV-DATAS/></ENV-DATA-DESC></ENV-DATA-DESCS>" + fields;
             string response = "<POS-RESPONSES><POS-RESPONSE ID=\"PR\"><SHORT-NAME>PR</SHORT-NAME><PARAMS>"
                               + Param("VALUE", "DtcParam", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"DD\"/>")
-                              + Param("VALUE", "Env", "<BYTE-POSITION>2</BYTE-POSITION><DOP-REF ID-REF=\"ED\"/>")
+                              + Param("VALUE", "Env", "<BYTE-POSITION>2</BYTE-POSITION><DOP-REF ID-REF=\"" + envDop + "\"/>")
                               + "</PARAMS></POS-RESPONSE></POS-RESPONSES>";
             return Check(dictionary, response);
         }
@@ -116,6 +116,14 @@ namespace Vector.ODX201AsamRuleSet.Tests
                             Odx.Details(CheckEnvDataDesc("A_BYTEFIELD", "DtcParam"), "Asam019"));
             Assert.Contains("PARAM-SNREF from ENV-DATA-DESC 'ED' cannot be resolved", Odx.Details(CheckEnvDataDesc("A_UINT32", "Nope"), "Asam019"));
             Assert.Empty(Odx.Details(CheckEnvDataDesc("A_UINT32", "DtcParam"), "Asam019"));
+        }
+
+        [Fact]
+        public void Asam019_EnvDataDescBehindField()
+        {
+            string field = "<END-OF-PDU-FIELDS><END-OF-PDU-FIELD ID=\"F\"><SHORT-NAME>F</SHORT-NAME><ENV-DATA-DESC-REF ID-REF=\"ED\"/>"
+                           + "</END-OF-PDU-FIELD></END-OF-PDU-FIELDS>";
+            Assert.Contains("PARAM-SNREF from ENV-DATA-DESC 'ED' cannot be resolved", Odx.Details(CheckEnvDataDesc("A_UINT32", "Nope", "F", field), "Asam019"));
         }
 
         /// <summary>ENV-DATA-DESC "ED" with an inline ENV-DATA "E1" and an ENV-DATA-REF to "E2", given their ALL-VALUE or DTC-VALUES.</summary>

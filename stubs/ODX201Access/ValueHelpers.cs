@@ -672,24 +672,7 @@ namespace Vector.ODX201Access
         /// </summary>
         internal static T Resolve<T>(VOdxElement reference, VDiagLayer layer) where T : VQualified
         {
-            if (reference == null)
-            {
-                return null;
-            }
-            string idRef = Attr(reference.Xml, "ID-REF");
-            if (idRef != null)
-            {
-                VOdxlink link = reference as VOdxlink;
-                if (link != null)
-                {
-                    link.Resolve();
-                    return link.GetReferencable() as T;
-                }
-                return reference.Model.FindById(idRef, Attr(reference.Xml, "DOCREF"), reference) as T;
-            }
-            string shortName = Attr(reference.Xml, "SHORT-NAME");
-            VDiagLayer scope = layer ?? VOdxLinkUtil.GetLayer(reference);
-            return shortName == null || scope == null ? null : scope.FindByShortName<T>(shortName);
+            return ModelNavigation.Resolve<T>(reference as VOdxlink, layer);
         }
 
         /// <summary>The target of the first of the named reference children, or null.</summary>

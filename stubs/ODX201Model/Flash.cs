@@ -14,12 +14,18 @@ namespace Vector.ODXToolset.ODX201Model
         UINT32
     }
 
-    internal static class SessionSubElem
+    /// <summary>A flash sub-element with a TYPE attribute: CHECKSUM-RESULT, FW-CHECKSUM, FW-SIGNATURE, SECURITY-METHOD, VALIDITY-FOR.</summary>
+    public class VSessionSubElem : VOdxElement
     {
-        /// <summary>Maps the TYPE attribute (A_ASCIISTRING, A_BYTEFIELD, A_UINT32) to VSessionSubElemType.</summary>
-        internal static VSessionSubElemType GetType(string type)
+        public string GetBaseMember()
         {
-            switch (type)
+            return BaseMember();
+        }
+
+        /// <summary>The TYPE attribute (A_ASCIISTRING, A_BYTEFIELD, A_UINT32); hides object.GetType().</summary>
+        public new VSessionSubElemType GetType()
+        {
+            switch (Attr("TYPE"))
             {
                 case "A_ASCIISTRING":
                     return VSessionSubElemType.ASCII;
@@ -362,78 +368,28 @@ namespace Vector.ODXToolset.ODX201Model
     }
 
     [OdxElement("CHECKSUM-RESULT")]
-    public class VChecksumResult : VOdxElement
+    public class VChecksumResult : VSessionSubElem
     {
-        public string GetBaseMember()
-        {
-            return BaseMember();
-        }
-
-        /// <summary>The TYPE attribute (hides object.GetType()).</summary>
-        public new VSessionSubElemType GetType()
-        {
-            return SessionSubElem.GetType(Attr("TYPE"));
-        }
     }
 
     [OdxElement("FW-CHECKSUM")]
-    public class VFwChecksum : VOdxElement
+    public class VFwChecksum : VSessionSubElem
     {
-        public string GetBaseMember()
-        {
-            return BaseMember();
-        }
-
-        /// <summary>The TYPE attribute (hides object.GetType()).</summary>
-        public new VSessionSubElemType GetType()
-        {
-            return SessionSubElem.GetType(Attr("TYPE"));
-        }
     }
 
     [OdxElement("FW-SIGNATURE")]
-    public class VFwSignature : VOdxElement
+    public class VFwSignature : VSessionSubElem
     {
-        public string GetBaseMember()
-        {
-            return BaseMember();
-        }
-
-        /// <summary>The TYPE attribute (hides object.GetType()).</summary>
-        public new VSessionSubElemType GetType()
-        {
-            return SessionSubElem.GetType(Attr("TYPE"));
-        }
     }
 
     [OdxElement("SECURITY-METHOD")]
-    public class VSecurityMethod : VOdxElement
+    public class VSecurityMethod : VSessionSubElem
     {
-        public string GetBaseMember()
-        {
-            return BaseMember();
-        }
-
-        /// <summary>The TYPE attribute (hides object.GetType()).</summary>
-        public new VSessionSubElemType GetType()
-        {
-            return SessionSubElem.GetType(Attr("TYPE"));
-        }
     }
 
     [OdxElement("VALIDITY-FOR")]
-    public class VValidityFor : VOdxElement
+    public class VValidityFor : VSessionSubElem
     {
-        public string GetBaseMember()
-        {
-            return BaseMember();
-        }
-
-        /// <summary>The TYPE attribute (hides object.GetType()).</summary>
-        public new VSessionSubElemType GetType()
-        {
-            return SessionSubElem.GetType(Attr("TYPE"));
-        }
     }
 
     [OdxElement("ENCRYPT-COMPRESS-METHOD")]

@@ -212,27 +212,12 @@ namespace Vector.ODXToolset.ODX201Model
     [OdxElement("TABLE-KEY-SNREF")]
     public class VTableKeyLink : VOdxlink
     {
-        /// <summary>
-        /// The TABLE-KEY: an ODX-LINK by ID, a TABLE-KEY-SNREF among the PARAMs next to the TABLE-STRUCT
-        /// that holds it.
-        /// </summary>
-        internal VTableKey GetTableKey()
-        {
-            VOdxElement owner = GetParent();
-            VOdxElement container = owner == null ? null : owner.GetParent();
-            return Target<VTableKey>(container == null ? Enumerable.Empty<VOdxElement>() : container.Children());
-        }
     }
 
     [OdxElement("TABLE-REF")]
     [OdxElement("TABLE-SNREF")]
     public class VTableLink : VOdxlink
     {
-        /// <summary>The TABLE: an ODX-LINK by ID, a TABLE-SNREF in the given layer (else the enclosing one).</summary>
-        internal VTable GetTable(VDiagLayer layer)
-        {
-            return Target<VTable>(layer ?? VOdxLinkUtil.GetLayer(this));
-        }
     }
 
     [OdxElement("TABLE-ROW-REF")]

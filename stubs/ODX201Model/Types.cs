@@ -43,20 +43,6 @@ namespace Vector.ODXToolset.ODX201Model
             return OdxEnumText.Parse(Attr("BASE-DATA-TYPE"), VDataType.UNDEFINED, VDataType.UNDEFINED);
         }
 
-        /// <summary>The BASE-TYPE-ENCODING attribute ("1C", "2C", "BCD-P", "UTF-8", ...); UNDEFINED when absent.</summary>
-        internal VEncoding GetBaseTypeEncoding()
-        {
-            string text = Attr("BASE-TYPE-ENCODING");
-            if (text != null && text.Trim() == "1C")
-            {
-                return VEncoding.ONEC;
-            }
-            if (text != null && text.Trim() == "2C")
-            {
-                return VEncoding.TWOC;
-            }
-            return OdxEnumText.Parse(text, VEncoding.UNDEFINED, VEncoding.UNDEFINED);
-        }
 
         /// <summary>IS-HIGHLOW-BYTE-ORDER; true (the ODX default) when absent.</summary>
         public bool IsHighlowByteOrder()
@@ -243,11 +229,6 @@ namespace Vector.ODXToolset.ODX201Model
             return Has("COMPU-PHYS-TO-INTERNAL");
         }
 
-        /// <summary>The COMPU-PHYS-TO-INTERNAL (same shape as COMPU-INTERNAL-TO-PHYS), or null.</summary>
-        internal VCompuInternalToPhys GetCompuPhysToInternal()
-        {
-            return Get<VCompuInternalToPhys>("COMPU-PHYS-TO-INTERNAL");
-        }
     }
 
     /// <summary>A COMPU-INTERNAL-TO-PHYS or a COMPU-PHYS-TO-INTERNAL.</summary>

@@ -63,8 +63,8 @@ namespace Vector.ODXToolset.ODX201Model
             return name + "|" + parent + "|" + xsiType;
         }
 
-        /// <summary>A new object of the class for that element: by name, parent and xsi:type, then by name and parent or xsi:type, then by name; a plain VQualified or VOdxElement for others.</summary>
-        internal static VOdxElement Create(string name, string parent, string xsiType, bool hasShortName)
+        /// <summary>A new object of the class for that element: by name, parent and xsi:type, then by name and parent or xsi:type, then by name; a plain VOdxlink, VQualified or VOdxElement for others.</summary>
+        internal static VOdxElement Create(string name, string parent, string xsiType, bool hasShortName, bool isLink)
         {
             Type type;
             if (types.TryGetValue(Key(name, parent, xsiType), out type)
@@ -73,6 +73,10 @@ namespace Vector.ODXToolset.ODX201Model
                 || types.TryGetValue(Key(name, null, null), out type))
             {
                 return (VOdxElement)Activator.CreateInstance(type, true);
+            }
+            if (isLink)
+            {
+                return new VOdxlink();
             }
             return hasShortName ? new VQualified() : new VOdxElement();
         }

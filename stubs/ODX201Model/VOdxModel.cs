@@ -78,7 +78,8 @@ namespace Vector.ODXToolset.ODX201Model
         {
             string xsiType = (string)xml.Attribute(xsi + "type");
             VOdxElement element = VOdxElementFactory.Create(xml.Name.LocalName, parent == null ? null : parent.Xml.Name.LocalName, xsiType,
-                                                                  xml.Element("SHORT-NAME") != null);
+                                                                  xml.Element("SHORT-NAME") != null,
+                                                                  xml.Attribute("ID-REF") != null || xml.Name.LocalName.EndsWith("-SNREF"));
             VOdxTagEnum tag = xsiType == null ? VOdxTagEnum.UNDEFINED : VOdxTagEnumMapper.CharToEnum(xsiType);
             if (tag == VOdxTagEnum.UNDEFINED)
             {
