@@ -160,11 +160,6 @@ namespace Vector.ODXToolset.ODX201Model
     {
     }
 
-    [OdxElement("PARAM", "DYNAMIC")]
-    public class VDynamic : VParam
-    {
-    }
-
     public class VParamCollection : List<VParam>
     {
         internal VParamCollection(IEnumerable<VParam> items) : base(items)

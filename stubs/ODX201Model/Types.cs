@@ -294,8 +294,8 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    [OdxElement("COMPU-SCALE")]
-    public class VCompuScale : VOdxElement
+    /// <summary>An element with a LOWER-LIMIT and an UPPER-LIMIT: COMPU-SCALE, INTERNAL-CONSTR, SCALE-CONSTR.</summary>
+    public class VLimitedElement : VOdxElement
     {
         public bool HasLowerLimit()
         {
@@ -316,6 +316,11 @@ namespace Vector.ODXToolset.ODX201Model
         {
             return Get<VLimit>("UPPER-LIMIT");
         }
+    }
+
+    [OdxElement("COMPU-SCALE")]
+    public class VCompuScale : VLimitedElement
+    {
     }
 
     public class VCompuScaleCollection : List<VCompuScale>
@@ -365,28 +370,8 @@ namespace Vector.ODXToolset.ODX201Model
     }
 
     [OdxElement("INTERNAL-CONSTR")]
-    public class VInternalConstr : VOdxElement
+    public class VInternalConstr : VLimitedElement
     {
-        public bool HasLowerLimit()
-        {
-            return Has("LOWER-LIMIT");
-        }
-
-        public VLimit GetLowerLimit()
-        {
-            return Get<VLimit>("LOWER-LIMIT");
-        }
-
-        public bool HasUpperLimit()
-        {
-            return Has("UPPER-LIMIT");
-        }
-
-        public VLimit GetUpperLimit()
-        {
-            return Get<VLimit>("UPPER-LIMIT");
-        }
-
         public bool HasScaleConstrCollection()
         {
             return HasItems("SCALE-CONSTRS");
@@ -401,27 +386,8 @@ namespace Vector.ODXToolset.ODX201Model
 
     /// <summary>A SCALE-CONSTR; deliberately not a VInternalConstr.</summary>
     [OdxElement("SCALE-CONSTR")]
-    public class VScaleConstr : VOdxElement
+    public class VScaleConstr : VLimitedElement
     {
-        public bool HasLowerLimit()
-        {
-            return Has("LOWER-LIMIT");
-        }
-
-        public VLimit GetLowerLimit()
-        {
-            return Get<VLimit>("LOWER-LIMIT");
-        }
-
-        public bool HasUpperLimit()
-        {
-            return Has("UPPER-LIMIT");
-        }
-
-        public VLimit GetUpperLimit()
-        {
-            return Get<VLimit>("UPPER-LIMIT");
-        }
     }
 
     public class VScaleConstrCollection : List<VScaleConstr>

@@ -62,6 +62,10 @@ namespace Vector.ODXToolset.ODX201Model
             {
                 throw new VOdxLoadException(fileName + ": not well-formed XML: " + e.Message);
             }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                throw new VOdxLoadException(fileName + ": cannot be read: " + e.Message);
+            }
             if (document.Root.Name.LocalName != "ODX")
             {
                 throw new VOdxLoadException(fileName + ": not an ODX file (root element is " + document.Root.Name.LocalName + ")");

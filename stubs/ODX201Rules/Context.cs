@@ -45,11 +45,9 @@ namespace Vector.ODX201Rules
             get { return issues; }
         }
 
-        public Rule CurrentRule { get; private set; }
-
+        /// <summary>Called by a rule when it starts on an element; the host needs nothing from it.</summary>
         public void OnRule(Rule rule)
         {
-            CurrentRule = rule;
         }
 
         public void OnDebugInfo(string text)
