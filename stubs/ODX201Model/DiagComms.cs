@@ -526,15 +526,10 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    public class VProtocolLinkCollection : List<VProtocolLink>
+    public class VProtocolLinkCollection : VCollection<VProtocolLink>
     {
         internal VProtocolLinkCollection(IEnumerable<VProtocolLink> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 
@@ -767,15 +762,10 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    public class VProgCodeCollection : List<VProgCode>
+    public class VProgCodeCollection : VCollection<VProgCode>
     {
         internal VProgCodeCollection(IEnumerable<VProgCode> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 

@@ -414,15 +414,10 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    public class VCaseCollection : List<VCase>
+    public class VCaseCollection : VCollection<VCase>
     {
         internal VCaseCollection(IEnumerable<VCase> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 

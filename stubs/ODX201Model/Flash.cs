@@ -162,15 +162,10 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    public class VPhysSegmentCollection : List<VPhysSegment>
+    public class VPhysSegmentCollection : VCollection<VPhysSegment>
     {
         internal VPhysSegmentCollection(IEnumerable<VPhysSegment> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 
@@ -223,15 +218,10 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    public class VDatablockLinkCollection : List<VDatablockLink>
+    public class VDatablockLinkCollection : VCollection<VDatablockLink>
     {
         internal VDatablockLinkCollection(IEnumerable<VDatablockLink> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 
@@ -270,15 +260,10 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    public class VSegmentCollection : List<VSegment>
+    public class VSegmentCollection : VCollection<VSegment>
     {
         internal VSegmentCollection(IEnumerable<VSegment> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 
@@ -320,15 +305,10 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    public class VFilterCollection : List<VFilter>
+    public class VFilterCollection : VCollection<VFilter>
     {
         internal VFilterCollection(IEnumerable<VFilter> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 

@@ -323,15 +323,10 @@ namespace Vector.ODXToolset.ODX201Model
     {
     }
 
-    public class VCompuScaleCollection : List<VCompuScale>
+    public class VCompuScaleCollection : VCollection<VCompuScale>
     {
         internal VCompuScaleCollection(IEnumerable<VCompuScale> items) : base(items)
         {
-        }
-
-        public new int Count()
-        {
-            return base.Count;
         }
     }
 

@@ -283,6 +283,19 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
+    /// <summary>The items of a wrapper element, with Count() as a method as the rules call it.</summary>
+    public class VCollection<T> : List<T>
+    {
+        internal VCollection(IEnumerable<T> items) : base(items)
+        {
+        }
+
+        public new int Count()
+        {
+            return base.Count;
+        }
+    }
+
     /// <summary>An element that carries a SHORT-NAME (and maybe a LONG-NAME).</summary>
     public class VQualified : VOdxElement
     {
