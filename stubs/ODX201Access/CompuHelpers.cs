@@ -24,24 +24,23 @@ namespace Vector.ODX201Access
             {
                 return true;
             }
-            List<XElement> scales = CompuReader.Scales(compuMethod.Xml, internalToPhys);
-            switch (CompuReader.Category(compuMethod.Xml))
+            VCompuScaleCollection scales = CompuReader.Scales(compuMethod, internalToPhys);
+            switch (compuMethod.GetCategory())
             {
-                case "IDENTICAL":
-                case "TAB-INTP":
+                case VCompuMethod.VCompuCategory.IDENTICAL:
+                case VCompuMethod.VCompuCategory.TAB_INTP:
                     return true;
-                case "LINEAR":
-                    return scales.All(scale => CompuReader.Coefficient(scale, 1) != 0 || scale.Element("COMPU-INVERSE-VALUE") != null);
-                case "SCALE-LINEAR":
+                case VCompuMethod.VCompuCategory.LINEAR:
+                    return scales.All(scale => CompuReader.Coefficient(scale, 1) != 0 || CompuReader.HasInverseValue(scale));
+                case VCompuMethod.VCompuCategory.SCALE_LINEAR:
                     return ScaleLinearIsInvertable(scales);
-                case "TEXTTABLE":
+                case VCompuMethod.VCompuCategory.TEXTTABLE:
                     List<string> constants = scales.Select(CompuReader.ConstText).ToList();
-                    return constants.Distinct().Count() == constants.Count ||
-                           scales.All(scale => scale.Element("COMPU-INVERSE-VALUE") != null);
-                case "COMPUCODE":
-                    return compuMethod.Xml.Element(internalToPhys ? "COMPU-PHYS-TO-INTERNAL" : "COMPU-INTERNAL-TO-PHYS") != null;
-                case "RAT-FUNC":
-                case "SCALE-RAT-FUNC":
+                    return constants.Distinct().Count() == constants.Count || scales.All(CompuReader.HasInverseValue);
+                case VCompuMethod.VCompuCategory.COMPU_CODE:
+                    return internalToPhys ? compuMethod.HasCompuPhysToInternal() : compuMethod.HasCompuInternalToPhys();
+                case VCompuMethod.VCompuCategory.RAT_FUNC:
+                case VCompuMethod.VCompuCategory.SCALE_RAT_FUNC:
                     return false;
                 default:
                     return true;
@@ -51,30 +50,23 @@ namespace Vector.ODX201Access
         /// <summary>The COMPU-METHOD of the DOP, or null.</summary>
         public static VCompuMethod GetCompuMethod(VDopBase dop)
         {
-            XElement compuMethod = dop == null ? null : dop.Xml.Element("COMPU-METHOD");
-            return compuMethod == null ? null : dop.Model.GetElement(compuMethod) as VCompuMethod;
+            return OdxValueReader.ChildOf<VCompuMethod>(dop);
         }
 
         /// <summary>The COMPU-SCALEs of COMPU-INTERNAL-TO-PHYS (true) or COMPU-PHYS-TO-INTERNAL (false); null when there are none.</summary>
         public static VCompuScaleCollection GetCompuScaleCollection(VCompuMethod compuMethod, bool internalToPhys)
         {
-            if (compuMethod == null)
-            {
-                return null;
-            }
-            List<VCompuScale> scales = CompuReader.Scales(compuMethod.Xml, internalToPhys)
-                                                  .Select(scale => compuMethod.Model.GetElement(scale) as VCompuScale)
-                                                  .Where(scale => scale != null).ToList();
-            return scales.Count == 0 ? null : new VCompuScaleCollection(scales);
+            VCompuScaleCollection scales = compuMethod == null ? null : CompuReader.Scales(compuMethod, internalToPhys);
+            return scales == null || scales.Count() == 0 ? null : scales;
         }
 
-        private static bool ScaleLinearIsInvertable(List<XElement> scales)
+        private static bool ScaleLinearIsInvertable(VCompuScaleCollection scales)
         {
             int sign = 0;
-            foreach (XElement scale in scales)
+            foreach (VCompuScale scale in scales)
             {
                 int scaleSign = Math.Sign(CompuReader.Coefficient(scale, 1));
-                if (scaleSign == 0 && scale.Element("COMPU-INVERSE-VALUE") == null)
+                if (scaleSign == 0 && !CompuReader.HasInverseValue(scale))
                 {
                     return false;
                 }
@@ -85,12 +77,12 @@ namespace Vector.ODX201Access
                 sign = scaleSign != 0 ? scaleSign : sign;
             }
             // Adjacent scales: the upper limit of one is the lower limit of the next (in the order of their lower limits).
-            List<XElement> ordered = scales.Where(scale => CompuReader.LimitNumber(scale, "LOWER-LIMIT").HasValue)
-                                           .OrderBy(scale => CompuReader.LimitNumber(scale, "LOWER-LIMIT").Value).ToList();
+            List<VCompuScale> ordered = scales.Where(scale => CompuReader.LimitNumber(scale.GetLowerLimit()).HasValue)
+                                              .OrderBy(scale => CompuReader.LimitNumber(scale.GetLowerLimit()).Value).ToList();
             for (int i = 0; i + 1 < ordered.Count; i++)
             {
-                double? boundary = CompuReader.LimitNumber(ordered[i], "UPPER-LIMIT");
-                if (boundary.HasValue && boundary == CompuReader.LimitNumber(ordered[i + 1], "LOWER-LIMIT") &&
+                double? boundary = CompuReader.LimitNumber(ordered[i].GetUpperLimit());
+                if (boundary.HasValue && boundary == CompuReader.LimitNumber(ordered[i + 1].GetLowerLimit()) &&
                     CompuReader.Evaluate(ordered[i], boundary.Value) != CompuReader.Evaluate(ordered[i + 1], boundary.Value))
                 {
                     return false;
@@ -133,12 +125,12 @@ namespace Vector.ODX201Access
                 validityResult = ValidityResult.NotValid;
                 return false;
             }
-            XElement physicalType = dop.Xml.Element("PHYSICAL-TYPE");
+            VPhysicalType physicalType = OdxValueReader.ChildOf<VPhysicalType>(dop);
             if (physicalType == null)
             {
                 return true;
             }
-            VPhysicalType.VPhysicalDataType physicalDataType = OdxValueReader.ParsePhysicalDataType(OdxValueReader.Attr(physicalType, "BASE-DATA-TYPE"));
+            VPhysicalType.VPhysicalDataType physicalDataType = physicalType.GetBaseDataType();
             if (!DataTypeHelper.StringIsDataTypeValid(physicalValue, physicalDataType))
             {
                 validityResult = ValidityResult.NotOfRequiredType;
@@ -149,7 +141,7 @@ namespace Vector.ODX201Access
 
             string internalValue;
             bool evaluable;
-            if (!CompuReader.ToInternal(dop.Xml.Element("COMPU-METHOD"), physical, out internalValue, out evaluable))
+            if (!CompuReader.ToInternal(OdxValueReader.ChildOf<VCompuMethod>(dop), physical, out internalValue, out evaluable))
             {
                 validityResult = ValidityResult.NotValid;
                 return false;
@@ -162,12 +154,12 @@ namespace Vector.ODX201Access
             VDiagCodedType.VDataType codedDataType;
             VDiagCodedType.VEncoding encoding;
             DataTypeHelper.TryGetDataTypeAndEncoding(dop, true, out codedDataType, out encoding);
-            if (!IsWithinInternalConstr(dop, internalValue, codedDataType))
+            if (!IsWithinInternalConstr(OdxValueReader.ChildOf<VInternalConstr>(dop), internalValue, codedDataType))
             {
                 validityResult = ValidityResult.LimitCannotBeEvaluated;
                 return false;
             }
-            if (!FitsCodedType(dop.Xml.Element("DIAG-CODED-TYPE"), codedDataType, encoding, ref internalValue))
+            if (!FitsCodedType(OdxValueReader.ChildOf<VDiagCodedType>(dop), codedDataType, encoding, ref internalValue))
             {
                 validityResult = ValidityResult.NotValid;
                 return false;
@@ -176,9 +168,8 @@ namespace Vector.ODX201Access
             return true;
         }
 
-        private static bool IsWithinInternalConstr(VDopBase dop, string internalValue, VDiagCodedType.VDataType codedDataType)
+        private static bool IsWithinInternalConstr(VInternalConstr internalConstr, string internalValue, VDiagCodedType.VDataType codedDataType)
         {
-            XElement internalConstr = dop.Xml.Element("INTERNAL-CONSTR");
             if (internalConstr == null)
             {
                 return true;
@@ -188,15 +179,14 @@ namespace Vector.ODX201Access
             {
                 return true;
             }
-            if (!IsWithin(dop, internalConstr, value, codedDataType))
+            if (!IsWithin(internalConstr, value, codedDataType))
             {
                 return false;
             }
-            XElement scaleConstrs = internalConstr.Element("SCALE-CONSTRS");
-            foreach (XElement scaleConstr in scaleConstrs == null ? Enumerable.Empty<XElement>() : scaleConstrs.Elements("SCALE-CONSTR"))
+            foreach (VScaleConstr scaleConstr in internalConstr.ScaleConstrCollection())
             {
-                string validity = OdxValueReader.Attr(scaleConstr, "VALIDITY");
-                if (validity != null && validity != "VALID" && IsWithin(dop, scaleConstr, value, codedDataType))
+                string validity = (string)scaleConstr.Xml.Attribute("VALIDITY");
+                if (validity != null && validity != "VALID" && IsWithin(scaleConstr, value, codedDataType))
                 {
                     return false;
                 }
@@ -205,17 +195,14 @@ namespace Vector.ODX201Access
         }
 
         /// <summary>True when the value lies within the LOWER-LIMIT and UPPER-LIMIT the element gives (a missing one does not bound).</summary>
-        private static bool IsWithin(VDopBase dop, XElement constraint, LimitX value, VDiagCodedType.VDataType dataType)
+        private static bool IsWithin(VLimitedElement constraint, LimitX value, VDiagCodedType.VDataType dataType)
         {
-            XElement lower = constraint.Element("LOWER-LIMIT");
-            XElement upper = constraint.Element("UPPER-LIMIT");
-            LimitX lowerLimit = lower == null ? null : new LimitX(dop.Model.GetElement(lower) as VLimit, dataType, VDiagCodedType.VEncoding.UNDEFINED);
-            LimitX upperLimit = upper == null ? null : new LimitX(dop.Model.GetElement(upper) as VLimit, dataType, VDiagCodedType.VEncoding.UNDEFINED);
-            return value.IsWithin(lowerLimit, upperLimit);
+            return value.IsWithin(new LimitX(constraint.GetLowerLimit(), dataType, VDiagCodedType.VEncoding.UNDEFINED),
+                                  new LimitX(constraint.GetUpperLimit(), dataType, VDiagCodedType.VEncoding.UNDEFINED));
         }
 
         /// <summary>Whether the internal value is a value of the coded type and fits its bit length; integers are rounded.</summary>
-        private static bool FitsCodedType(XElement diagCodedType, VDiagCodedType.VDataType dataType, VDiagCodedType.VEncoding encoding, ref string internalValue)
+        private static bool FitsCodedType(VDiagCodedType diagCodedType, VDiagCodedType.VDataType dataType, VDiagCodedType.VEncoding encoding, ref string internalValue)
         {
             if (diagCodedType == null)
             {
@@ -260,31 +247,38 @@ namespace Vector.ODX201Access
         }
     }
 
-    /// <summary>Reads and evaluates the COMPU-SCALEs of a COMPU-METHOD.</summary>
+    /// <summary>Reads and evaluates the COMPU-SCALEs of a COMPU-METHOD: their values, coefficients and inverse values, which the model has no members for.</summary>
     internal static class CompuReader
     {
-        internal static string Category(XElement compuMethod)
+        /// <summary>The COMPU-INTERNAL-TO-PHYS (true) or COMPU-PHYS-TO-INTERNAL (false) of the method, or null.</summary>
+        internal static VCompuInternalToPhys Section(VCompuMethod compuMethod, bool internalToPhys)
         {
-            string category = OdxValueReader.Text(compuMethod, "CATEGORY");
-            return category == null ? null : category.Trim();
+            if (internalToPhys)
+            {
+                return compuMethod.GetCompuInternalToPhys();
+            }
+            XElement physToInternal = compuMethod.ChildXml("COMPU-PHYS-TO-INTERNAL");
+            return physToInternal == null ? null : compuMethod.Model.GetElement(physToInternal) as VCompuInternalToPhys;
         }
 
-        internal static List<XElement> Scales(XElement compuMethod, bool internalToPhys)
+        /// <summary>The COMPU-SCALEs of COMPU-INTERNAL-TO-PHYS (true) or COMPU-PHYS-TO-INTERNAL (false); empty when there are none.</summary>
+        internal static VCompuScaleCollection Scales(VCompuMethod compuMethod, bool internalToPhys)
         {
-            XElement scales = OdxValueReader.Child(compuMethod, internalToPhys ? "COMPU-INTERNAL-TO-PHYS" : "COMPU-PHYS-TO-INTERNAL", "COMPU-SCALES");
-            return scales == null ? new List<XElement>() : scales.Elements("COMPU-SCALE").ToList();
+            VCompuInternalToPhys section = Section(compuMethod, internalToPhys);
+            return section == null ? new VCompuScaleCollection(Enumerable.Empty<VCompuScale>()) : section.GetCompuScales();
         }
 
         /// <summary>The i-th V of the COMPU-NUMERATOR (0 when absent or unreadable).</summary>
-        internal static double Coefficient(XElement scale, int index)
+        internal static double Coefficient(VCompuScale scale, int index)
         {
             return Numbers(scale, "COMPU-NUMERATOR").ElementAtOrDefault(index);
         }
 
         /// <summary>The V of COMPU-RATIONAL-COEFFS/COMPU-NUMERATOR or COMPU-DENOMINATOR.</summary>
-        internal static List<double> Numbers(XElement scale, string part)
+        internal static List<double> Numbers(VCompuScale scale, string part)
         {
-            XElement coefficients = OdxValueReader.Child(scale, "COMPU-RATIONAL-COEFFS", part);
+            XElement coefficients = scale.ChildXml("COMPU-RATIONAL-COEFFS");
+            coefficients = coefficients == null ? null : coefficients.Element(part);
             List<double> numbers = new List<double>();
             if (coefficients != null)
             {
@@ -298,7 +292,7 @@ namespace Vector.ODX201Access
         }
 
         /// <summary>The rational function of the scale at x: sum(N[i] x^i) / sum(D[i] x^i), the denominator 1 when absent.</summary>
-        internal static double Evaluate(XElement scale, double x)
+        internal static double Evaluate(VCompuScale scale, double x)
         {
             List<double> denominator = Numbers(scale, "COMPU-DENOMINATOR");
             return Polynomial(Numbers(scale, "COMPU-NUMERATOR"), x) / (denominator.Count == 0 ? 1 : Polynomial(denominator, x));
@@ -315,9 +309,21 @@ namespace Vector.ODX201Access
         }
 
         /// <summary>The V or VT of the scale's COMPU-CONST, or null.</summary>
-        internal static string ConstText(XElement scale)
+        internal static string ConstText(VCompuScale scale)
         {
-            return ValueText(scale.Element("COMPU-CONST"));
+            return ValueText(scale.ChildXml("COMPU-CONST"));
+        }
+
+        internal static bool HasInverseValue(VCompuScale scale)
+        {
+            return scale.ChildXml("COMPU-INVERSE-VALUE") != null;
+        }
+
+        /// <summary>The V or VT of the scale's COMPU-INVERSE-VALUE, else the text of its LOWER-LIMIT; null when it has neither.</summary>
+        private static string InverseValueOrLowerLimit(VCompuScale scale)
+        {
+            VLimit lower = scale.GetLowerLimit();
+            return ValueText(scale.ChildXml("COMPU-INVERSE-VALUE")) ?? (lower == null ? null : lower.GetBaseMember());
         }
 
         /// <summary>The V or VT of a COMPU-CONST / COMPU-INVERSE-VALUE / COMPU-DEFAULT-VALUE, or null.</summary>
@@ -332,11 +338,10 @@ namespace Vector.ODX201Access
         }
 
         /// <summary>The number of a finite limit, or null.</summary>
-        internal static double? LimitNumber(XElement scale, string name)
+        internal static double? LimitNumber(VLimit limit)
         {
-            XElement limit = scale.Element(name);
             double value;
-            if (limit == null || OdxValueReader.Attr(limit, "INTERVAL-TYPE") == "INFINITE" || !OdxValueReader.TryParseNumber(limit.Value, out value))
+            if (limit == null || limit.GetIntervalType() == VLimit.VIntervalType.Infinite || !OdxValueReader.TryParseNumber(limit.GetBaseMember(), out value))
             {
                 return null;
             }
@@ -344,12 +349,12 @@ namespace Vector.ODX201Access
         }
 
         /// <summary>True when x lies within the scale's limits, their INTERVAL-TYPEs respected.</summary>
-        internal static bool Contains(XElement scale, double x)
+        internal static bool Contains(VCompuScale scale, double x)
         {
-            double? lower = LimitNumber(scale, "LOWER-LIMIT");
-            double? upper = LimitNumber(scale, "UPPER-LIMIT");
-            bool lowerOpen = OdxValueReader.Attr(scale.Element("LOWER-LIMIT"), "INTERVAL-TYPE") == "OPEN";
-            bool upperOpen = OdxValueReader.Attr(scale.Element("UPPER-LIMIT"), "INTERVAL-TYPE") == "OPEN";
+            double? lower = LimitNumber(scale.GetLowerLimit());
+            double? upper = LimitNumber(scale.GetUpperLimit());
+            bool lowerOpen = lower.HasValue && scale.GetLowerLimit().GetIntervalType() == VLimit.VIntervalType.Open;
+            bool upperOpen = upper.HasValue && scale.GetUpperLimit().GetIntervalType() == VLimit.VIntervalType.Open;
             return (!lower.HasValue || (lowerOpen ? x > lower.Value : x >= lower.Value)) &&
                    (!upper.HasValue || (upperOpen ? x < upper.Value : x <= upper.Value));
         }
@@ -359,24 +364,24 @@ namespace Vector.ODX201Access
         /// inverting the COMPU-INTERNAL-TO-PHYS. False when the value has no internal value; evaluable false when
         /// the method cannot be computed here (COMPUCODE, RAT-FUNC without PHYS-TO-INTERNAL).
         /// </summary>
-        internal static bool ToInternal(XElement compuMethod, string physical, out string internalValue, out bool evaluable)
+        internal static bool ToInternal(VCompuMethod compuMethod, string physical, out string internalValue, out bool evaluable)
         {
             internalValue = physical;
             evaluable = true;
-            string category = compuMethod == null ? "IDENTICAL" : Category(compuMethod);
-            if (category == "IDENTICAL")
+            VCompuMethod.VCompuCategory category = compuMethod == null ? VCompuMethod.VCompuCategory.IDENTICAL : compuMethod.GetCategory();
+            if (category == VCompuMethod.VCompuCategory.IDENTICAL)
             {
                 return true;
             }
-            List<XElement> physToInternal = Scales(compuMethod, false);
-            if (physToInternal.Count > 0)
+            VCompuScaleCollection physToInternal = Scales(compuMethod, false);
+            if (physToInternal.Count() > 0)
             {
-                return Forward(category, physToInternal, compuMethod.Element("COMPU-PHYS-TO-INTERNAL"), physical, out internalValue, out evaluable);
+                return Forward(category, physToInternal, Section(compuMethod, false), physical, out internalValue, out evaluable);
             }
-            return Inverse(category, Scales(compuMethod, true), compuMethod.Element("COMPU-INTERNAL-TO-PHYS"), physical, out internalValue, out evaluable);
+            return Inverse(category, Scales(compuMethod, true), Section(compuMethod, true), physical, out internalValue, out evaluable);
         }
 
-        private static bool Forward(string category, List<XElement> scales, XElement section, string input, out string output, out bool evaluable)
+        private static bool Forward(VCompuMethod.VCompuCategory category, VCompuScaleCollection scales, VCompuInternalToPhys section, string input, out string output, out bool evaluable)
         {
             output = null;
             evaluable = true;
@@ -384,32 +389,32 @@ namespace Vector.ODX201Access
             bool isNumber = OdxValueReader.TryParseNumber(input, out x);
             switch (category)
             {
-                case "TEXTTABLE":
-                    foreach (XElement scale in scales)
+                case VCompuMethod.VCompuCategory.TEXTTABLE:
+                    foreach (VCompuScale scale in scales)
                     {
-                        XElement lower = scale.Element("LOWER-LIMIT");
-                        if ((lower != null && lower.Value == input) || (isNumber && scale.Element("LOWER-LIMIT") != null && Contains(scale, x)))
+                        VLimit lower = scale.GetLowerLimit();
+                        if (lower != null && (lower.GetBaseMember() == input || (isNumber && Contains(scale, x))))
                         {
                             output = ConstText(scale);
                             return output != null;
                         }
                     }
                     break;
-                case "LINEAR":
-                case "SCALE-LINEAR":
-                case "RAT-FUNC":
-                case "SCALE-RAT-FUNC":
+                case VCompuMethod.VCompuCategory.LINEAR:
+                case VCompuMethod.VCompuCategory.SCALE_LINEAR:
+                case VCompuMethod.VCompuCategory.RAT_FUNC:
+                case VCompuMethod.VCompuCategory.SCALE_RAT_FUNC:
                     if (!isNumber)
                     {
                         return false;
                     }
-                    foreach (XElement scale in scales.Where(scale => Contains(scale, x)))
+                    foreach (VCompuScale scale in scales.Where(scale => Contains(scale, x)))
                     {
                         output = Format(Evaluate(scale, x));
                         return true;
                     }
                     break;
-                case "TAB-INTP":
+                case VCompuMethod.VCompuCategory.TAB_INTP:
                     double y;
                     if (isNumber && Interpolate(scales, x, false, out y))
                     {
@@ -421,11 +426,11 @@ namespace Vector.ODX201Access
                     evaluable = false;
                     return true;
             }
-            output = ValueText(section.Element("COMPU-DEFAULT-VALUE"));
+            output = ValueText(section.ChildXml("COMPU-DEFAULT-VALUE"));
             return output != null;
         }
 
-        private static bool Inverse(string category, List<XElement> scales, XElement section, string physical, out string internalValue, out bool evaluable)
+        private static bool Inverse(VCompuMethod.VCompuCategory category, VCompuScaleCollection scales, VCompuInternalToPhys section, string physical, out string internalValue, out bool evaluable)
         {
             internalValue = null;
             evaluable = true;
@@ -433,13 +438,13 @@ namespace Vector.ODX201Access
             bool isNumber = OdxValueReader.TryParseNumber(physical, out y);
             switch (category)
             {
-                case "LINEAR":
-                case "SCALE-LINEAR":
+                case VCompuMethod.VCompuCategory.LINEAR:
+                case VCompuMethod.VCompuCategory.SCALE_LINEAR:
                     if (!isNumber)
                     {
                         return false;
                     }
-                    foreach (XElement scale in scales)
+                    foreach (VCompuScale scale in scales)
                     {
                         double factor = Coefficient(scale, 1);
                         List<double> denominator = Numbers(scale, "COMPU-DENOMINATOR");
@@ -455,25 +460,25 @@ namespace Vector.ODX201Access
                         }
                         else if (divisor != 0 && Coefficient(scale, 0) / divisor == y)
                         {
-                            internalValue = ValueText(scale.Element("COMPU-INVERSE-VALUE")) ?? OdxValueReader.Text(scale, "LOWER-LIMIT");
+                            internalValue = InverseValueOrLowerLimit(scale);
                             return internalValue != null;
                         }
                     }
                     return false;
-                case "TEXTTABLE":
-                    foreach (XElement scale in scales.Where(scale => ConstText(scale) == physical))
+                case VCompuMethod.VCompuCategory.TEXTTABLE:
+                    foreach (VCompuScale scale in scales.Where(scale => ConstText(scale) == physical))
                     {
-                        internalValue = ValueText(scale.Element("COMPU-INVERSE-VALUE")) ?? OdxValueReader.Text(scale, "LOWER-LIMIT");
+                        internalValue = InverseValueOrLowerLimit(scale);
                         return internalValue != null;
                     }
-                    XElement defaultValue = section == null ? null : section.Element("COMPU-DEFAULT-VALUE");
+                    XElement defaultValue = section == null ? null : section.ChildXml("COMPU-DEFAULT-VALUE");
                     if (defaultValue != null && ValueText(defaultValue) == physical)
                     {
                         internalValue = ValueText(defaultValue.Element("COMPU-INVERSE-VALUE"));
                         return internalValue != null;
                     }
                     return false;
-                case "TAB-INTP":
+                case VCompuMethod.VCompuCategory.TAB_INTP:
                     double internalNumber;
                     if (isNumber && Interpolate(scales, y, true, out internalNumber))
                     {
@@ -491,13 +496,13 @@ namespace Vector.ODX201Access
         /// Linear interpolation over the points (LOWER-LIMIT, COMPU-CONST) of a TAB-INTP, from x to y, or from y
         /// back to x (inverse).
         /// </summary>
-        private static bool Interpolate(List<XElement> scales, double value, bool inverse, out double result)
+        private static bool Interpolate(VCompuScaleCollection scales, double value, bool inverse, out double result)
         {
             result = 0;
             List<double[]> points = new List<double[]>();
-            foreach (XElement scale in scales)
+            foreach (VCompuScale scale in scales)
             {
-                double? x = LimitNumber(scale, "LOWER-LIMIT");
+                double? x = LimitNumber(scale.GetLowerLimit());
                 double y;
                 if (x.HasValue && OdxValueReader.TryParseNumber(ConstText(scale), out y))
                 {

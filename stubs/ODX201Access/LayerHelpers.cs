@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Xml.Linq;
 
 using Vector.ODXToolset.ODX201Model;
 using Vector.ODXToolset.ODX201Tools;
@@ -74,7 +73,7 @@ namespace Vector.ODX201Access
             }
             foreach (VDiagLayer importing in new[] { layer }.Concat(inherited))
             {
-                foreach (VDiagLayer imported in ModelNavigation.ImportedLayers(importing))
+                foreach (VDiagLayer imported in importing.GetImportedLayers())
                 {
                     Add(imported);
                 }
@@ -82,7 +81,7 @@ namespace Vector.ODX201Access
             if (layer is VEcuVariant)
             {
                 HashSet<VDiagLayer> baseVariants = new HashSet<VDiagLayer>(ModelNavigation.ParentLayers(layer).OfType<VBaseVariant>());
-                foreach (VEcuVariant sibling in ModelNavigation.AllEcuVariants(layer))
+                foreach (VEcuVariant sibling in layer.Model.AllElements().OfType<VEcuVariant>())
                 {
                     if (ModelNavigation.ParentLayers(sibling).Any(baseVariants.Contains))
                     {
@@ -178,24 +177,22 @@ namespace Vector.ODX201Access
             {
                 return result;
             }
-            foreach (VOdxElement entry in ModelNavigation.Items(layer, "DIAG-COMMS"))
+            foreach (IDiagCommProxy entry in layer.DiagCommProxyCollection())
             {
                 VDiagComm diagComm = entry as VDiagComm ?? ModelNavigation.Target(entry as VOdxlink) as VDiagComm;
                 if (diagComm != null)
                 {
-                    Add(ModelNavigation.ShortName(diagComm), diagComm, byName, result);
+                    Add(diagComm.GetShortName(), diagComm, byName, result);
                 }
             }
-            foreach (VOdxlink parentRef in ModelNavigation.ParentRefs(layer))
+            foreach (VParentRef parentRef in layer.GetParentRefs())
             {
-                VDiagLayer parent = ModelNavigation.Target(parentRef) as VDiagLayer;
+                VDiagLayer parent = parentRef.GetLayer();
                 if (parent == null)
                 {
                     continue;
                 }
-                HashSet<string> notInherited = new HashSet<string>(
-                    parentRef.Xml.Elements("NOT-INHERITED-DIAG-COMMS").Descendants().Select(snref => (string)snref.Attribute("SHORT-NAME"))
-                        .Where(name => name != null));
+                HashSet<string> notInherited = parentRef.GetNotInheritedShortNames("NOT-INHERITED-DIAG-COMMS");
                 foreach (KeyValuePair<string, VDiagComm> inherited in Collect(parent, path))
                 {
                     if (!notInherited.Contains(inherited.Key))
@@ -204,7 +201,7 @@ namespace Vector.ODX201Access
                     }
                 }
             }
-            foreach (VDiagLayer imported in ModelNavigation.ImportedLayers(layer))
+            foreach (VDiagLayer imported in layer.GetImportedLayers())
             {
                 foreach (KeyValuePair<string, VDiagComm> importedComm in Collect(imported, path))
                 {

@@ -1,10 +1,8 @@
 // Stand-in for the model helper library (Vector.ODX201Access): resolving links to DIAG-COMMs, DOPs, TABLEs and PARAMs.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Xml.Linq;
 
 using Vector.ODXToolset.ODX201Model;
 
@@ -37,19 +35,19 @@ namespace Vector.ODX201Access
         }
 
         /// <summary>A DOP-REF by ID, a DOP-SNREF among the DOPs of the layer's scope.</summary>
-        public static VDopBase GetDopBaseFromLink(VOdxlink link, VDiagLayer layer = null)
+        public static VDopBase GetDopBaseFromLink(VDopBaseLink link, VDiagLayer layer = null)
         {
-            return ModelNavigation.Resolve<VDopBase>(link, layer);
+            return link == null ? null : link.GetDopBase(layer);
         }
 
-        public static VDataObjectProp GetDataObjectPropFromLink(VOdxlink link, VDiagLayer diagLayer)
+        public static VDataObjectProp GetDataObjectPropFromLink(VDopBaseLink link, VDiagLayer diagLayer)
         {
             return GetDopBaseFromLink(link, diagLayer) as VDataObjectProp;
         }
 
         public static VDiagLayer GetParentLayerFromParentRef(VParentRef parentRef)
         {
-            return ModelNavigation.Target(parentRef) as VDiagLayer;
+            return parentRef == null ? null : parentRef.GetLayer();
         }
 
         public static VTable GetTableFromLink(VOdxlink link, VDiagLayer layer)
@@ -67,7 +65,7 @@ namespace Vector.ODX201Access
             {
                 string shortName = link.GetSnrefShortName();
                 VTableKey local = ModelNavigation.Params(context).OfType<VTableKey>()
-                    .FirstOrDefault(param => ModelNavigation.ShortName(param) == shortName);
+                    .FirstOrDefault(param => param.GetShortName() == shortName);
                 if (local != null)
                 {
                     return local;
@@ -110,7 +108,8 @@ namespace Vector.ODX201Access
         /// <summary>The DATA-OBJECT-PROP the SWITCH-KEY's DATA-OBJECT-PROP-REF points at, or null.</summary>
         public static VDataObjectProp GetDataObjectPropFor(VSwitchKey switchKey)
         {
-            return ModelNavigation.Resolve<VDopBase>(ModelNavigation.ChildLink(switchKey, "DATA-OBJECT-PROP-REF"), null) as VDataObjectProp;
+            VDataObjectPropLink dataObjectPropRef = switchKey == null ? null : switchKey.GetDataObjectPropRef();
+            return dataObjectPropRef == null ? null : dataObjectPropRef.GetDataObjectProp();
         }
     }
 
@@ -145,22 +144,12 @@ namespace Vector.ODX201Access
         /// </summary>
         public static uint GetDopBitLength(VDataObjectProp dop)
         {
-            XElement codedType = dop == null ? null : dop.ChildXml("DIAG-CODED-TYPE");
-            switch (ModelNavigation.XsiType(codedType))
+            if (dop == null)
             {
-                case "STANDARD-LENGTH-TYPE":
-                    return ParseUInt(codedType.Element("BIT-LENGTH"));
-                case "MIN-MAX-LENGTH-TYPE":
-                    return ParseUInt(codedType.Element("MAX-LENGTH")) * 8;
-                default:
-                    return 0;
+                return 0;
             }
-        }
-
-        private static uint ParseUInt(XElement element)
-        {
-            uint value;
-            return element != null && uint.TryParse(element.Value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : 0;
+            VMinMaxLengthType minMaxLengthType = dop.GetDiagCodedType() as VMinMaxLengthType;
+            return minMaxLengthType == null ? dop.GetDopBitLength() : minMaxLengthType.GetMaxLength() * 8;
         }
     }
 
@@ -236,10 +225,15 @@ namespace Vector.ODX201Access
             }
             else if (dop is VMux)
             {
-                IEnumerable<VOdxElement> cases = ModelNavigation.Items(dop, "CASES").Concat(dop.Children().Where(child => child is VDefaultCase));
-                foreach (VOdxElement muxCase in cases)
+                VMux mux = (VMux)dop;
+                foreach (VCase muxCase in mux.CaseCollection())
                 {
-                    Collect(ModelNavigation.Target(ModelNavigation.ChildLink(muxCase, "STRUCTURE-REF")), scope, result, visited);
+                    Collect(ModelNavigation.Target(muxCase.GetStructureRef()), scope, result, visited);
+                }
+                VDefaultCase defaultCase = mux.GetDefaultCase();
+                if (defaultCase != null)
+                {
+                    Collect(ModelNavigation.Target(defaultCase.GetStructureRef()), scope, result, visited);
                 }
             }
         }
@@ -272,12 +266,12 @@ namespace Vector.ODX201Access
             }
             if (diagComm is VDiagService)
             {
-                VOdxElement request = ModelNavigation.Target(ModelNavigation.ChildLink(diagComm, "REQUEST-REF"));
-                return ModelNavigation.Params(request).Any(param => ModelNavigation.ShortName(param) == shortName);
+                VOdxElement request = ModelNavigation.Target(((VDiagService)diagComm).GetRequestRef());
+                return ModelNavigation.Params(request).Any(param => param.GetShortName() == shortName);
             }
             if (diagComm is VSingleEcuJob)
             {
-                return ModelNavigation.Items(diagComm, "INPUT-PARAMS").Any(param => ModelNavigation.ShortName(param) == shortName);
+                return ModelNavigation.Items(diagComm, "INPUT-PARAMS").OfType<VQualified>().Any(param => param.GetShortName() == shortName);
             }
             return false;
         }
@@ -316,19 +310,19 @@ namespace Vector.ODX201Access
             }
             if (diagComm is VDiagService)
             {
-                List<VOdxElement> posResponses = ModelNavigation.Items(diagComm, "POS-RESPONSE-REFS").OfType<VOdxlink>()
+                List<VOdxElement> posResponses = ((VDiagService)diagComm).PosResponseLinkCollection()
                     .Select(ModelNavigation.Target).Where(response => response != null).ToList();
                 if (posResponses.Count == 0)
                 {
                     return false;
                 }
                 Func<VOdxElement, bool> holdsParam =
-                    response => ModelNavigation.Params(response).Any(param => ModelNavigation.ShortName(param) == shortName);
+                    response => ModelNavigation.Params(response).Any(param => param.GetShortName() == shortName);
                 return allPosResponses ? posResponses.All(holdsParam) : posResponses.Any(holdsParam);
             }
             if (diagComm is VSingleEcuJob)
             {
-                return ModelNavigation.Items(diagComm, "OUTPUT-PARAMS").Any(param => ModelNavigation.ShortName(param) == shortName);
+                return ((VSingleEcuJob)diagComm).OutputParamCollection().Any(param => param.GetShortName() == shortName);
             }
             return false;
         }
@@ -358,19 +352,20 @@ namespace Vector.ODX201Access
             {
                 return;
             }
-            if (element is VParam)
+            VParam param = element as VParam;
+            if (param != null)
             {
-                if (ModelNavigation.ShortName(element) == shortName)
+                if (param.GetShortName() == shortName)
                 {
                     Found = true;
                     return;
                 }
-                DispatchOdxElement(LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(element), diagLayer) as VStructure);
+                DispatchOdxElement(LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(param), diagLayer) as VStructure);
                 return;
             }
-            foreach (VParam param in ModelNavigation.Params(element))
+            foreach (VParam child in ModelNavigation.Params(element))
             {
-                DispatchOdxElement(param);
+                DispatchOdxElement(child);
             }
         }
     }

@@ -1,5 +1,4 @@
 // Stand-in for the model helper library (Vector.ODX201Access): SHORT-NAME, LANGUAGE and hex text checks.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -32,12 +31,7 @@ namespace Vector.ODX201Access
         /// <summary>True for xs:hexBinary text: an even number of hex digits (surrounding white space ignored).</summary>
         public static bool IsHexBinaryString(string text)
         {
-            if (text == null)
-            {
-                return false;
-            }
-            string trimmed = text.Trim();
-            return trimmed.Length % 2 == 0 && trimmed.All(Uri.IsHexDigit);
+            return OdxValueReader.ParseHex(text) != null;
         }
     }
 
@@ -107,10 +101,10 @@ namespace Vector.ODX201Access
                 else if (proxyLinks.Contains(child.Name.LocalName))
                 {
                     VOdxElement target = ModelNavigation.Target(focusNode.Model.GetElement(child) as VOdxlink);
-                    string targetName = ModelNavigation.ShortName(target);
+                    XElement targetName = target == null ? null : target.ChildXml("SHORT-NAME");
                     if (targetName != null)
                     {
-                        Add(NamespaceKey(child), targetName, target, namespaces);
+                        Add(NamespaceKey(child), targetName.Value, target, namespaces);
                     }
                 }
                 else if (child.Attribute("ID-REF") == null && child.Attribute("SHORT-NAME") == null && !ownContexts.Contains(child.Name.LocalName))

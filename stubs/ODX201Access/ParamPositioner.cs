@@ -1,6 +1,7 @@
 // Stand-in for the model helper library (Vector.ODX201Access): byte and bit positions and bit lengths of the PARAMs of a PDU.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Vector.ODXToolset.ODX201Model;
@@ -31,8 +32,8 @@ namespace Vector.ODX201Access
             int? nextBytePosition = 0;
             foreach (VParam param in parameters ?? Enumerable.Empty<VParam>())
             {
-                int? bytePosition = OdxValueReader.Int(param.Xml, "BYTE-POSITION");
-                int? bitPosition = OdxValueReader.Int(param.Xml, "BIT-POSITION");
+                int? bytePosition = Int(param, "BYTE-POSITION");
+                int? bitPosition = Int(param, "BIT-POSITION");
                 int bitLength = GetBitLength(param, diagLayer, measureStructures, structuresInProgress);
                 int? effectiveBytePosition = bytePosition ?? nextBytePosition;
                 int effectiveBitPosition = bitPosition ?? 0;
@@ -64,27 +65,30 @@ namespace Vector.ODX201Access
         /// </summary>
         private static int GetBitLength(VParam param, VDiagLayer layer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
         {
-            XElement xml = param.Xml;
-            switch (OdxValueReader.XsiType(xml))
+            if (param is VReserved)
             {
-                case "RESERVED":
-                    return OdxValueReader.Int(xml, "BIT-LENGTH") ?? 0;
-                case "MATCHING-REQUEST-PARAM":
-                    return (OdxValueReader.Int(xml, "BYTE-LENGTH") ?? 0) * 8;
-                case "TABLE-KEY":
-                    VTable table = OdxValueReader.ResolveChild<VTable>(param, layer, "TABLE-REF", "TABLE-SNREF");
-                    if (table == null)
-                    {
-                        VTableRow row = OdxValueReader.ResolveChild<VTableRow>(param, layer, "TABLE-ROW-REF", "TABLE-ROW-SNREF");
-                        table = row == null ? null : row.GetAncestor<VTable>();
-                    }
-                    return table == null ? 0 : GetDopBitLength(OdxValueReader.ResolveChild<VDopBase>(table, layer, "KEY-DOP-REF"), layer, measureStructures, structuresInProgress);
+                return (int)((VReserved)param).GetBitLength();
             }
-            if (xml.Element("DIAG-CODED-TYPE") != null)
+            if (param is VMatchingRequestParam)
             {
-                return OdxValueReader.GetCodedBitLength(xml.Element("DIAG-CODED-TYPE"));
+                return (int)((VMatchingRequestParam)param).GetByteLength() * 8;
             }
-            return GetDopBitLength(OdxValueReader.GetDopOfParam(param, layer), layer, measureStructures, structuresInProgress);
+            if (param is VTableKey)
+            {
+                VTable table = PduWalker.TableOf(param, layer);
+                if (table == null)
+                {
+                    VTableRow row = PduWalker.TableRowOf(param, layer);
+                    table = row == null ? null : row.GetAncestor<VTable>();
+                }
+                return table == null ? 0 : GetDopBitLength(ModelNavigation.Resolve<VDopBase>(table.GetKeyDopRef(), layer), layer, measureStructures, structuresInProgress);
+            }
+            VDiagCodedType diagCodedType = OdxValueReader.ChildOf<VDiagCodedType>(param);
+            if (diagCodedType != null)
+            {
+                return OdxValueReader.GetCodedBitLength(diagCodedType);
+            }
+            return GetDopBitLength(ModelNavigation.Resolve<VDopBase>(ModelNavigation.DopLink(param), layer), layer, measureStructures, structuresInProgress);
         }
 
         private static int GetDopBitLength(VDopBase dop, VDiagLayer layer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
@@ -93,28 +97,28 @@ namespace Vector.ODX201Access
             {
                 return 0;
             }
-            if (dop.Xml.Element("DIAG-CODED-TYPE") != null)
+            VDiagCodedType diagCodedType = OdxValueReader.ChildOf<VDiagCodedType>(dop);
+            if (diagCodedType != null)
             {
-                return OdxValueReader.GetCodedBitLength(dop.Xml.Element("DIAG-CODED-TYPE"));
+                return OdxValueReader.GetCodedBitLength(diagCodedType);
             }
-            if (!measureStructures || !(dop is VBasicStructure))
+            VBasicStructure structure = dop as VBasicStructure;
+            if (!measureStructures || structure == null)
             {
                 return 0;
             }
-            int? byteSize = OdxValueReader.Int(dop.Xml, "BYTE-SIZE");
+            int? byteSize = Int(structure, "BYTE-SIZE");
             if (byteSize.HasValue)
             {
                 return byteSize.Value * 8;
             }
-            if (!structuresInProgress.Add(dop))
+            if (!structuresInProgress.Add(structure))
             {
                 return 0;
             }
             // The structure ends where its furthest PARAM ends; unknown when any PARAM cannot be placed.
-            List<VParam> parameters = OdxValueReader.Child(dop.Xml, "PARAMS") == null ? new List<VParam>()
-                : OdxValueReader.Child(dop.Xml, "PARAMS").Elements("PARAM").Select(p => dop.Model.GetElement(p) as VParam).Where(p => p != null).ToList();
-            ParamPositioner inner = new ParamPositioner(parameters, layer, true, structuresInProgress);
-            structuresInProgress.Remove(dop);
+            ParamPositioner inner = new ParamPositioner(structure.ParamCollection(), layer, true, structuresInProgress);
+            structuresInProgress.Remove(structure);
             int end = 0;
             foreach (KeyValuePair<string, ParamPosition> entry in inner.positions)
             {
@@ -126,6 +130,14 @@ namespace Vector.ODX201Access
                 end = Math.Max(end, (position.CalculatedBytePosition * 8 + position.CalculatedBitPosition + position.BitLength + 7) / 8 * 8);
             }
             return end;
+        }
+
+        /// <summary>The number in the child element of that name (BYTE-POSITION, BYTE-SIZE, ...), or null when it is absent or no integer.</summary>
+        private static int? Int(VOdxElement element, string name)
+        {
+            int value;
+            XElement child = element.ChildXml(name);
+            return child != null && int.TryParse(child.Value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (int?)null;
         }
     }
 

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Linq;
 using Vector.ODXToolset.ODX201Model;
 
 namespace Vector.ODX201Access
@@ -28,9 +27,7 @@ namespace Vector.ODX201Access
             walker.DopVisited = (dop, position) =>
             {
                 VDataObjectProp dataObjectProp = dop as VDataObjectProp;
-                XElement diagCodedType = dop.Xml.Element("DIAG-CODED-TYPE");
-                if (dataObjectProp != null && diagCodedType != null && OdxValueReader.XsiType(diagCodedType) == "PARAM-LENGTH-INFO-TYPE" &&
-                    !DopParamLengthInfoList.Contains(dataObjectProp))
+                if (dataObjectProp != null && dataObjectProp.GetDiagCodedType() is VParamLengthInfoType && !DopParamLengthInfoList.Contains(dataObjectProp))
                 {
                     DopParamLengthInfoList.Add(dataObjectProp);
                 }
@@ -63,8 +60,7 @@ namespace Vector.ODX201Access
             walker.ParamVisited = (param, position) =>
             {
                 VTableKey tableKey = param as VTableKey;
-                if (tableKey != null && !invalidTableKeys.Contains(tableKey) &&
-                    OdxValueReader.ResolveChild<VTable>(tableKey, diagLayer, "TABLE-REF", "TABLE-SNREF") == null)
+                if (tableKey != null && !invalidTableKeys.Contains(tableKey) && PduWalker.TableOf(tableKey, diagLayer) == null)
                 {
                     invalidTableKeys.Add(tableKey);
                 }
@@ -104,18 +100,16 @@ namespace Vector.ODX201Access
             walker = new PduWalker(layer);
             walker.ParamVisited = (param, position) =>
             {
-                if (!PduWalker.ParamTypeIsAllowed(OdxValueReader.XsiType(param.Xml), position.Kind))
+                if (!PduWalker.ParamTypeIsAllowed(param.GetOdxTag(), position.Kind))
                 {
                     NotAllowedParamTypes[param] = position.Row;
                 }
             };
             walker.ReferenceVisited = (param, target, position) =>
             {
-                string paramType = OdxValueReader.XsiType(param.Xml);
-                string targetKind = target.Xml.Name.LocalName;
-                if (!ReferenceIsAllowed(paramType, targetKind, position))
+                if (!ReferenceIsAllowed(param.GetOdxTag(), target, position))
                 {
-                    NotAllowedReferenceTargets[param] = Tuple.Create(paramType, targetKind);
+                    NotAllowedReferenceTargets[param] = Tuple.Create(VOdxTagEnumMapper.EnumToChar(param.GetOdxTag()), VOdxTagEnumMapper.EnumToChar(target.GetOdxTag()));
                 }
             };
         }
@@ -123,7 +117,7 @@ namespace Vector.ODX201Access
         /// <summary>Each PARAM of a type not allowed where it is, with the TABLE-ROW it was reached through (or null).</summary>
         public Dictionary<VParam, VTableRow> NotAllowedParamTypes { get; private set; }
 
-        /// <summary>Each PARAM referencing a kind of DOP it may not reference: (PARAM type, element name of the target).</summary>
+        /// <summary>Each PARAM referencing a kind of DOP it may not reference: (PARAM type, element name of the target), as tag texts.</summary>
         public Dictionary<VParam, Tuple<string, string>> NotAllowedReferenceTargets { get; private set; }
 
         public void Start()
@@ -134,26 +128,24 @@ namespace Vector.ODX201Access
             }
         }
 
-        private static bool ReferenceIsAllowed(string paramType, string targetKind, PduWalker.Position position)
+        private static bool ReferenceIsAllowed(VOdxTagEnum paramType, VDopBase target, PduWalker.Position position)
         {
             switch (paramType)
             {
-                case "PHYS-CONST":
-                case "LENGTH-KEY":
-                case "SYSTEM":
-                    return targetKind == "DATA-OBJECT-PROP";
+                case VOdxTagEnum.PHYS_CONST:
+                case VOdxTagEnum.LENGTH_KEY:
+                case VOdxTagEnum.SYSTEM:
+                    return target is VDataObjectProp;
             }
-            switch (targetKind)
+            if (target is VEnvData)
             {
-                case "ENV-DATA":
-                    return false;
-                case "END-OF-PDU-FIELD":
-                    return !position.Nested;
-                case "ENV-DATA-DESC":
-                    return position.Kind != PduWalker.PduKind.Request;
-                default:
-                    return true;
+                return false;
             }
+            if (target is VEndOfPduField)
+            {
+                return !position.Nested;
+            }
+            return !(target is VEnvDataDesc) || position.Kind != PduWalker.PduKind.Request;
         }
     }
 
@@ -170,15 +162,15 @@ namespace Vector.ODX201Access
             walker = new PduWalker(layer);
             walker.ParamVisited = (param, position) =>
             {
-                string paramType = OdxValueReader.XsiType(param.Xml);
-                if (position.Kind == PduWalker.PduKind.Request && (paramType == "MATCHING-REQUEST-PARAM" || paramType == "DYNAMIC"))
+                VOdxTagEnum paramType = param.GetOdxTag();
+                if (position.Kind == PduWalker.PduKind.Request && (paramType == VOdxTagEnum.MATCHING_REQUEST_PARAM || paramType == VOdxTagEnum.DYNAMIC))
                 {
-                    NotAllowedParamTypes[param] = paramType;
+                    NotAllowedParamTypes[param] = VOdxTagEnumMapper.EnumToChar(paramType);
                 }
             };
         }
 
-        /// <summary>Each offending PARAM with its type (xsi:type).</summary>
+        /// <summary>Each offending PARAM with its type (the tag text of its xsi:type).</summary>
         public Dictionary<VParam, string> NotAllowedParamTypes { get; private set; }
 
         public void DispatchOdxElement(VOdxElement element)
@@ -237,33 +229,42 @@ namespace Vector.ODX201Access
 
         internal static PduKind KindOf(VOdxElement element)
         {
-            switch (element == null ? null : element.Xml.Name.LocalName)
+            if (element is VRequest)
             {
-                case "REQUEST":
-                    return PduKind.Request;
-                case "POS-RESPONSE":
-                    return PduKind.PosResponse;
-                case "NEG-RESPONSE":
-                case "GLOBAL-NEG-RESPONSE":
-                    return PduKind.NegResponse;
-                default:
-                    return PduKind.Unknown;
+                return PduKind.Request;
             }
+            if (element is VPosResponse)
+            {
+                return PduKind.PosResponse;
+            }
+            return element is VNegResponse || element is VGlobalNegResponse ? PduKind.NegResponse : PduKind.Unknown;
         }
 
         /// <summary>MATCHING-REQUEST-PARAM and DYNAMIC only in responses, NRC-CONST only in negative responses.</summary>
-        internal static bool ParamTypeIsAllowed(string paramType, PduKind kind)
+        internal static bool ParamTypeIsAllowed(VOdxTagEnum paramType, PduKind kind)
         {
             switch (paramType)
             {
-                case "MATCHING-REQUEST-PARAM":
-                case "DYNAMIC":
+                case VOdxTagEnum.MATCHING_REQUEST_PARAM:
+                case VOdxTagEnum.DYNAMIC:
                     return kind != PduKind.Request;
-                case "NRC-CONST":
+                case VOdxTagEnum.NRC_CONST:
                     return kind != PduKind.Request && kind != PduKind.PosResponse;
                 default:
                     return true;
             }
+        }
+
+        /// <summary>The TABLE a TABLE-KEY references through TABLE-REF or TABLE-SNREF, or null.</summary>
+        internal static VTable TableOf(VParam tableKey, VDiagLayer layer)
+        {
+            return ModelNavigation.Resolve<VTable>(ModelNavigation.ChildLink(tableKey, "TABLE-REF", "TABLE-SNREF"), layer);
+        }
+
+        /// <summary>The TABLE-ROW a TABLE-KEY references through TABLE-ROW-REF or TABLE-ROW-SNREF, or null.</summary>
+        internal static VTableRow TableRowOf(VParam tableKey, VDiagLayer layer)
+        {
+            return ModelNavigation.Resolve<VTableRow>(ModelNavigation.ChildLink(tableKey, "TABLE-ROW-REF", "TABLE-ROW-SNREF"), layer);
         }
 
         /// <summary>Walks a PDU's PARAMs, one PARAM, a DOP or a TABLE.</summary>
@@ -294,12 +295,7 @@ namespace Vector.ODX201Access
 
         private void WalkParams(VOdxElement owner, Position position)
         {
-            XElement parameters = owner.Xml.Element("PARAMS");
-            if (parameters == null)
-            {
-                return;
-            }
-            foreach (VParam param in parameters.Elements("PARAM").Select(p => owner.Model.GetElement(p)).OfType<VParam>())
+            foreach (VParam param in ModelNavigation.Params(owner))
             {
                 WalkParam(param, position);
             }
@@ -311,7 +307,7 @@ namespace Vector.ODX201Access
             {
                 ParamVisited(param, position);
             }
-            VDopBase dop = OdxValueReader.GetDopOfParam(param, layer);
+            VDopBase dop = ModelNavigation.Resolve<VDopBase>(ModelNavigation.DopLink(param), layer);
             if (dop != null)
             {
                 if (ReferenceVisited != null)
@@ -320,18 +316,14 @@ namespace Vector.ODX201Access
                 }
                 WalkDop(dop, position, true);
             }
-            if (OdxValueReader.XsiType(param.Xml) == "TABLE-KEY")
+            if (param is VTableKey)
             {
-                VTable table = OdxValueReader.ResolveChild<VTable>(param, layer, "TABLE-REF", "TABLE-SNREF");
+                VTable table = TableOf(param, layer);
                 if (table != null)
                 {
                     WalkTable(table, position);
                 }
-                VTableRow row = OdxValueReader.ResolveChild<VTableRow>(param, layer, "TABLE-ROW-REF", "TABLE-ROW-SNREF");
-                if (row != null)
-                {
-                    WalkRow(row, position);
-                }
+                WalkRow(TableRowOf(param, layer), position);
             }
         }
 
@@ -347,37 +339,36 @@ namespace Vector.ODX201Access
                 DopVisited(dop, position);
             }
             Position inner = new Position(position.Kind, position.Nested || nested, position.Row);
-            switch (dop.Xml.Name.LocalName)
+            if (dop is VBasicStructure)
             {
-                case "STRUCTURE":
-                case "ENV-DATA":
-                    WalkParams(dop, new Position(position.Kind, true, position.Row));
-                    break;
-                case "STATIC-FIELD":
-                case "DYNAMIC-LENGTH-FIELD":
-                case "DYNAMIC-ENDMARKER-FIELD":
-                case "END-OF-PDU-FIELD":
-                    WalkTarget(OdxValueReader.ResolveChild<VDopBase>(dop, layer, "BASIC-STRUCTURE-REF", "ENV-DATA-DESC-REF"), inner);
-                    break;
-                case "MUX":
-                    XElement cases = dop.Xml.Element("CASES");
-                    IEnumerable<XElement> structureOwners = (cases == null ? Enumerable.Empty<XElement>() : cases.Elements("CASE"))
-                        .Concat(dop.Xml.Elements("DEFAULT-CASE"));
-                    foreach (XElement owner in structureOwners.ToList())
-                    {
-                        WalkTarget(OdxValueReader.ResolveChild<VDopBase>(dop.Model.GetElement(owner), layer, "STRUCTURE-REF"), inner);
-                    }
-                    break;
-                case "ENV-DATA-DESC":
-                    foreach (XElement envData in Wrapped(dop.Xml, "ENV-DATAS", "ENV-DATA"))
-                    {
-                        WalkTarget(dop.Model.GetElement(envData) as VDopBase, inner);
-                    }
-                    foreach (XElement envDataRef in Wrapped(dop.Xml, "ENV-DATA-REFS", "ENV-DATA-REF"))
-                    {
-                        WalkTarget(OdxValueReader.Resolve<VDopBase>(dop.Model.GetElement(envDataRef), layer), inner);
-                    }
-                    break;
+                WalkParams(dop, new Position(position.Kind, true, position.Row));
+            }
+            else if (dop is VField)
+            {
+                WalkTarget(ModelNavigation.Resolve<VDopBase>(ModelNavigation.ChildLink(dop, "BASIC-STRUCTURE-REF", "ENV-DATA-DESC-REF"), layer), inner);
+            }
+            else if (dop is VMux)
+            {
+                foreach (VCase muxCase in ((VMux)dop).CaseCollection())
+                {
+                    WalkTarget(ModelNavigation.Resolve<VDopBase>(muxCase.GetStructureRef(), layer), inner);
+                }
+                foreach (VDefaultCase defaultCase in dop.Children().OfType<VDefaultCase>())
+                {
+                    WalkTarget(ModelNavigation.Resolve<VDopBase>(defaultCase.GetStructureRef(), layer), inner);
+                }
+            }
+            else if (dop is VEnvDataDesc)
+            {
+                VEnvDataProxyCollection envDatas = ((VEnvDataDesc)dop).EnvDataProxyCollection();
+                foreach (VEnvData envData in envDatas.OfType<VEnvData>())
+                {
+                    WalkTarget(envData, inner);
+                }
+                foreach (VEnvDataLink envDataRef in envDatas.OfType<VEnvDataLink>())
+                {
+                    WalkTarget(ModelNavigation.Resolve<VDopBase>(envDataRef, layer), inner);
+                }
             }
         }
 
@@ -395,18 +386,15 @@ namespace Vector.ODX201Access
             {
                 return;
             }
-            VDopBase keyDop = OdxValueReader.ResolveChild<VDopBase>(table, layer, "KEY-DOP-REF");
-            if (keyDop != null)
+            WalkTarget(ModelNavigation.Resolve<VDopBase>(table.GetKeyDopRef(), layer), position);
+            IEnumerable<IRowWrapper> rows = table.RowWrapperCollection();
+            foreach (VTableRow row in rows.OfType<VTableRow>())
             {
-                WalkDop(keyDop, position, true);
+                WalkRow(row, position);
             }
-            foreach (XElement row in table.Xml.Elements("TABLE-ROW"))
+            foreach (VTableRowLink rowRef in rows.OfType<VTableRowLink>())
             {
-                WalkRow(table.Model.GetElement(row) as VTableRow, position);
-            }
-            foreach (XElement rowRef in table.Xml.Elements("TABLE-ROW-REF"))
-            {
-                WalkRow(OdxValueReader.Resolve<VTableRow>(table.Model.GetElement(rowRef), layer), position);
+                WalkRow(ModelNavigation.Resolve<VTableRow>(rowRef, layer), position);
             }
         }
 
@@ -417,17 +405,11 @@ namespace Vector.ODX201Access
             {
                 return;
             }
-            VDopBase target = OdxValueReader.ResolveChild<VDopBase>(row, layer, "STRUCTURE-REF", "DATA-OBJECT-PROP-REF");
+            VDopBase target = ModelNavigation.Resolve<VDopBase>(ModelNavigation.ChildLink(row, "STRUCTURE-REF", "DATA-OBJECT-PROP-REF"), layer);
             if (target != null)
             {
                 WalkDop(target, new Position(position.Kind, true, row), true);
             }
-        }
-
-        private static IEnumerable<XElement> Wrapped(XElement owner, string wrapper, string name)
-        {
-            XElement wrapperElement = owner.Element(wrapper);
-            return wrapperElement == null ? Enumerable.Empty<XElement>() : wrapperElement.Elements(name).ToList();
         }
     }
 }

@@ -119,8 +119,8 @@ namespace Vector.ODX201Access
                 return;
             }
             bool isLower = limit.Xml.Name.LocalName == "LOWER-LIMIT";
-            string intervalType = OdxValueReader.Attr(limit.Xml, "INTERVAL-TYPE");
-            if (intervalType == "INFINITE")
+            VLimit.VIntervalType intervalType = limit.GetIntervalType();
+            if (intervalType == VLimit.VIntervalType.Infinite)
             {
                 double min;
                 double max;
@@ -135,11 +135,11 @@ namespace Vector.ODX201Access
                 valid = true;
                 return;
             }
-            if (intervalType == "OPEN")
+            if (intervalType == VLimit.VIntervalType.Open)
             {
                 openOffset = isLower ? 1 : -1;
             }
-            valid = Parse(limit.Xml.Value, dataType, out number, out bytes, out text);
+            valid = Parse(limit.GetBaseMember(), dataType, out number, out bytes, out text);
         }
 
         /// <summary>A closed point value given as text, typed like a limit.</summary>
@@ -320,9 +320,8 @@ namespace Vector.ODX201Access
         /// <summary>The BASE-DATA-TYPE of the DOP's DIAG-CODED-TYPE; UNDEFINED when there is none.</summary>
         public static VDiagCodedType.VDataType GetInternalDataType(VDataObjectProp dop)
         {
-            VDiagCodedType.VDataType dataType;
-            VDiagCodedType.VEncoding encoding;
-            return TryGetDataTypeAndEncoding(dop, true, out dataType, out encoding) ? dataType : VDiagCodedType.VDataType.UNDEFINED;
+            VDiagCodedType diagCodedType = dop == null ? null : dop.GetDiagCodedType();
+            return diagCodedType == null ? VDiagCodedType.VDataType.UNDEFINED : diagCodedType.GetBaseDataType();
         }
 
         /// <summary>
@@ -387,23 +386,33 @@ namespace Vector.ODX201Access
         }
 
         /// <summary>
-        /// The BASE-DATA-TYPE and BASE-TYPE-ENCODING of the DOP's DIAG-CODED-TYPE (codedType true) or the
-        /// BASE-DATA-TYPE of its PHYSICAL-TYPE (codedType false, encoding UNDEFINED). The encoding is UNDEFINED
-        /// where the DIAG-CODED-TYPE gives none. False when the DOP has no such type or an unknown one.
+        /// The BASE-DATA-TYPE and BASE-TYPE-ENCODING of the DIAG-CODED-TYPE of a DOP of any kind (codedType true)
+        /// or the BASE-DATA-TYPE of its PHYSICAL-TYPE, read as a coded data type (codedType false, encoding
+        /// UNDEFINED). The encoding is UNDEFINED where the DIAG-CODED-TYPE gives none. False when the DOP has no
+        /// such type or an unknown one.
         /// </summary>
         public static bool TryGetDataTypeAndEncoding(VDopBase dop, bool codedType, out VDiagCodedType.VDataType dataType, out VDiagCodedType.VEncoding encoding)
         {
             dataType = VDiagCodedType.VDataType.UNDEFINED;
             encoding = VDiagCodedType.VEncoding.UNDEFINED;
-            XElement type = dop == null ? null : dop.Xml.Element(codedType ? "DIAG-CODED-TYPE" : "PHYSICAL-TYPE");
-            if (type == null)
-            {
-                return false;
-            }
-            dataType = OdxValueReader.ParseDataType(OdxValueReader.Attr(type, "BASE-DATA-TYPE"));
             if (codedType)
             {
-                encoding = OdxValueReader.ParseEncoding(OdxValueReader.Attr(type, "BASE-TYPE-ENCODING"));
+                VDiagCodedType diagCodedType = OdxValueReader.ChildOf<VDiagCodedType>(dop);
+                if (diagCodedType == null)
+                {
+                    return false;
+                }
+                dataType = diagCodedType.GetBaseDataType();
+                encoding = OdxValueReader.ParseEncoding((string)diagCodedType.Xml.Attribute("BASE-TYPE-ENCODING"));
+            }
+            else
+            {
+                VPhysicalType physicalType = OdxValueReader.ChildOf<VPhysicalType>(dop);
+                if (physicalType == null)
+                {
+                    return false;
+                }
+                dataType = OdxEnumText.Parse((string)physicalType.Xml.Attribute("BASE-DATA-TYPE"), VDiagCodedType.VDataType.UNDEFINED, VDiagCodedType.VDataType.UNDEFINED);
             }
             return dataType != VDiagCodedType.VDataType.UNDEFINED;
         }
@@ -422,7 +431,7 @@ namespace Vector.ODX201Access
             return true;
         }
 
-        internal static bool IsStringType(VDiagCodedType.VDataType dataType)
+        private static bool IsStringType(VDiagCodedType.VDataType dataType)
         {
             return dataType == VDiagCodedType.VDataType.A_ASCIISTRING || dataType == VDiagCodedType.VDataType.A_UTF8STRING ||
                    dataType == VDiagCodedType.VDataType.A_UNICODE2STRING;
@@ -457,69 +466,40 @@ namespace Vector.ODX201Access
             {
                 return false;
             }
-            LimitX lower = GetBound(internalConstr, "LOWER-LIMIT", dataType, encoding, bitLength);
-            LimitX upper = GetBound(internalConstr, "UPPER-LIMIT", dataType, encoding, bitLength);
+            LimitX lower = GetBound(internalConstr.GetLowerLimit(), true, dataType, encoding, bitLength);
+            LimitX upper = GetBound(internalConstr.GetUpperLimit(), false, dataType, encoding, bitLength);
             return value.IsWithin(lower, upper);
         }
 
-        private static LimitX GetBound(VInternalConstr internalConstr, string name, VDiagCodedType.VDataType dataType, VDiagCodedType.VEncoding encoding, uint bitLength)
+        private static LimitX GetBound(VLimit limit, bool isLower, VDiagCodedType.VDataType dataType, VDiagCodedType.VEncoding encoding, uint bitLength)
         {
-            XElement limit = internalConstr.Xml.Element(name);
             if (limit != null)
             {
-                return new LimitX(internalConstr.Model.GetElement(limit) as VLimit, dataType, encoding, bitLength);
+                return new LimitX(limit, dataType, encoding, bitLength);
             }
             double min;
             double max;
             if (OdxValueReader.TryGetCodedRange(dataType, encoding, bitLength, out min, out max))
             {
-                return new LimitX(name == "LOWER-LIMIT" ? min : max);
+                return new LimitX(isLower ? min : max);
             }
             return null;
         }
     }
 
-    /// <summary>Reads values, data types and links straight from the XML of the model elements.</summary>
+    /// <summary>
+    /// What the model's typed members leave to the helpers: parsers of ODX value texts (numbers, hexBinary,
+    /// encodings), the value ranges and bit lengths of coded types, and the typed children of DOPs of any kind.
+    /// </summary>
     internal static class OdxValueReader
     {
-        internal static string Attr(XElement element, string name)
+        /// <summary>
+        /// The first child the model reads as a T (the DIAG-CODED-TYPE, PHYSICAL-TYPE, COMPU-METHOD or
+        /// INTERNAL-CONSTR of a DOP of any kind, where only DATA-OBJECT-PROP has typed getters), or null.
+        /// </summary>
+        internal static T ChildOf<T>(VOdxElement element) where T : VOdxElement
         {
-            XAttribute attribute = element == null ? null : element.Attribute(name);
-            return attribute == null ? null : attribute.Value;
-        }
-
-        /// <summary>The text of the child at that path, or null.</summary>
-        internal static string Text(XElement element, params string[] path)
-        {
-            XElement child = Child(element, path);
-            return child == null ? null : child.Value;
-        }
-
-        internal static XElement Child(XElement element, params string[] path)
-        {
-            foreach (string name in path)
-            {
-                if (element == null)
-                {
-                    return null;
-                }
-                element = element.Element(name);
-            }
-            return element;
-        }
-
-        /// <summary>The xsi:type of the element (the kind of a PARAM, DIAG-CODED-TYPE, ...), or null.</summary>
-        internal static string XsiType(XElement element)
-        {
-            XAttribute attribute = element.Attributes().FirstOrDefault(a => a.Name.LocalName == "type");
-            return attribute == null ? null : attribute.Value;
-        }
-
-        internal static int? Int(XElement element, string name)
-        {
-            int value;
-            string text = Text(element, name);
-            return text != null && int.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (int?)null;
+            return element == null ? null : element.Children().OfType<T>().FirstOrDefault();
         }
 
         internal static bool TryParseNumber(string text, out double value)
@@ -566,13 +546,7 @@ namespace Vector.ODX201Access
             return bytes;
         }
 
-        internal static VDiagCodedType.VDataType ParseDataType(string text)
-        {
-            VDiagCodedType.VDataType dataType;
-            return text != null && text.StartsWith("A_", StringComparison.Ordinal) && Enum.TryParse(text.Trim(), out dataType)
-                ? dataType : VDiagCodedType.VDataType.UNDEFINED;
-        }
-
+        /// <summary>The BASE-TYPE-ENCODING text as the model's enum value; UNDEFINED when absent or unknown.</summary>
         internal static VDiagCodedType.VEncoding ParseEncoding(string text)
         {
             switch (text == null ? null : text.Trim())
@@ -600,17 +574,6 @@ namespace Vector.ODX201Access
                 default:
                     return VDiagCodedType.VEncoding.UNDEFINED;
             }
-        }
-
-        internal static VPhysicalType.VPhysicalDataType ParsePhysicalDataType(string text)
-        {
-            VPhysicalType.VPhysicalDataType dataType;
-            if (text != null && text.StartsWith("A_", StringComparison.Ordinal) && Enum.TryParse(text.Trim(), out dataType))
-            {
-                return dataType;
-            }
-            return text != null && text.EndsWith("STRING", StringComparison.Ordinal)
-                ? VPhysicalType.VPhysicalDataType.A_UNICODE2STRING : VPhysicalType.VPhysicalDataType.PHYSICAL_UNKNOWN;
         }
 
         /// <summary>
@@ -651,48 +614,11 @@ namespace Vector.ODX201Access
             }
         }
 
-        /// <summary>The BIT-LENGTH of a STANDARD-LENGTH-TYPE DIAG-CODED-TYPE; 0 for other kinds (their length varies).</summary>
-        internal static int GetCodedBitLength(XElement diagCodedType)
+        /// <summary>The BIT-LENGTH of a STANDARD-LENGTH-TYPE DIAG-CODED-TYPE; 0 for other kinds (their length varies) or none.</summary>
+        internal static int GetCodedBitLength(VDiagCodedType diagCodedType)
         {
-            if (diagCodedType == null)
-            {
-                return 0;
-            }
-            string kind = XsiType(diagCodedType);
-            if (kind != null && kind != "STANDARD-LENGTH-TYPE")
-            {
-                return 0;
-            }
-            return Int(diagCodedType, "BIT-LENGTH") ?? 0;
-        }
-
-        /// <summary>
-        /// The target of a reference element: an ODX-LINK by ID, an SNREF by SHORT-NAME in the layer (or the
-        /// layer that holds the reference) and what it inherits. Null when it does not resolve to a T.
-        /// </summary>
-        internal static T Resolve<T>(VOdxElement reference, VDiagLayer layer) where T : VQualified
-        {
-            return ModelNavigation.Resolve<T>(reference as VOdxlink, layer);
-        }
-
-        /// <summary>The target of the first of the named reference children, or null.</summary>
-        internal static T ResolveChild<T>(VOdxElement element, VDiagLayer layer, params string[] referenceNames) where T : VQualified
-        {
-            foreach (string name in referenceNames)
-            {
-                XElement reference = element.Xml.Element(name);
-                if (reference != null)
-                {
-                    return Resolve<T>(element.Model.GetElement(reference), layer);
-                }
-            }
-            return null;
-        }
-
-        /// <summary>The DOP a PARAM references through DOP-REF or DOP-SNREF, or null.</summary>
-        internal static VDopBase GetDopOfParam(VOdxElement param, VDiagLayer layer)
-        {
-            return ResolveChild<VDopBase>(param, layer, "DOP-REF", "DOP-SNREF");
+            VStandardLengthType standardLengthType = diagCodedType as VStandardLengthType;
+            return standardLengthType == null ? 0 : (int)standardLengthType.GetBitLength();
         }
     }
 }

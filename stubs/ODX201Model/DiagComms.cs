@@ -39,6 +39,17 @@ namespace Vector.ODXToolset.ODX201Model
             ClearDynDefMessage = CLEAR_DYN_DEF_MESSAGE
         }
 
+        /// <summary>The DIAGNOSTIC-CLASS texts of ODX 2.0.1 and the values they stand for.</summary>
+        internal static readonly Dictionary<string, VDiagClassType> DiagClassTexts = new Dictionary<string, VDiagClassType>
+        {
+            { "STARTCOMM", VDiagClassType.STARTCOMM },
+            { "STOPCOMM", VDiagClassType.STOPCOMM },
+            { "VARIANTIDENTIFICATION", VDiagClassType.VARIANTIDENTIFICATION },
+            { "READ-DYN-DEFS", VDiagClassType.READ_DYN_DEFS },
+            { "DYN-DEF-MESSAGE", VDiagClassType.DYN_DEF_MESSAGE },
+            { "CLEAR-DYN-DEF-MESSAGE", VDiagClassType.CLEAR_DYN_DEF_MESSAGE }
+        };
+
         public bool IsDiagService()
         {
             return this is VDiagService;
@@ -88,23 +99,9 @@ namespace Vector.ODXToolset.ODX201Model
         /// <summary>The DIAGNOSTIC-CLASS; UNDEFINED when absent or not an ODX 2.0.1 value.</summary>
         public VDiagClassType GetDiagnosticClass()
         {
-            switch (Text("DIAGNOSTIC-CLASS"))
-            {
-                case "STARTCOMM":
-                    return VDiagClassType.STARTCOMM;
-                case "STOPCOMM":
-                    return VDiagClassType.STOPCOMM;
-                case "VARIANTIDENTIFICATION":
-                    return VDiagClassType.VARIANTIDENTIFICATION;
-                case "READ-DYN-DEFS":
-                    return VDiagClassType.READ_DYN_DEFS;
-                case "DYN-DEF-MESSAGE":
-                    return VDiagClassType.DYN_DEF_MESSAGE;
-                case "CLEAR-DYN-DEF-MESSAGE":
-                    return VDiagClassType.CLEAR_DYN_DEF_MESSAGE;
-                default:
-                    return VDiagClassType.UNDEFINED;
-            }
+            string text = Text("DIAGNOSTIC-CLASS");
+            VDiagClassType diagClass;
+            return text != null && DiagClassTexts.TryGetValue(text, out diagClass) ? diagClass : VDiagClassType.UNDEFINED;
         }
 
         public bool IsMandatory()
@@ -190,8 +187,9 @@ namespace Vector.ODXToolset.ODX201Model
     }
 
     /// <summary>
-    /// A reference to a DIAG-COMM: DIAG-COMM-REF (ODX-LINK) or DIAG-COMM-SNREF. HasDiagComm(...) resolves it and
-    /// keeps the target for GetDiagComm().
+    /// A reference to a DIAG-COMM: DIAG-COMM-REF (ODX-LINK) or DIAG-COMM-SNREF. HasDiagComm(...) resolves it (an
+    /// ODX-LINK by ID, an SNREF with VDiagLayer.FindDiagComm in the layers it is given) and keeps the target for
+    /// GetDiagComm().
     /// </summary>
     public class VDiagCommLink : VOdxlink, IDiagCommProxy
     {
@@ -228,37 +226,25 @@ namespace Vector.ODXToolset.ODX201Model
             return this as VDiagCommRef;
         }
 
-        /// <summary>Resolves an ODX-LINK by ID, an SNREF among the DIAG-COMMs of the enclosing layer.</summary>
+        /// <summary>Resolves an SNREF among the DIAG-COMMs of the enclosing layer (with inherited ones).</summary>
         public bool HasDiagComm()
         {
             return HasDiagComm(VOdxLinkUtil.GetLayer(this));
         }
 
-        /// <summary>Resolves an ODX-LINK by ID, an SNREF among the DIAG-COMMs of the layer and those it inherits.</summary>
+        /// <summary>Resolves an SNREF among the DIAG-COMMs of the layer (with inherited ones).</summary>
         public bool HasDiagComm(VDiagLayer layer)
         {
-            return Keep(IsOdxlink() ? Target<VDiagComm>() : layer == null ? null : layer.FindDiagComm(GetSnrefShortName()));
+            return ResolveIn(layer == null ? Enumerable.Empty<VDiagLayer>() : new[] { layer });
         }
 
         /// <summary>
-        /// Resolves an ODX-LINK by ID, an SNREF among the DIAG-COMMs (with inherited ones) of the layers that the
-        /// ECU-MEM-CONNECTOR's LAYER-REFs name.
+        /// Resolves an SNREF among the DIAG-COMMs (with inherited ones) of the layers that the ECU-MEM-CONNECTOR's
+        /// LAYER-REFs name.
         /// </summary>
         public bool HasDiagComm(VEcuMemConnector connector)
         {
-            if (IsOdxlink())
-            {
-                return Keep(Target<VDiagComm>());
-            }
-            if (connector == null)
-            {
-                return Keep(null);
-            }
-            string shortName = GetSnrefShortName();
-            IEnumerable<VHierarchyElementLink> layerRefs = connector.Children().Where(child => child.Xml.Name.LocalName == "LAYER-REFS")
-                .SelectMany(child => child.Children()).OfType<VHierarchyElementLink>();
-            return Keep(layerRefs.Select(layerRef => layerRef.GetHierarchyElement()).Where(layer => layer != null)
-                .Select(layer => layer.FindDiagComm(shortName)).FirstOrDefault(found => found != null));
+            return ResolveIn(connector == null ? Enumerable.Empty<VDiagLayer>() : connector.GetLayers());
         }
 
         /// <summary>The target found by the last HasDiagComm(...); resolved in the enclosing layer if none ran.</summary>
@@ -271,11 +257,14 @@ namespace Vector.ODXToolset.ODX201Model
             return diagComm;
         }
 
-        private bool Keep(VDiagComm target)
+        /// <summary>Resolves an ODX-LINK by ID, an SNREF in the first of the layers that has it; keeps the target.</summary>
+        private bool ResolveIn(IEnumerable<VDiagLayer> layers)
         {
+            string shortName = GetSnrefShortName();
+            diagComm = IsOdxlink() ? Target<VDiagComm>()
+                                   : layers.Select(layer => layer.FindDiagComm(shortName)).FirstOrDefault(found => found != null);
             searched = true;
-            diagComm = target;
-            return target != null;
+            return diagComm != null;
         }
     }
 
@@ -499,19 +488,7 @@ namespace Vector.ODXToolset.ODX201Model
         /// <summary>Resolves an ODX-LINK by ID, an SNREF among the PROTOCOLs under the root element, then of all loaded files.</summary>
         public bool HasProtocol(VOdxElement rootElement)
         {
-            if (IsOdxlink())
-            {
-                protocol = Target<VProtocol>();
-            }
-            else
-            {
-                IEnumerable<VOdxElement> scope = Model.Roots.SelectMany(root => root.Descendants());
-                if (rootElement != null)
-                {
-                    scope = rootElement.Descendants().Concat(scope);
-                }
-                protocol = Target<VProtocol>(scope);
-            }
+            protocol = Target<VProtocol>(rootElement == null ? Model.AllElements() : rootElement.Descendants().Concat(Model.AllElements()));
             searched = true;
             return protocol != null;
         }
@@ -631,12 +608,11 @@ namespace Vector.ODXToolset.ODX201Model
             }
             foreach (VValue value in parameters.OfType<VValue>())
             {
-                VStructure structure = GetStructure(value, layer);
+                VDopBaseLink dopLink = value.GetDopBaseLink();
+                VStructure structure = dopLink == null ? null : dopLink.GetDopBase(layer) as VStructure;
                 if (structure != null && visited.Add(structure))
                 {
-                    List<VParam> structureParams = structure.Children().Where(child => child.Xml.Name.LocalName == "PARAMS")
-                        .SelectMany(child => child.Children()).OfType<VParam>().ToList();
-                    found = FindValue(structureParams, shortName, layer, visited);
+                    found = FindValue(structure.ParamCollection(), shortName, layer, visited);
                     if (found != null)
                     {
                         return found;
@@ -644,23 +620,6 @@ namespace Vector.ODXToolset.ODX201Model
                 }
             }
             return null;
-        }
-
-        /// <summary>The STRUCTURE that the DOP-REF or DOP-SNREF of a VALUE PARAM names, or null.</summary>
-        private static VStructure GetStructure(VValue value, VDiagLayer layer)
-        {
-            VOdxlink dopLink = value.Children().OfType<VOdxlink>()
-                .FirstOrDefault(child => child.Xml.Name.LocalName == "DOP-REF" || child.Xml.Name.LocalName == "DOP-SNREF");
-            if (dopLink == null)
-            {
-                return null;
-            }
-            if (dopLink.IsOdxlink())
-            {
-                return dopLink.Resolve() ? dopLink.GetReferencable() as VStructure : null;
-            }
-            VDiagLayer scope = layer ?? VOdxLinkUtil.GetLayer(value);
-            return scope == null ? null : scope.FindByShortName<VDopBase>(dopLink.GetSnrefShortName()) as VStructure;
         }
     }
 

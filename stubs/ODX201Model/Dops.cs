@@ -253,9 +253,11 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    /// <summary>The DETERMINE-NUMBER-OF-ITEMS of a DYNAMIC-LENGTH-FIELD.</summary>
-    [OdxElement("DETERMINE-NUMBER-OF-ITEMS")]
-    public class VDetermineNumberOfItems : VOdxElement
+    /// <summary>
+    /// An element that places the value of a DATA-OBJECT-PROP at a BYTE-POSITION and BIT-POSITION: SWITCH-KEY,
+    /// DETERMINE-NUMBER-OF-ITEMS.
+    /// </summary>
+    public class VPositionedDopElement : VOdxElement
     {
         public bool HasBitPosition()
         {
@@ -276,6 +278,12 @@ namespace Vector.ODXToolset.ODX201Model
         {
             return Get<VDataObjectPropLink>("DATA-OBJECT-PROP-REF");
         }
+    }
+
+    /// <summary>The DETERMINE-NUMBER-OF-ITEMS of a DYNAMIC-LENGTH-FIELD.</summary>
+    [OdxElement("DETERMINE-NUMBER-OF-ITEMS")]
+    public class VDetermineNumberOfItems : VPositionedDopElement
+    {
     }
 
     [OdxElement("BASIC-STRUCTURE-REF")]
@@ -343,27 +351,8 @@ namespace Vector.ODXToolset.ODX201Model
     }
 
     [OdxElement("SWITCH-KEY")]
-    public class VSwitchKey : VOdxElement
+    public class VSwitchKey : VPositionedDopElement
     {
-        public bool HasBitPosition()
-        {
-            return Has("BIT-POSITION");
-        }
-
-        public uint GetBitPosition()
-        {
-            return UInt("BIT-POSITION");
-        }
-
-        public bool HasDataObjectPropRef()
-        {
-            return Has("DATA-OBJECT-PROP-REF");
-        }
-
-        public VDataObjectPropLink GetDataObjectPropRef()
-        {
-            return Get<VDataObjectPropLink>("DATA-OBJECT-PROP-REF");
-        }
     }
 
     [OdxElement("CASE")]

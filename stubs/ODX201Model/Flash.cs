@@ -112,6 +112,13 @@ namespace Vector.ODXToolset.ODX201Model
         {
             return Get<VEcuMemLink>("ECU-MEM-REF");
         }
+
+        /// <summary>The layers that the LAYER-REFs resolve to.</summary>
+        internal IEnumerable<VHierarchyElement> GetLayers()
+        {
+            return Items<VHierarchyElementLink>("LAYER-REFS").Select(layerRef => layerRef.GetHierarchyElement())
+                .Where(layer => layer != null);
+        }
     }
 
     [OdxElement("PHYS-MEM")]
@@ -225,8 +232,11 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    [OdxElement("SEGMENT")]
-    public class VSegment : VQualified
+    /// <summary>
+    /// An element with a source address range: SOURCE-START-ADDRESS, and SOURCE-END-ADDRESS or UNCOMPRESSED-SIZE
+    /// (SEGMENT, CHECKSUM).
+    /// </summary>
+    public class VSourceRangeElement : VQualified
     {
         public bool HasSourceStartAddress()
         {
@@ -258,6 +268,11 @@ namespace Vector.ODXToolset.ODX201Model
         {
             return UInt("UNCOMPRESSED-SIZE");
         }
+    }
+
+    [OdxElement("SEGMENT")]
+    public class VSegment : VSourceRangeElement
+    {
     }
 
     public class VSegmentCollection : VCollection<VSegment>
@@ -313,38 +328,8 @@ namespace Vector.ODXToolset.ODX201Model
     }
 
     [OdxElement("CHECKSUM")]
-    public class VChecksum : VQualified
+    public class VChecksum : VSourceRangeElement
     {
-        public bool HasSourceStartAddress()
-        {
-            return Has("SOURCE-START-ADDRESS");
-        }
-
-        public VByteStream GetSourceStartAddress()
-        {
-            return VByteStream.Of(Text("SOURCE-START-ADDRESS"));
-        }
-
-        public bool HasSourceEndAddress()
-        {
-            return Has("SOURCE-END-ADDRESS");
-        }
-
-        public VByteStream GetSourceEndAddress()
-        {
-            return VByteStream.Of(Text("SOURCE-END-ADDRESS"));
-        }
-
-        public bool HasUncompressedSize()
-        {
-            return Has("UNCOMPRESSED-SIZE");
-        }
-
-        /// <summary>The UNCOMPRESSED-SIZE in bytes; 0 when absent or not a number.</summary>
-        public uint GetUncompressedSize()
-        {
-            return UInt("UNCOMPRESSED-SIZE");
-        }
     }
 
     [OdxElement("CHECKSUM-RESULT")]
@@ -543,15 +528,9 @@ namespace Vector.ODXToolset.ODX201Model
         /// </summary>
         public bool HasIdentif(VEcuMem ecuMem)
         {
-            identIf = null;
-            if (ecuMem != null && IsSnref())
-            {
-                string shortName = GetSnrefShortName();
-                identIf = ecuMem.Descendants()
-                    .Where(element => element is IIdentIf)
-                    .Cast<VQualified>()
-                    .FirstOrDefault(element => element.GetShortName() == shortName) as IIdentIf;
-            }
+            identIf = ecuMem != null && IsSnref()
+                ? Target<VQualified>(ecuMem.Descendants().Where(element => element is IIdentIf)) as IIdentIf
+                : null;
             return identIf != null;
         }
 

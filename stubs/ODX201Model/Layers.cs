@@ -1,4 +1,5 @@
 // Stand-in for the ODX model library (Vector.ODXToolset.ODX201Model): DIAG-LAYERs, their PARENT-REFs and imports.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,16 +13,34 @@ namespace Vector.ODXToolset.ODX201Model
             return new VDiagCommProxyCollection(Items<IDiagCommProxy>("DIAG-COMMS"));
         }
 
-        /// <summary>The layers this one inherits from through its PARENT-REFs, nearest first, transitively.</summary>
+        /// <summary>The PARENT-REFs of the layer, in document order.</summary>
         internal IEnumerable<VParentRef> GetParentRefs()
         {
             return Items<VParentRef>("PARENT-REFS");
         }
 
-        /// <summary>The layers imported through IMPORT-REFS.</summary>
+        /// <summary>The layers that the IMPORT-REFs resolve to.</summary>
         internal IEnumerable<VDiagLayer> GetImportedLayers()
         {
-            return Items<VOdxlink>("IMPORT-REFS").Select(link => { link.Resolve(); return link.GetReferencable() as VDiagLayer; }).Where(layer => layer != null);
+            return Items<VOdxlink>("IMPORT-REFS").Where(link => link.Resolve()).Select(link => link.GetReferencable() as VDiagLayer)
+                .Where(layer => layer != null);
+        }
+
+        /// <summary>
+        /// The DIAG-COMMs of the layer's DIAG-COMMS: its DIAG-SERVICEs and SINGLE-ECU-JOBs, and the targets of its
+        /// DIAG-COMM-REFs that resolve.
+        /// </summary>
+        internal IEnumerable<VDiagComm> GetDiagComms()
+        {
+            foreach (IDiagCommProxy proxy in DiagCommProxyCollection())
+            {
+                VDiagCommLink link = proxy as VDiagCommLink;
+                VDiagComm diagComm = link != null && link.IsOdxlink() ? link.GetDiagComm() : proxy as VDiagComm;
+                if (diagComm != null)
+                {
+                    yield return diagComm;
+                }
+            }
         }
 
         /// <summary>
@@ -30,91 +49,41 @@ namespace Vector.ODXToolset.ODX201Model
         /// </summary>
         internal T FindByShortName<T>(string shortName) where T : VQualified
         {
-            return shortName == null ? null : FindByShortName<T>(shortName, new HashSet<VDiagLayer>());
+            return Find(shortName, layer => layer.Descendants().OfType<T>(), null, true, new HashSet<VDiagLayer>());
         }
 
         /// <summary>
-        /// The DIAG-COMM with that SHORT-NAME among the DIAG-COMMS of this layer (DIAG-SERVICEs, SINGLE-ECU-JOBs and
-        /// the targets of DIAG-COMM-REFs), else among those it inherits through its PARENT-REFs, less what their
-        /// NOT-INHERITED-DIAG-COMMS exclude.
+        /// The DIAG-COMM with that SHORT-NAME among the DIAG-COMMs of this layer (GetDiagComms()), else among those
+        /// it inherits through its PARENT-REFs, less what their NOT-INHERITED-DIAG-COMMS exclude.
         /// </summary>
         internal VDiagComm FindDiagComm(string shortName)
         {
-            return shortName == null ? null : FindDiagComm(shortName, new HashSet<VDiagLayer>());
+            return Find(shortName, layer => layer.GetDiagComms(), "NOT-INHERITED-DIAG-COMMS", false, new HashSet<VDiagLayer>());
         }
 
-        private VDiagComm FindDiagComm(string shortName, HashSet<VDiagLayer> path)
+        /// <summary>
+        /// The walk of both finders, each layer once: the layer's own candidates, then depth first the layers its
+        /// PARENT-REFs reach unless the PARENT-REF's NOT-INHERITED-* (all, or the one wrapper named) exclude the
+        /// name, then, where asked, the imported layers.
+        /// </summary>
+        private T Find<T>(string shortName, Func<VDiagLayer, IEnumerable<T>> candidates, string notInheritedWrapper, bool withImports,
+                          HashSet<VDiagLayer> visited) where T : VQualified
         {
-            if (!path.Add(this))
+            if (shortName == null || !visited.Add(this))
             {
                 return null;
             }
-            VDiagComm found = null;
-            foreach (IDiagCommProxy proxy in DiagCommProxyCollection())
+            IEnumerable<VDiagLayer> next = GetParentRefs()
+                .Where(parentRef => !parentRef.GetNotInheritedShortNames(notInheritedWrapper).Contains(shortName))
+                .Select(parentRef => parentRef.GetLayer());
+            if (withImports)
             {
-                VDiagComm diagComm = proxy as VDiagComm;
-                VDiagCommLink link = proxy as VDiagCommLink;
-                if (diagComm == null && link != null && link.IsOdxlink() && link.Resolve())
-                {
-                    diagComm = link.GetReferencable() as VDiagComm;
-                }
-                if (diagComm != null && diagComm.GetShortName() == shortName)
-                {
-                    found = diagComm;
-                    break;
-                }
+                next = next.Concat(GetImportedLayers());
             }
-            if (found == null)
-            {
-                foreach (VParentRef parentRef in GetParentRefs())
-                {
-                    VDiagLayer parentLayer = parentRef.GetLayer();
-                    if (parentLayer != null && !parentRef.GetNotInheritedShortNames("NOT-INHERITED-DIAG-COMMS").Contains(shortName))
-                    {
-                        found = parentLayer.FindDiagComm(shortName, path);
-                        if (found != null)
-                        {
-                            break;
-                        }
-                    }
-                }
-            }
-            path.Remove(this);
-            return found;
-        }
-
-        private T FindByShortName<T>(string shortName, HashSet<VDiagLayer> visited) where T : VQualified
-        {
-            if (!visited.Add(this))
-            {
-                return null;
-            }
-            T own = Descendants().OfType<T>().FirstOrDefault(element => element.GetShortName() == shortName);
-            if (own != null)
-            {
-                return own;
-            }
-            foreach (VParentRef parentRef in GetParentRefs())
-            {
-                VDiagLayer parentLayer = parentRef.GetLayer();
-                if (parentLayer != null && !parentRef.GetNotInheritedShortNames().Contains(shortName))
-                {
-                    T inherited = parentLayer.FindByShortName<T>(shortName, visited);
-                    if (inherited != null)
-                    {
-                        return inherited;
-                    }
-                }
-            }
-            foreach (VDiagLayer imported in GetImportedLayers())
-            {
-                T found = imported.FindByShortName<T>(shortName, visited);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
+            return candidates(this).FirstOrDefault(element => element.GetShortName() == shortName)
+                ?? next.Where(layer => layer != null)
+                    .Select(layer => layer.Find(shortName, candidates, notInheritedWrapper, withImports, visited))
+                    .FirstOrDefault(found => found != null);
         }
     }
 
@@ -128,7 +97,7 @@ namespace Vector.ODXToolset.ODX201Model
 
         public VParentRefCollection ParentRefCollection()
         {
-            return new VParentRefCollection(Items<VParentRef>("PARENT-REFS"));
+            return new VParentRefCollection(GetParentRefs());
         }
 
         public bool HasEcuSharedDataLinkCollection()
@@ -187,18 +156,16 @@ namespace Vector.ODXToolset.ODX201Model
             return Target<VDiagLayer>();
         }
 
-        /// <summary>The SHORT-NAMEs that the NOT-INHERITED-* of this PARENT-REF exclude.</summary>
-        internal HashSet<string> GetNotInheritedShortNames()
+        /// <summary>
+        /// The SHORT-NAMEs that the NOT-INHERITED-* wrappers of this PARENT-REF exclude; with a wrapper name
+        /// (e.g. NOT-INHERITED-DIAG-COMMS), only those of that wrapper.
+        /// </summary>
+        internal HashSet<string> GetNotInheritedShortNames(string wrapperName = null)
         {
-            return new HashSet<string>(Children().Where(child => child.Xml.Name.LocalName.StartsWith("NOT-INHERITED-"))
-                .SelectMany(child => child.Xml.Descendants()).Select(snref => (string)snref.Attribute("SHORT-NAME")).Where(name => name != null));
-        }
-
-        /// <summary>The SHORT-NAMEs that one NOT-INHERITED-* wrapper (e.g. NOT-INHERITED-DIAG-COMMS) of this PARENT-REF excludes.</summary>
-        internal HashSet<string> GetNotInheritedShortNames(string wrapperName)
-        {
-            return new HashSet<string>(Children().Where(child => child.Xml.Name.LocalName == wrapperName)
-                .SelectMany(child => child.Xml.Descendants()).Select(snref => (string)snref.Attribute("SHORT-NAME")).Where(name => name != null));
+            return new HashSet<string>(Children()
+                .Where(child => wrapperName == null ? child.Xml.Name.LocalName.StartsWith("NOT-INHERITED-") : child.Xml.Name.LocalName == wrapperName)
+                .SelectMany(child => child.Xml.Descendants()).Select(snref => (string)snref.Attribute("SHORT-NAME"))
+                .Where(name => name != null));
         }
     }
 

@@ -182,26 +182,11 @@ namespace Vector.ODXToolset.ODX201Model
             return GetOdxDataTypeName(dataType);
         }
 
-        /// <summary>The DIAGNOSTIC-CLASS value; empty for a DIAG-COMM without one.</summary>
+        /// <summary>The DIAGNOSTIC-CLASS text; empty for a DIAG-COMM without one.</summary>
         public string GetDiagClassTypeStr(VDiagComm.VDiagClassType diagClass)
         {
-            switch (diagClass)
-            {
-                case VDiagComm.VDiagClassType.STARTCOMM:
-                    return "STARTCOMM";
-                case VDiagComm.VDiagClassType.STOPCOMM:
-                    return "STOPCOMM";
-                case VDiagComm.VDiagClassType.VARIANTIDENTIFICATION:
-                    return "VARIANTIDENTIFICATION";
-                case VDiagComm.VDiagClassType.READ_DYN_DEFS:
-                    return "READ-DYN-DEFS";
-                case VDiagComm.VDiagClassType.DYN_DEF_MESSAGE:
-                    return "DYN-DEF-MESSAGE";
-                case VDiagComm.VDiagClassType.CLEAR_DYN_DEF_MESSAGE:
-                    return "CLEAR-DYN-DEF-MESSAGE";
-                default:
-                    return string.Empty;
-            }
+            return VDiagComm.DiagClassTexts.Where(entry => entry.Value == diagClass).Select(entry => entry.Key).FirstOrDefault()
+                ?? string.Empty;
         }
 
         /// <summary>The A_ name of a data type (A_UINT32, ...), whatever alias the value was written with.</summary>

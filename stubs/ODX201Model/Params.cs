@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Xml.Linq;
 
 namespace Vector.ODXToolset.ODX201Model
 {
@@ -16,7 +15,7 @@ namespace Vector.ODXToolset.ODX201Model
         }
 
         /// <summary>The DOP-REF or DOP-SNREF of the PARAM, or null.</summary>
-        protected VDataObjectPropLink DopLink()
+        internal VDataObjectPropLink DopLink()
         {
             return Get<VDataObjectPropLink>("DOP-REF") ?? Get<VDataObjectPropLink>("DOP-SNREF");
         }
@@ -62,7 +61,7 @@ namespace Vector.ODXToolset.ODX201Model
     }
 
     [OdxElement("PARAM", "VALUE")]
-    public partial class VValue : VPositionableParam, IOutParamIf
+    public class VValue : VPositionableParam, IOutParamIf
     {
         public bool HasPhysicalDefaultValue()
         {
@@ -79,6 +78,26 @@ namespace Vector.ODXToolset.ODX201Model
         public VDopBaseLink GetDopBaseLink()
         {
             return DopLink();
+        }
+
+        public bool IsValue()
+        {
+            return true;
+        }
+
+        public bool IsOutputParam()
+        {
+            return false;
+        }
+
+        public VValue GetAsValue()
+        {
+            return this;
+        }
+
+        public VOutputParam GetAsOutputParam()
+        {
+            return null;
         }
     }
 
@@ -176,9 +195,7 @@ namespace Vector.ODXToolset.ODX201Model
         /// <summary>Resolves the SNREF among the PARAMS of the response and keeps the result for GetParam().</summary>
         public bool HasParam(VResponse response, VDiagLayer diagLayer)
         {
-            XElement paramsXml = response == null ? null : response.ChildXml("PARAMS");
-            IEnumerable<VOdxElement> scope = paramsXml == null ? Enumerable.Empty<VOdxElement>() : paramsXml.Elements().Select(Model.GetElement);
-            param = Target<VParam>(scope);
+            param = Target<VParam>(response == null ? Enumerable.Empty<VParam>() : response.ParamCollection());
             return param != null;
         }
 

@@ -43,7 +43,6 @@ namespace Vector.ODXToolset.ODX201Model
             return OdxEnumText.Parse(Attr("BASE-DATA-TYPE"), VDataType.UNDEFINED, VDataType.UNDEFINED);
         }
 
-
         /// <summary>IS-HIGHLOW-BYTE-ORDER; true (the ODX default) when absent.</summary>
         public bool IsHighlowByteOrder()
         {
@@ -228,7 +227,6 @@ namespace Vector.ODXToolset.ODX201Model
         {
             return Has("COMPU-PHYS-TO-INTERNAL");
         }
-
     }
 
     /// <summary>A COMPU-INTERNAL-TO-PHYS or a COMPU-PHYS-TO-INTERNAL.</summary>
