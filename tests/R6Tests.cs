@@ -248,6 +248,16 @@ namespace Vector.ODX201AsamRuleSet.Tests
         }
 
         [Fact]
+        public void Asam108B_ReferencedEnvData()
+        {
+            string envData = "<ENV-DATA-DESCS><ENV-DATA-DESC ID=\"ED\"><SHORT-NAME>ED</SHORT-NAME><PARAM-SNREF SHORT-NAME=\"V\"/><ENV-DATAS>"
+                             + "<ENV-DATA-REF ID-REF=\"E\"/></ENV-DATAS></ENV-DATA-DESC></ENV-DATA-DESCS><ENV-DATAS><ENV-DATA ID=\"E\"><SHORT-NAME>E</SHORT-NAME>"
+                             + "<PARAMS>" + Param("NRC-CONST", "Nrc", "") + "</PARAMS></ENV-DATA></ENV-DATAS>";
+            string response = Pdus("POS-RESPONSE", "PR", Value("V", 0, "D8") + Value("Env", 1, "ED"));
+            Assert.Equal(new[] { "PARAM 'Nrc' of type NRC-CONST in POS-RESPONSE 'PR' is not allowed" }, Details("Asam108B", Dops(envData) + response));
+        }
+
+        [Fact]
         public void Asam108()
         {
             Assert.Equal(new[] { "PARAM 'Echo' of type MATCHING-REQUEST-PARAM in REQUEST 'Req1' is not allowed" },
