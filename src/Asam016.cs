@@ -77,19 +77,8 @@ namespace Vector.ODX201AsamRuleSet
                pLowerLimit = new LimitX(caseElement.GetLowerLimit(), pPhysicalDataType, pEncodingType);
                pUpperLimit = new LimitX(caseElement.GetUpperLimit(), pPhysicalDataType, pEncodingType);
 
-               // Integer types need only lower <= upper. For A_FLOAT32, A_FLOAT64 and
-               // A_ASCIISTRING the two limits must be equal, so a case 1.0..2.0 warns while
-               // 1.5..1.5 passes.
-               if (
-                     pUpperLimit < pLowerLimit
-                     ||
-                     (
-                        (pPhysicalDataType.Equals(VDiagCodedType.VDataType.A_FLOAT32)
-                        || pPhysicalDataType.Equals(VDiagCodedType.VDataType.A_FLOAT64)
-                        || pPhysicalDataType.Equals(VDiagCodedType.VDataType.A_ASCIISTRING))
-                        && pUpperLimit != pLowerLimit
-                     )
-                  )
+               // Every data type needs only lower <= upper, so a case 1.0..2.0 passes.
+               if (pUpperLimit < pLowerLimit)
                {
                   // One issue is published per offending CASE, each anchored at the MUX.
                   string info = string.Format("MUX's '{0}' CASE '{1}' has invalid Limits",

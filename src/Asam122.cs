@@ -60,13 +60,8 @@ namespace Vector.ODX201AsamRuleSet
             LimitX lowerLimitValue = new LimitX(lowerLimit, usedDataType, usedEncoding);
             LimitX upperLimitValue = new LimitX(upperLimit, usedDataType, usedEncoding);
 
-            // For A_FLOAT32, A_FLOAT64 and A_ASCIISTRING, an issue is also raised whenever the
-            // typed values differ, not only when UPPER is smaller.
-            if ((upperLimitValue < lowerLimitValue) ||
-                ((usedDataType.Equals (VDiagCodedType.VDataType.A_FLOAT32) || 
-                  usedDataType.Equals (VDiagCodedType.VDataType.A_FLOAT64) ||
-                  usedDataType.Equals (VDiagCodedType.VDataType.A_ASCIISTRING))
-                && (upperLimitValue != lowerLimitValue)))
+            // For every data type, an issue is raised only when UPPER is smaller.
+            if (upperLimitValue < lowerLimitValue)
             {
                 debugInfoString = string.Format("LIMIT has LOWER-LIMIT/CONTENT '{0}' being not less or equal to UPPER-LIMIT/CONTENT '{1}'", lowerLimit.GetBaseMember(), upperLimit.GetBaseMember());
                 issue = new Issue(this.IssueLevel, this.Id, this.Message, this.Description, this.Implications, this.CorrectiveAction, debugInfoString, odxElement.OdxFileInfo.FileName, odxElement.GetXPath(VXPathType.DataItem), odxElement, context.ElementContext);

@@ -301,7 +301,7 @@ namespace Vector.ODX201AsamRuleSet
             // then called once per registered tag occurrence.
             configuration.Rules[VOdxTagEnum.ACCESS_LEVEL].Add(this);
             configuration.Rules[VOdxTagEnum.COMM_RELATION].Add(this);
-            configuration.Rules[VOdxTagEnum.DIAG_SERVICE].Add(this);
+            configuration.Rules[VOdxTagEnum.RELATED_DIAG_COMM_REF].Add(this);
             configuration.Rules[VOdxTagEnum.IDENT_DESC].Add(this);
             configuration.Rules[VOdxTagEnum.MATCHING_PARAMETER].Add(this);
             configuration.Rules[VOdxTagEnum.SESSION_DESC].Add(this);

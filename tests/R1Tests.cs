@@ -32,6 +32,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             Assert.Equal(new[] { "SHORT-NAME 'Read-DTC' does not match the naming convention" }, Details("Asam003", Service("Read-DTC")));
             Assert.Empty(Details("Asam003", Service("Read_DTC")));
+            Assert.Empty(Details("Asam003", Service("Read_DTC", "<COMPARAM-REFS><COMPARAM-REF ID-REF=\"CP\"><VALUE>1</VALUE></COMPARAM-REF></COMPARAM-REFS>")));
         }
 
         /// <summary>An empty SHORT-NAME is reported once; SWITCH-KEY and MEM, which have no SHORT-NAME in ODX, are not reported.</summary>
@@ -105,6 +106,10 @@ namespace Vector.ODX201AsamRuleSet.Tests
             string name = new string('A', 128);
             Assert.Equal(new[] { "SHORT-NAME '" + name + "' has the length 128, but maximum is 127" }, Details("Asam036", Service(name)));
             Assert.Empty(Details("Asam036", Service(name.Substring(1))));
+            string layer = "<FUNCT-CLASSS><FUNCT-CLASS ID=\"FC\"><SHORT-NAME>{0}</SHORT-NAME></FUNCT-CLASS></FUNCT-CLASSS><NEG-RESPONSES>"
+                           + "<NEG-RESPONSE ID=\"NR\"><SHORT-NAME>{0}</SHORT-NAME></NEG-RESPONSE></NEG-RESPONSES><GLOBAL-NEG-RESPONSES>"
+                           + "<GLOBAL-NEG-RESPONSE ID=\"GR\"><SHORT-NAME>{0}</SHORT-NAME></GLOBAL-NEG-RESPONSE></GLOBAL-NEG-RESPONSES>";
+            Assert.Equal(3, Details("Asam036", Odx.BaseVariant(string.Format(layer, name))).Count);
         }
 
         [Fact]
@@ -142,6 +147,9 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "LONG-NAME '" + longName + "' with length 256 has more than 255 characters" },
                          Details("Asam127", Service("S", "<LONG-NAME>" + longName + "</LONG-NAME>")));
             Assert.Empty(Details("Asam127", Service("S", "<LONG-NAME>" + longName.Substring(1) + "</LONG-NAME>")));
+            string flash = "<ODX " + Odx.Xsi + " MODEL-VERSION=\"2.0.1\"><FLASH ID=\"F\"><SHORT-NAME>F</SHORT-NAME><FLASHDATAS><FLASHDATA xsi:type=\"INTERN-FLASHDATA\" ID=\"FD\">"
+                           + "<SHORT-NAME>FD</SHORT-NAME><LONG-NAME>" + longName + "</LONG-NAME></FLASHDATA></FLASHDATAS></FLASH></ODX>";
+            Assert.Single(Details("Asam127", flash));
         }
     }
 }

@@ -168,6 +168,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "LIMIT has LOWER-LIMIT/CONTENT '10' being not less or equal to UPPER-LIMIT/CONTENT '5'" },
                          Details("Asam122", Dop(Identical, more: Constr(Limits("10", "5")))));
             Assert.Empty(Details("Asam122", Dop(Identical, more: Constr(Limits("5", "10")))));
+            Assert.Empty(Details("Asam122", Dop(Identical, "A_FLOAT64", "A_FLOAT64", Constr(Limits("1.0", "3.5")))));
             string scales = "<COMPU-SCALES>" + Scale(Limits("3", "3", "OPEN")) + Scale(Limits("4", "4")) + "</COMPU-SCALES>";
             Assert.Equal(new[] { "LIMIT has equal LIMIT/CONTENTs '3', but at least one INTERVAL-TYPE is not set to CLOSED" },
                          Details("Asam122", Dop(Compu("TEXTTABLE", scales), physical: "A_UNICODE2STRING")));

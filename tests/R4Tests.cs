@@ -72,6 +72,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             Assert.Contains("MUX's 'M' CASE 'C1' has invalid Limits", Odx.Details(Check(Dops("D", "A_UINT32") + Mux("<CASES>" + Case("C1", "5", "2") + "</CASES>")), "Asam016"));
             Assert.Empty(Odx.Details(Check(Dops("D", "A_UINT32") + Mux("<CASES>" + Case("C1", "2", "5") + "</CASES>")), "Asam016"));
+            Assert.Empty(Odx.Details(Check(Dops("D", "A_FLOAT32") + Mux("<CASES>" + Case("C1", "1.0", "3.5") + "</CASES>")), "Asam016"));
         }
 
         [Fact]
@@ -96,16 +97,24 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Empty(Odx.Details(Check(string.Format(dtcDops, 4661)), "Asam018"));
         }
 
-        /// <summary>A POS-RESPONSE "PR" with PARAM "DtcParam" (DTC-DOP "DD" of that physical type) and PARAM "Env" (ENV-DATA-DESC "ED" naming paramSnref).</summary>
-        private static IList<Issue> CheckEnvDataDesc(string physicalType, string paramSnref, string envDop = "ED", string fields = "")
+        /// <summary>
+        /// A POS-RESPONSE "PR" with PARAM "DtcParam" (DTC-DOP "DD" of that physical type) and PARAM "Env" (ENV-DATA-DESC "ED" naming
+        /// paramSnref), or with both inside STRUCTURE "S" that an END-OF-PDU-FIELD of the response's PARAM "Records" holds.
+        /// </summary>
+        private static IList<Issue> CheckEnvDataDesc(string physicalType, string paramSnref, string envDop = "ED", string fields = "", bool inStructure = false)
         {
             string dictionary = "<DTC-DOPS><DTC-DOP ID=\"DD\"><SHORT-NAME>DD</SHORT-NAME><PHYSICAL-TYPE BASE-DATA-TYPE=\"" + physicalType + "\"/>"
                                 + "<DTCS/></DTC-DOP></DTC-DOPS><ENV-DATA-DESCS><ENV-DATA-DESC ID=\"ED\"><SHORT-NAME>ED</SHORT-NAME>"
                                 + "<PARAM-SNREF SHORT-NAME=\"" + paramSnref + "\"/><ENV-DATAS/></ENV-DATA-DESC></ENV-DATA-DESCS>" + fields;
-            string response = "<POS-RESPONSES><POS-RESPONSE ID=\"PR\"><SHORT-NAME>PR</SHORT-NAME><PARAMS>"
-                              + Param("VALUE", "DtcParam", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"DD\"/>")
-                              + Param("VALUE", "Env", "<BYTE-POSITION>2</BYTE-POSITION><DOP-REF ID-REF=\"" + envDop + "\"/>")
-                              + "</PARAMS></POS-RESPONSE></POS-RESPONSES>";
+            string parameters = Param("VALUE", "DtcParam", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"DD\"/>")
+                                + Param("VALUE", "Env", "<BYTE-POSITION>2</BYTE-POSITION><DOP-REF ID-REF=\"" + envDop + "\"/>");
+            if (inStructure)
+            {
+                dictionary += Structures("S", parameters) + "<END-OF-PDU-FIELDS><END-OF-PDU-FIELD ID=\"R\"><SHORT-NAME>R</SHORT-NAME>"
+                              + "<BASIC-STRUCTURE-REF ID-REF=\"S\"/></END-OF-PDU-FIELD></END-OF-PDU-FIELDS>";
+                parameters = Param("VALUE", "Records", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"R\"/>");
+            }
+            string response = "<POS-RESPONSES><POS-RESPONSE ID=\"PR\"><SHORT-NAME>PR</SHORT-NAME><PARAMS>" + parameters + "</PARAMS></POS-RESPONSE></POS-RESPONSES>";
             return Check(dictionary, response);
         }
 
@@ -116,6 +125,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
                             Odx.Details(CheckEnvDataDesc("A_BYTEFIELD", "DtcParam"), "Asam019"));
             Assert.Contains("PARAM-SNREF from ENV-DATA-DESC 'ED' cannot be resolved", Odx.Details(CheckEnvDataDesc("A_UINT32", "Nope"), "Asam019"));
             Assert.Empty(Odx.Details(CheckEnvDataDesc("A_UINT32", "DtcParam"), "Asam019"));
+            Assert.Contains("Referenced DTC-DOP/PHYSICAL-TYPE/@BASE-DATA-TYPE = A_BYTEFIELD from PARAM 'DtcParam' in ENV-DATA-DESC 'ED' is not valid",
+                            Odx.Details(CheckEnvDataDesc("A_BYTEFIELD", "DtcParam", inStructure: true), "Asam019"));
         }
 
         [Fact]

@@ -117,9 +117,9 @@ namespace Vector.ODX201AsamRuleSet.Tests
         }
 
         /// <summary>A BASE-VARIANT with DIAG-SERVICE "ReadX" (REQUEST "RQ" with PARAM "SID") and a DIAG-VARIABLE with the given COMM-RELATIONs.</summary>
-        private static string DiagVariable(string relations)
+        private static string DiagVariable(string relations, string requestParams = "")
         {
-            return "<DIAG-COMMS>" + Service("ReadX", "", "RQ") + "</DIAG-COMMS>" + Pdus("REQUEST", "RQ", Coded("SID", 0))
+            return "<DIAG-COMMS>" + Service("ReadX", "", "RQ") + "</DIAG-COMMS>" + Pdus("REQUEST", "RQ", Coded("SID", 0) + requestParams)
                    + "<DIAG-VARIABLES><DIAG-VARIABLE ID=\"DV\"><SHORT-NAME>DV</SHORT-NAME><COMM-RELATIONS>" + relations
                    + "</COMM-RELATIONS></DIAG-VARIABLE></DIAG-VARIABLES>";
         }
@@ -131,6 +131,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "By IN-PARAM-IF referenced parameter 'Foo' does not exist in the DIAG-SERVICE's 'ReadX' REQUEST" },
                          Details("Asam022", DiagVariable(string.Format(relation, "Foo"))));
             Assert.Empty(Details("Asam022", DiagVariable(string.Format(relation, "SID"))));
+            string structure = Dops("<STRUCTURES><STRUCTURE ID=\"S\"><SHORT-NAME>S</SHORT-NAME><PARAMS>" + Value("Foo", 0, "D8") + "</PARAMS></STRUCTURE></STRUCTURES>");
+            Assert.Empty(Details("Asam022", structure + DiagVariable(string.Format(relation, "Foo"), Value("Rec", 1, "S"))));
         }
 
         [Fact]
@@ -145,9 +147,9 @@ namespace Vector.ODX201AsamRuleSet.Tests
         /// BASE-VARIANT "BV" with DIAG-SERVICE "ReadVIN" (attributes) answered by POS-RESPONSEs "PR_A" and "PR_B" with the given PARAMs,
         /// and ECU-VARIANT "EV" (PARENT-REF to BV) whose MATCHING-PARAMETER names ReadVIN and OUT-PARAM-IF "VIN".
         /// </summary>
-        private static string Matching(string attributes, string paramsA, string paramsB)
+        private static string Matching(string attributes, string paramsA, string paramsB, string structures = "")
         {
-            string baseVariant = "<BASE-VARIANTS><BASE-VARIANT ID=\"BV\"><SHORT-NAME>BV</SHORT-NAME>" + Dops() + "<DIAG-COMMS>"
+            string baseVariant = "<BASE-VARIANTS><BASE-VARIANT ID=\"BV\"><SHORT-NAME>BV</SHORT-NAME>" + Dops(structures) + "<DIAG-COMMS>"
                                  + Service("ReadVIN", attributes, null, "PR_A", "PR_B") + "</DIAG-COMMS>"
                                  + Pdus("POS-RESPONSE", "PR_A", paramsA, "PR_B", paramsB) + "</BASE-VARIANT></BASE-VARIANTS>";
             string ecuVariant = "<ECU-VARIANTS><ECU-VARIANT ID=\"EV\"><SHORT-NAME>EV</SHORT-NAME><PARENT-REFS><PARENT-REF xsi:type=\"BASE-VARIANT-REF\" ID-REF=\"BV\"/>"
@@ -272,6 +274,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "Referenced parameter 'VIN' does not exist in at least one of the DIAG-SERVICE's 'ReadVIN' POS-RESPONSEs" },
                          Odx.Details(Odx.Check(Matching("", Coded("SID", 0), Coded("SID", 0))), "Asam110"));
             Assert.Empty(Odx.Details(Odx.Check(Matching("", Coded("SID", 0) + Value("VIN", 1, "D16"), Coded("SID", 0))), "Asam110"));
+            string structure = "<STRUCTURES><STRUCTURE ID=\"S\"><SHORT-NAME>S</SHORT-NAME><PARAMS>" + Value("VIN", 0, "D16") + "</PARAMS></STRUCTURE></STRUCTURES>";
+            Assert.Empty(Odx.Details(Odx.Check(Matching("", Value("Rec", 1, "S"), Coded("SID", 0), structure)), "Asam110"));
         }
 
         [Fact]

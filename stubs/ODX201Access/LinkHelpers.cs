@@ -204,50 +204,42 @@ namespace Vector.ODX201Access
             }
         }
 
-        private static void Collect(VOdxElement dop, VDiagLayer scope, HashSet<VEnvDataDesc> result, HashSet<VOdxElement> visited)
+        private static void Collect(VDopBase dop, VDiagLayer scope, HashSet<VEnvDataDesc> result, HashSet<VOdxElement> visited)
         {
-            if (dop == null || !visited.Add(dop))
+            VComplexDop complexDop = dop as VComplexDop;
+            if (complexDop == null || !visited.Add(complexDop))
             {
                 return;
             }
-            if (dop is VEnvDataDesc)
+            if (complexDop is VEnvDataDesc)
             {
-                result.Add((VEnvDataDesc)dop);
+                result.Add((VEnvDataDesc)complexDop);
             }
-            else if (dop is VStructure)
+            else if (complexDop is VStructure)
             {
-                CollectFromParams(dop, scope, result, visited);
+                CollectFromParams(complexDop, scope, result, visited);
             }
-            else if (dop is VField)
+            foreach (VDopBase inner in complexDop.InnerDops())
             {
-                Collect(ModelNavigation.Target(ModelNavigation.ChildLink(dop, "BASIC-STRUCTURE-REF")), scope, result, visited);
-                Collect(ModelNavigation.Target(ModelNavigation.ChildLink(dop, "ENV-DATA-DESC-REF")), scope, result, visited);
-            }
-            else if (dop is VMux)
-            {
-                VMux mux = (VMux)dop;
-                foreach (VCase muxCase in mux.CaseCollection())
-                {
-                    Collect(ModelNavigation.Target(muxCase.GetStructureRef()), scope, result, visited);
-                }
-                VDefaultCase defaultCase = mux.GetDefaultCase();
-                if (defaultCase != null)
-                {
-                    Collect(ModelNavigation.Target(defaultCase.GetStructureRef()), scope, result, visited);
-                }
+                Collect(inner, scope, result, visited);
             }
         }
     }
 
-    /// <summary>Decides whether an IN-PARAM-IF-SNREF names a REQUEST PARAM of a DIAG-SERVICE or an INPUT-PARAM of a SINGLE-ECU-JOB.</summary>
+    /// <summary>
+    /// Decides whether an IN-PARAM-IF-SNREF names a REQUEST PARAM of a DIAG-SERVICE (also inside the STRUCTUREs
+    /// its PARAMs reference, resolved in the layer) or an INPUT-PARAM of a SINGLE-ECU-JOB.
+    /// </summary>
     public class InParamIfValidator
     {
         private readonly VDiagComm diagComm;
+        private readonly VDiagLayer diagLayer;
         private readonly VOdxlink link;
 
         public InParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VInParamIfLink link)
         {
             this.diagComm = diagComm;
+            this.diagLayer = diagLayer;
             this.link = link;
         }
 
@@ -267,7 +259,7 @@ namespace Vector.ODX201Access
             if (diagComm is VDiagService)
             {
                 VOdxElement request = ModelNavigation.Target(((VDiagService)diagComm).GetRequestRef());
-                return ModelNavigation.Params(request).Any(param => param.GetShortName() == shortName);
+                return VParam.FindByShortName<VParam>(ModelNavigation.Params(request), shortName, diagLayer) != null;
             }
             if (diagComm is VSingleEcuJob)
             {
@@ -278,19 +270,21 @@ namespace Vector.ODX201Access
     }
 
     /// <summary>
-    /// Decides whether an OUT-PARAM-IF-SNREF names a PARAM of the POS-RESPONSEs of a DIAG-SERVICE or an
-    /// OUTPUT-PARAM of a SINGLE-ECU-JOB. With allPosResponses false one POS-RESPONSE holding it is enough;
-    /// with true every resolved POS-RESPONSE must hold it.
+    /// Decides whether an OUT-PARAM-IF-SNREF names a PARAM of the POS-RESPONSEs of a DIAG-SERVICE (also inside
+    /// the STRUCTUREs their PARAMs reference, resolved in the layer) or an OUTPUT-PARAM of a SINGLE-ECU-JOB. With
+    /// allPosResponses false one POS-RESPONSE holding it is enough; with true every resolved POS-RESPONSE must hold it.
     /// </summary>
     public class OutParamIfValidator
     {
         private readonly VDiagComm diagComm;
+        private readonly VDiagLayer diagLayer;
         private readonly VOdxlink link;
         private readonly bool allPosResponses;
 
         public OutParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VOutParamIfLink link, bool allPosResponses)
         {
             this.diagComm = diagComm;
+            this.diagLayer = diagLayer;
             this.link = link;
             this.allPosResponses = allPosResponses;
         }
@@ -317,7 +311,7 @@ namespace Vector.ODX201Access
                     return false;
                 }
                 Func<VOdxElement, bool> holdsParam =
-                    response => ModelNavigation.Params(response).Any(param => param.GetShortName() == shortName);
+                    response => VParam.FindByShortName<VParam>(ModelNavigation.Params(response), shortName, diagLayer) != null;
                 return allPosResponses ? posResponses.All(holdsParam) : posResponses.Any(holdsParam);
             }
             if (diagComm is VSingleEcuJob)
@@ -336,7 +330,6 @@ namespace Vector.ODX201Access
     {
         private readonly string shortName;
         private readonly VDiagLayer diagLayer;
-        private readonly HashSet<VOdxElement> visited = new HashSet<VOdxElement>();
 
         public FindParamShortnameTraverser(string shortName, VDiagLayer diagLayer)
         {
@@ -348,25 +341,9 @@ namespace Vector.ODX201Access
 
         public void DispatchOdxElement(VOdxElement element)
         {
-            if (element == null || Found || !visited.Add(element))
-            {
-                return;
-            }
             VParam param = element as VParam;
-            if (param != null)
-            {
-                if (param.GetShortName() == shortName)
-                {
-                    Found = true;
-                    return;
-                }
-                DispatchOdxElement(LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(param), diagLayer) as VStructure);
-                return;
-            }
-            foreach (VParam child in ModelNavigation.Params(element))
-            {
-                DispatchOdxElement(child);
-            }
+            IEnumerable<VParam> parameters = param != null ? new[] { param } : ModelNavigation.Params(element);
+            Found = Found || VParam.FindByShortName<VParam>(parameters, shortName, diagLayer) != null;
         }
     }
 }

@@ -321,6 +321,7 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
+    [OdxTag(VOdxTagEnum.RESPONSE)]
     public class VResponse : VQualified
     {
         public VParamCollection ParamCollection()
@@ -582,9 +583,9 @@ namespace Vector.ODXToolset.ODX201Model
             VSingleEcuJob singleEcuJob = diagComm as VSingleEcuJob;
             if (shortName != null && diagService != null)
             {
-                List<VParam> responseParams = diagService.PosResponseLinkCollection().Select(link => link.GetPosResponse())
-                    .Where(response => response != null).SelectMany(response => response.ParamCollection()).ToList();
-                outParamIf = FindValue(responseParams, shortName, layer ?? diagComm.GetLayer(), new HashSet<VStructure>());
+                IEnumerable<VParam> responseParams = diagService.PosResponseLinkCollection().Select(link => link.GetPosResponse())
+                    .Where(response => response != null).SelectMany(response => response.ParamCollection());
+                outParamIf = VParam.FindByShortName<VValue>(responseParams, shortName, layer ?? diagComm.GetLayer());
             }
             else if (shortName != null && singleEcuJob != null)
             {
@@ -597,29 +598,6 @@ namespace Vector.ODXToolset.ODX201Model
         public IOutParamIf GetOutparamif()
         {
             return outParamIf;
-        }
-
-        private static VValue FindValue(List<VParam> parameters, string shortName, VDiagLayer layer, HashSet<VStructure> visited)
-        {
-            VValue found = parameters.OfType<VValue>().FirstOrDefault(value => value.GetShortName() == shortName);
-            if (found != null)
-            {
-                return found;
-            }
-            foreach (VValue value in parameters.OfType<VValue>())
-            {
-                VDopBaseLink dopLink = value.GetDopBaseLink();
-                VStructure structure = dopLink == null ? null : dopLink.GetDopBase(layer) as VStructure;
-                if (structure != null && visited.Add(structure))
-                {
-                    found = FindValue(structure.ParamCollection(), shortName, layer, visited);
-                    if (found != null)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return null;
         }
     }
 

@@ -95,6 +95,11 @@ namespace Vector.ODXToolset.ODX201Model
     [OdxTag(VOdxTagEnum.COMPLEX_DOP)]
     public class VComplexDop : VDopBase
     {
+        /// <summary>The DOPs it is made of: a FIELD's BASIC-STRUCTURE-REF or ENV-DATA-DESC-REF target, a MUX's CASE STRUCTUREs.</summary>
+        internal virtual IEnumerable<VDopBase> InnerDops()
+        {
+            return Enumerable.Empty<VDopBase>();
+        }
     }
 
     /// <summary>A STRUCTURE or an ENV-DATA: a DOP made of PARAMS.</summary>
@@ -204,6 +209,12 @@ namespace Vector.ODXToolset.ODX201Model
         public VBasicStructureRefEnvDataDescRefChoice GetBasicStructureRefEnvDataDescRefChoice()
         {
             return HasBasicStructureRefEnvDataDescRefChoice() ? new VBasicStructureRefEnvDataDescRefChoice(Get<VBasicStructureLink>("BASIC-STRUCTURE-REF")) : null;
+        }
+
+        internal override IEnumerable<VDopBase> InnerDops()
+        {
+            return new[] { Get<VOdxlink>("BASIC-STRUCTURE-REF"), Get<VOdxlink>("ENV-DATA-DESC-REF") }
+                .Select(link => link == null ? null : link.Target<VDopBase>()).Where(dop => dop != null);
         }
     }
 
@@ -347,6 +358,13 @@ namespace Vector.ODXToolset.ODX201Model
         public VCaseCollection CaseCollection()
         {
             return new VCaseCollection(Items<VCase>("CASES"));
+        }
+
+        internal override IEnumerable<VDopBase> InnerDops()
+        {
+            VDefaultCase defaultCase = GetDefaultCase();
+            return CaseCollection().Select(muxCase => muxCase.GetStructureRef()).Concat(new[] { defaultCase == null ? null : defaultCase.GetStructureRef() })
+                .Select(link => link == null ? null : link.GetStructure()).Where(structure => structure != null);
         }
     }
 

@@ -420,6 +420,7 @@ namespace Vector.ODXToolset.ODX201Model
 
     [OdxElement("FLASHDATA", "INTERN-FLASHDATA")]
     [OdxElement("FLASHDATA", "EXTERN-FLASHDATA")]
+    [OdxTag(VOdxTagEnum.FLASHDATA)]
     public class VFlashdata : VQualified
     {
         public VDataformat GetDataformat()

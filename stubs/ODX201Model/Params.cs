@@ -19,6 +19,38 @@ namespace Vector.ODXToolset.ODX201Model
         {
             return Get<VDataObjectPropLink>("DOP-REF") ?? Get<VDataObjectPropLink>("DOP-SNREF");
         }
+
+        /// <summary>
+        /// The first T with that SHORT-NAME among the PARAMs, else inside the STRUCTUREs their DOP-REF or DOP-SNREF
+        /// (resolved in the layer, else in the enclosing one) point at, directly or through FIELDs and MUX CASEs;
+        /// null when there is none.
+        /// </summary>
+        internal static T FindByShortName<T>(IEnumerable<VParam> parameters, string shortName, VDiagLayer layer) where T : VParam
+        {
+            return shortName == null ? null : FindByShortName<T>(parameters.ToList(), shortName, layer, new HashSet<VDopBase>());
+        }
+
+        private static T FindByShortName<T>(List<VParam> parameters, string shortName, VDiagLayer layer, HashSet<VDopBase> visited) where T : VParam
+        {
+            T found = parameters.OfType<T>().FirstOrDefault(param => param.GetShortName() == shortName);
+            for (int i = 0; found == null && i < parameters.Count; i++)
+            {
+                VDataObjectPropLink dopLink = parameters[i].DopLink();
+                found = FindInDop<T>(dopLink == null ? null : dopLink.GetDopBase(layer) as VComplexDop, shortName, layer, visited);
+            }
+            return found;
+        }
+
+        private static T FindInDop<T>(VComplexDop dop, string shortName, VDiagLayer layer, HashSet<VDopBase> visited) where T : VParam
+        {
+            if (dop == null || !visited.Add(dop))
+            {
+                return null;
+            }
+            VStructure structure = dop as VStructure;
+            T found = structure == null ? null : FindByShortName<T>(structure.ParamCollection(), shortName, layer, visited);
+            return found ?? dop.InnerDops().Select(inner => FindInDop<T>(inner as VComplexDop, shortName, layer, visited)).FirstOrDefault(param => param != null);
+        }
     }
 
     /// <summary>A PARAM kind that can carry BYTE-POSITION and BIT-POSITION.</summary>
@@ -192,10 +224,10 @@ namespace Vector.ODXToolset.ODX201Model
     {
         private VParam param;
 
-        /// <summary>Resolves the SNREF among the PARAMS of the response and keeps the result for GetParam().</summary>
+        /// <summary>Resolves the SNREF among the PARAMs of the response and its STRUCTUREs and keeps the result for GetParam().</summary>
         public bool HasParam(VResponse response, VDiagLayer diagLayer)
         {
-            param = Target<VParam>(response == null ? Enumerable.Empty<VParam>() : response.ParamCollection());
+            param = VParam.FindByShortName<VParam>(response == null ? Enumerable.Empty<VParam>() : response.ParamCollection(), GetSnrefShortName(), diagLayer);
             return param != null;
         }
 

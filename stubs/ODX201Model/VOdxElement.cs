@@ -78,11 +78,11 @@ namespace Vector.ODXToolset.ODX201Model
             return tag;
         }
 
-        /// <summary>The element's own tag and those of its model base classes.</summary>
+        /// <summary>The element's own tag and those of its model class and base classes.</summary>
         public IEnumerable<VOdxTagEnum> GetOdxTags()
         {
             yield return tag;
-            for (Type type = GetType().BaseType; type != null; type = type.BaseType)
+            for (Type type = GetType(); type != null; type = type.BaseType)
             {
                 VOdxTagEnum baseTag;
                 if (VOdxElementFactory.BaseTags.TryGetValue(type, out baseTag))

@@ -24,7 +24,7 @@ namespace Vector.ODXToolset.ODX201Model
         public string Parent { get; }
     }
 
-    /// <summary>The tag a model base class adds to the tags of the elements derived from it.</summary>
+    /// <summary>The tag a model class adds to the tags of its elements and of those derived from it.</summary>
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     internal class OdxTagAttribute : Attribute
     {
@@ -42,6 +42,9 @@ namespace Vector.ODXToolset.ODX201Model
 
         internal static readonly Dictionary<Type, VOdxTagEnum> BaseTags = new Dictionary<Type, VOdxTagEnum>();
 
+        /// <summary>The xsi:types of PARAM (VALUE, CODED-CONST, ...): a PARAM is of such a kind through its xsi:type only.</summary>
+        internal static readonly HashSet<string> ParamKinds = new HashSet<string>();
+
         static VOdxElementFactory()
         {
             foreach (Type type in typeof(VOdxElement).Assembly.GetTypes().Where(t => typeof(VOdxElement).IsAssignableFrom(t)))
@@ -49,6 +52,10 @@ namespace Vector.ODXToolset.ODX201Model
                 foreach (OdxElementAttribute element in type.GetCustomAttributes(typeof(OdxElementAttribute), false))
                 {
                     types.Add(Key(element.Name, element.Parent, element.XsiType), type);
+                    if (element.Name == "PARAM" && element.XsiType != null)
+                    {
+                        ParamKinds.Add(element.XsiType);
+                    }
                 }
                 OdxTagAttribute tag = (OdxTagAttribute)Attribute.GetCustomAttribute(type, typeof(OdxTagAttribute), false);
                 if (tag != null)

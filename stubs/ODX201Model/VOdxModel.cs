@@ -85,7 +85,7 @@ namespace Vector.ODXToolset.ODX201Model
                                                                   xml.Element("SHORT-NAME") != null,
                                                                   xml.Attribute("ID-REF") != null || xml.Name.LocalName.EndsWith("-SNREF"));
             VOdxTagEnum tag = xsiType == null ? VOdxTagEnum.UNDEFINED : VOdxTagEnumMapper.CharToEnum(xsiType);
-            if (tag == VOdxTagEnum.UNDEFINED)
+            if (tag == VOdxTagEnum.UNDEFINED && !VOdxElementFactory.ParamKinds.Contains(xml.Name.LocalName))
             {
                 tag = VOdxTagEnumMapper.CharToEnum(xml.Name.LocalName);
             }

@@ -67,7 +67,7 @@ namespace Vector.ODXToolset.ODX201Model
         }
 
         /// <summary>The resolved ODX-LINK target as T, or null.</summary>
-        protected T Target<T>() where T : class
+        protected internal T Target<T>() where T : class
         {
             Resolve();
             return target as T;
