@@ -10,8 +10,8 @@ using Vector.ODXToolset.ODX201Tools;
 namespace Vector.ODX201Access
 {
     /// <summary>
-    /// The layers a DIAG-LAYER inherits from: those its resolved PARENT-REFs reach, transitively, nearest
-    /// first. The layer itself is not part of the view.
+    /// The layers a DIAG-LAYER inherits from: those its resolved PARENT-REFs reach, transitively. The layer itself
+    /// is not part of the view.
     /// </summary>
     public class InheritedDiagLayerView
     {
@@ -19,21 +19,9 @@ namespace Vector.ODX201Access
 
         public InheritedDiagLayerView(VDiagLayer layer)
         {
-            if (layer == null)
+            if (layer != null)
             {
-                return;
-            }
-            Queue<VDiagLayer> pending = new Queue<VDiagLayer>();
-            pending.Enqueue(layer);
-            while (pending.Count > 0)
-            {
-                foreach (VDiagLayer parent in ModelNavigation.ParentLayers(pending.Dequeue()))
-                {
-                    if (parent != layer && layers.Add(parent))
-                    {
-                        pending.Enqueue(parent);
-                    }
-                }
+                layers.UnionWith(layer.InheritanceWalk(null, false).Skip(1).Select(step => step.Key));
             }
         }
 
@@ -166,59 +154,25 @@ namespace Vector.ODX201Access
             {
                 return new VDiagCommView(Enumerable.Empty<KeyValuePair<string, VDiagComm>>());
             }
-            return views.GetValue(diagLayer, layer => new VDiagCommView(Collect(layer, new HashSet<VDiagLayer>())));
+            return views.GetValue(diagLayer, layer => new VDiagCommView(Collect(layer)));
         }
 
-        private static List<KeyValuePair<string, VDiagComm>> Collect(VDiagLayer layer, HashSet<VDiagLayer> path)
+        private static List<KeyValuePair<string, VDiagComm>> Collect(VDiagLayer layer)
         {
-            Dictionary<string, VDiagComm> byName = new Dictionary<string, VDiagComm>();
+            HashSet<string> names = new HashSet<string>();
             List<KeyValuePair<string, VDiagComm>> result = new List<KeyValuePair<string, VDiagComm>>();
-            if (!path.Add(layer))
+            foreach (KeyValuePair<VDiagLayer, HashSet<string>> step in layer.InheritanceWalk("NOT-INHERITED-DIAG-COMMS", true))
             {
-                return result;
-            }
-            foreach (IDiagCommProxy entry in layer.DiagCommProxyCollection())
-            {
-                VDiagComm diagComm = entry as VDiagComm ?? ModelNavigation.Target(entry as VOdxlink) as VDiagComm;
-                if (diagComm != null)
+                foreach (VDiagComm diagComm in step.Key.GetDiagComms())
                 {
-                    Add(diagComm.GetShortName(), diagComm, byName, result);
-                }
-            }
-            foreach (VParentRef parentRef in layer.GetParentRefs())
-            {
-                VDiagLayer parent = parentRef.GetLayer();
-                if (parent == null)
-                {
-                    continue;
-                }
-                HashSet<string> notInherited = parentRef.GetNotInheritedShortNames("NOT-INHERITED-DIAG-COMMS");
-                foreach (KeyValuePair<string, VDiagComm> inherited in Collect(parent, path))
-                {
-                    if (!notInherited.Contains(inherited.Key))
+                    string shortName = diagComm.GetShortName();
+                    if (shortName != null && !step.Value.Contains(shortName) && names.Add(shortName))
                     {
-                        Add(inherited.Key, inherited.Value, byName, result);
+                        result.Add(new KeyValuePair<string, VDiagComm>(shortName, diagComm));
                     }
                 }
             }
-            foreach (VDiagLayer imported in layer.GetImportedLayers())
-            {
-                foreach (KeyValuePair<string, VDiagComm> importedComm in Collect(imported, path))
-                {
-                    Add(importedComm.Key, importedComm.Value, byName, result);
-                }
-            }
-            path.Remove(layer);
             return result;
-        }
-
-        private static void Add(string shortName, VDiagComm diagComm, Dictionary<string, VDiagComm> byName, List<KeyValuePair<string, VDiagComm>> result)
-        {
-            if (shortName != null && !byName.ContainsKey(shortName))
-            {
-                byName.Add(shortName, diagComm);
-                result.Add(new KeyValuePair<string, VDiagComm>(shortName, diagComm));
-            }
         }
     }
 }

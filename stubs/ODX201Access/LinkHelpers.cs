@@ -24,7 +24,7 @@ namespace Vector.ODX201Access
             }
             if (link.IsOdxlink())
             {
-                return ModelNavigation.Target(link) as VDiagComm;
+                return link.Target<VDiagComm>();
             }
             VDiagLayer scope = diagLayer ?? VOdxLinkUtil.GetLayer(link);
             if (!link.IsSnref() || scope == null)
@@ -99,7 +99,7 @@ namespace Vector.ODX201Access
 
         private VDopBase GetDop(VParam param)
         {
-            return LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(param), diagLayer);
+            return LinkResolveHelper.GetDopBaseFromLink(param.DopLink(), diagLayer);
         }
     }
 
@@ -182,25 +182,22 @@ namespace Vector.ODX201Access
             }
             VDiagLayer scope = diagLayer ?? VOdxLinkUtil.GetLayer(response);
             Dictionary<object, HashSet<VEnvDataDesc>> perLayer = cache.GetValue(response, key => new Dictionary<object, HashSet<VEnvDataDesc>>());
-            lock (perLayer)
+            object key = (object)scope ?? response;
+            HashSet<VEnvDataDesc> envDataDescs;
+            if (!perLayer.TryGetValue(key, out envDataDescs))
             {
-                object key = (object)scope ?? response;
-                HashSet<VEnvDataDesc> envDataDescs;
-                if (!perLayer.TryGetValue(key, out envDataDescs))
-                {
-                    envDataDescs = new HashSet<VEnvDataDesc>();
-                    CollectFromParams(response, scope, envDataDescs, new HashSet<VOdxElement>());
-                    perLayer.Add(key, envDataDescs);
-                }
-                return envDataDescs;
+                envDataDescs = new HashSet<VEnvDataDesc>();
+                CollectFromParams(response, scope, envDataDescs, new HashSet<VOdxElement>());
+                perLayer.Add(key, envDataDescs);
             }
+            return envDataDescs;
         }
 
         private static void CollectFromParams(VOdxElement container, VDiagLayer scope, HashSet<VEnvDataDesc> result, HashSet<VOdxElement> visited)
         {
             foreach (VParam param in ModelNavigation.Params(container))
             {
-                Collect(LinkResolveHelper.GetDopBaseFromLink(ModelNavigation.DopLink(param), scope), scope, result, visited);
+                Collect(LinkResolveHelper.GetDopBaseFromLink(param.DopLink(), scope), scope, result, visited);
             }
         }
 
@@ -227,16 +224,16 @@ namespace Vector.ODX201Access
     }
 
     /// <summary>
-    /// Decides whether an IN-PARAM-IF-SNREF names a REQUEST PARAM of a DIAG-SERVICE (also inside the STRUCTUREs
-    /// its PARAMs reference, resolved in the layer) or an INPUT-PARAM of a SINGLE-ECU-JOB.
+    /// What the IN-PARAM-IF and OUT-PARAM-IF validators share: the DIAG-COMM, the layer and the SNREF, and the
+    /// lookup of the PARAM the SNREF names (also inside the STRUCTUREs PARAMs reference, resolved in the layer).
     /// </summary>
-    public class InParamIfValidator
+    public abstract class ParamIfValidator
     {
-        private readonly VDiagComm diagComm;
+        protected readonly VDiagComm diagComm;
         private readonly VDiagLayer diagLayer;
         private readonly VOdxlink link;
 
-        public InParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VInParamIfLink link)
+        protected ParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VOdxlink link)
         {
             this.diagComm = diagComm;
             this.diagLayer = diagLayer;
@@ -249,6 +246,20 @@ namespace Vector.ODX201Access
             return link == null ? null : link.GetSnrefShortName();
         }
 
+        /// <summary>True when the REQUEST or response holds a PARAM of the SHORT-NAME.</summary>
+        protected bool HoldsParam(VOdxElement pdu)
+        {
+            return VParam.FindByShortName<VParam>(ModelNavigation.Params(pdu), GetShortname(), diagLayer) != null;
+        }
+    }
+
+    /// <summary>Decides whether an IN-PARAM-IF-SNREF names a REQUEST PARAM of a DIAG-SERVICE or an INPUT-PARAM of a SINGLE-ECU-JOB.</summary>
+    public class InParamIfValidator : ParamIfValidator
+    {
+        public InParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VInParamIfLink link) : base(diagComm, diagLayer, link)
+        {
+        }
+
         public bool IsValid()
         {
             string shortName = GetShortname();
@@ -258,41 +269,25 @@ namespace Vector.ODX201Access
             }
             if (diagComm is VDiagService)
             {
-                VOdxElement request = ModelNavigation.Target(((VDiagService)diagComm).GetRequestRef());
-                return VParam.FindByShortName<VParam>(ModelNavigation.Params(request), shortName, diagLayer) != null;
+                VRequestLink requestRef = ((VDiagService)diagComm).GetRequestRef();
+                return HoldsParam(requestRef == null ? null : requestRef.GetRequest());
             }
             if (diagComm is VSingleEcuJob)
             {
-                return ModelNavigation.Items(diagComm, "INPUT-PARAMS").OfType<VQualified>().Any(param => param.GetShortName() == shortName);
+                return diagComm.Items<VQualified>("INPUT-PARAMS").Any(param => param.GetShortName() == shortName);
             }
             return false;
         }
     }
 
     /// <summary>
-    /// Decides whether an OUT-PARAM-IF-SNREF names a PARAM of the POS-RESPONSEs of a DIAG-SERVICE (also inside
-    /// the STRUCTUREs their PARAMs reference, resolved in the layer) or an OUTPUT-PARAM of a SINGLE-ECU-JOB. With
-    /// allPosResponses false one POS-RESPONSE holding it is enough; with true every resolved POS-RESPONSE must hold it.
+    /// Decides whether an OUT-PARAM-IF-SNREF names a PARAM of one of the POS-RESPONSEs of a DIAG-SERVICE or an
+    /// OUTPUT-PARAM of a SINGLE-ECU-JOB.
     /// </summary>
-    public class OutParamIfValidator
+    public class OutParamIfValidator : ParamIfValidator
     {
-        private readonly VDiagComm diagComm;
-        private readonly VDiagLayer diagLayer;
-        private readonly VOdxlink link;
-        private readonly bool allPosResponses;
-
-        public OutParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VOutParamIfLink link, bool allPosResponses)
+        public OutParamIfValidator(VDiagComm diagComm, VDiagLayer diagLayer, VOutParamIfLink link, bool allPosResponses) : base(diagComm, diagLayer, link)
         {
-            this.diagComm = diagComm;
-            this.diagLayer = diagLayer;
-            this.link = link;
-            this.allPosResponses = allPosResponses;
-        }
-
-        /// <summary>The SHORT-NAME the SNREF names.</summary>
-        public string GetShortname()
-        {
-            return link == null ? null : link.GetSnrefShortName();
         }
 
         public bool IsValid()
@@ -304,15 +299,7 @@ namespace Vector.ODX201Access
             }
             if (diagComm is VDiagService)
             {
-                List<VOdxElement> posResponses = ((VDiagService)diagComm).PosResponseLinkCollection()
-                    .Select(ModelNavigation.Target).Where(response => response != null).ToList();
-                if (posResponses.Count == 0)
-                {
-                    return false;
-                }
-                Func<VOdxElement, bool> holdsParam =
-                    response => VParam.FindByShortName<VParam>(ModelNavigation.Params(response), shortName, diagLayer) != null;
-                return allPosResponses ? posResponses.All(holdsParam) : posResponses.Any(holdsParam);
+                return ((VDiagService)diagComm).PosResponseLinkCollection().Select(link => link.GetPosResponse()).Any(HoldsParam);
             }
             if (diagComm is VSingleEcuJob)
             {

@@ -100,7 +100,8 @@ namespace Vector.ODX201Access
                 }
                 else if (proxyLinks.Contains(child.Name.LocalName))
                 {
-                    VOdxElement target = ModelNavigation.Target(focusNode.Model.GetElement(child) as VOdxlink);
+                    VOdxlink link = focusNode.Model.GetElement(child) as VOdxlink;
+                    VOdxElement target = link == null ? null : link.Target<VOdxElement>();
                     XElement targetName = target == null ? null : target.ChildXml("SHORT-NAME");
                     if (targetName != null)
                     {

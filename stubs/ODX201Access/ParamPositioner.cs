@@ -19,22 +19,21 @@ namespace Vector.ODX201Access
 
         /// <summary>
         /// A PARAM whose DOP is a STRUCTURE (or ENV-DATA) gets its BYTE-SIZE, or else the length measured from the
-        /// STRUCTURE's own PARAMs, as bit length; with ignoreComplexDops it gets none (0), so only DIAG-CODED-TYPEs,
-        /// BIT-LENGTH and BYTE-LENGTH give lengths.
+        /// STRUCTURE's own PARAMs, as bit length (every caller passes ignoreComplexDops false).
         /// </summary>
         public ParamPositioner(VParamCollection parameters, VDiagLayer diagLayer, bool ignoreComplexDops)
-            : this(parameters, diagLayer, !ignoreComplexDops, new HashSet<VOdxElement>())
+            : this(parameters, diagLayer, new HashSet<VOdxElement>())
         {
         }
 
-        private ParamPositioner(IEnumerable<VParam> parameters, VDiagLayer diagLayer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
+        private ParamPositioner(IEnumerable<VParam> parameters, VDiagLayer diagLayer, HashSet<VOdxElement> structuresInProgress)
         {
             int? nextBytePosition = 0;
             foreach (VParam param in parameters ?? Enumerable.Empty<VParam>())
             {
                 int? bytePosition = Int(param, "BYTE-POSITION");
                 int? bitPosition = Int(param, "BIT-POSITION");
-                int bitLength = GetBitLength(param, diagLayer, measureStructures, structuresInProgress);
+                int bitLength = GetBitLength(param, diagLayer, structuresInProgress);
                 int? effectiveBytePosition = bytePosition ?? nextBytePosition;
                 int effectiveBitPosition = bitPosition ?? 0;
                 positions.Add(new KeyValuePair<string, ParamPosition>(param.GetShortName(),
@@ -63,7 +62,7 @@ namespace Vector.ODX201Access
         /// STANDARD-LENGTH-TYPE of its own DIAG-CODED-TYPE (CODED-CONST, NRC-CONST) or of its DOP (through
         /// DOP-REF/DOP-SNREF, or the KEY-DOP of the TABLE of a TABLE-KEY); 0 where it is not fixed or not known.
         /// </summary>
-        private static int GetBitLength(VParam param, VDiagLayer layer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
+        private static int GetBitLength(VParam param, VDiagLayer layer, HashSet<VOdxElement> structuresInProgress)
         {
             if (param is VReserved)
             {
@@ -81,17 +80,17 @@ namespace Vector.ODX201Access
                     VTableRow row = PduWalker.TableRowOf(param, layer);
                     table = row == null ? null : row.GetAncestor<VTable>();
                 }
-                return table == null ? 0 : GetDopBitLength(ModelNavigation.Resolve<VDopBase>(table.GetKeyDopRef(), layer), layer, measureStructures, structuresInProgress);
+                return table == null ? 0 : GetDopBitLength(ModelNavigation.Resolve<VDopBase>(table.GetKeyDopRef(), layer), layer, structuresInProgress);
             }
             VDiagCodedType diagCodedType = OdxValueReader.ChildOf<VDiagCodedType>(param);
             if (diagCodedType != null)
             {
                 return OdxValueReader.GetCodedBitLength(diagCodedType);
             }
-            return GetDopBitLength(ModelNavigation.Resolve<VDopBase>(ModelNavigation.DopLink(param), layer), layer, measureStructures, structuresInProgress);
+            return GetDopBitLength(ModelNavigation.Resolve<VDopBase>(param.DopLink(), layer), layer, structuresInProgress);
         }
 
-        private static int GetDopBitLength(VDopBase dop, VDiagLayer layer, bool measureStructures, HashSet<VOdxElement> structuresInProgress)
+        private static int GetDopBitLength(VDopBase dop, VDiagLayer layer, HashSet<VOdxElement> structuresInProgress)
         {
             if (dop == null)
             {
@@ -103,7 +102,7 @@ namespace Vector.ODX201Access
                 return OdxValueReader.GetCodedBitLength(diagCodedType);
             }
             VBasicStructure structure = dop as VBasicStructure;
-            if (!measureStructures || structure == null)
+            if (structure == null)
             {
                 return 0;
             }
@@ -117,7 +116,7 @@ namespace Vector.ODX201Access
                 return 0;
             }
             // The structure ends where its furthest PARAM ends; unknown when any PARAM cannot be placed.
-            ParamPositioner inner = new ParamPositioner(structure.ParamCollection(), layer, true, structuresInProgress);
+            ParamPositioner inner = new ParamPositioner(structure.ParamCollection(), layer, structuresInProgress);
             structuresInProgress.Remove(structure);
             int end = 0;
             foreach (KeyValuePair<string, ParamPosition> entry in inner.positions)

@@ -307,7 +307,7 @@ namespace Vector.ODX201Access
             {
                 ParamVisited(param, position);
             }
-            VDopBase dop = ModelNavigation.Resolve<VDopBase>(ModelNavigation.DopLink(param), layer);
+            VDopBase dop = ModelNavigation.Resolve<VDopBase>(param.DopLink(), layer);
             if (dop != null)
             {
                 if (ReferenceVisited != null)

@@ -49,7 +49,7 @@ namespace Vector.ODXToolset.ODX201Model
         /// </summary>
         internal T FindByShortName<T>(string shortName) where T : VQualified
         {
-            return Find(shortName, layer => layer.Descendants().OfType<T>(), null, true, new HashSet<VDiagLayer>());
+            return Find(shortName, layer => layer.Descendants().OfType<T>(), null, true);
         }
 
         /// <summary>
@@ -58,32 +58,55 @@ namespace Vector.ODXToolset.ODX201Model
         /// </summary>
         internal VDiagComm FindDiagComm(string shortName)
         {
-            return Find(shortName, layer => layer.GetDiagComms(), "NOT-INHERITED-DIAG-COMMS", false, new HashSet<VDiagLayer>());
+            return Find(shortName, layer => layer.GetDiagComms(), "NOT-INHERITED-DIAG-COMMS", false);
+        }
+
+        /// <summary>The first candidate with that SHORT-NAME along the inheritance walk where the name is not hidden.</summary>
+        private T Find<T>(string shortName, Func<VDiagLayer, IEnumerable<T>> candidates, string notInheritedWrapper, bool withImports) where T : VQualified
+        {
+            return shortName == null ? null : InheritanceWalk(notInheritedWrapper, withImports).Where(step => !step.Value.Contains(shortName))
+                .Select(step => candidates(step.Key).FirstOrDefault(element => element.GetShortName() == shortName))
+                .FirstOrDefault(found => found != null);
         }
 
         /// <summary>
-        /// The walk of both finders, each layer once: the layer's own candidates, then depth first the layers its
-        /// PARENT-REFs reach unless the PARENT-REF's NOT-INHERITED-* (all, or the one wrapper named) exclude the
-        /// name, then, where asked, the imported layers.
+        /// The walk of a layer's inheritance, each layer once on a path: the layer, then depth first the layers its
+        /// PARENT-REFs reach, then, where asked, the layers it imports. Each comes with the SHORT-NAMEs hidden on the
+        /// way to it by the NOT-INHERITED-* of the PARENT-REFs passed (all, or only the one wrapper named).
         /// </summary>
-        private T Find<T>(string shortName, Func<VDiagLayer, IEnumerable<T>> candidates, string notInheritedWrapper, bool withImports,
-                          HashSet<VDiagLayer> visited) where T : VQualified
+        internal IEnumerable<KeyValuePair<VDiagLayer, HashSet<string>>> InheritanceWalk(string notInheritedWrapper, bool withImports)
         {
-            if (shortName == null || !visited.Add(this))
+            return InheritanceWalk(notInheritedWrapper, withImports, new HashSet<string>(), new HashSet<VDiagLayer>());
+        }
+
+        private IEnumerable<KeyValuePair<VDiagLayer, HashSet<string>>> InheritanceWalk(string notInheritedWrapper, bool withImports, HashSet<string> hidden,
+                                                                                       HashSet<VDiagLayer> path)
+        {
+            if (!path.Add(this))
             {
-                return null;
+                yield break;
             }
-            IEnumerable<VDiagLayer> next = GetParentRefs()
-                .Where(parentRef => !parentRef.GetNotInheritedShortNames(notInheritedWrapper).Contains(shortName))
-                .Select(parentRef => parentRef.GetLayer());
+            yield return new KeyValuePair<VDiagLayer, HashSet<string>>(this, hidden);
+            foreach (VParentRef parentRef in GetParentRefs().Where(parentRef => parentRef.GetLayer() != null))
+            {
+                HashSet<string> parentHidden = parentRef.GetNotInheritedShortNames(notInheritedWrapper);
+                parentHidden.UnionWith(hidden);
+                foreach (KeyValuePair<VDiagLayer, HashSet<string>> step in parentRef.GetLayer().InheritanceWalk(notInheritedWrapper, withImports, parentHidden, path))
+                {
+                    yield return step;
+                }
+            }
             if (withImports)
             {
-                next = next.Concat(GetImportedLayers());
+                foreach (VDiagLayer imported in GetImportedLayers())
+                {
+                    foreach (KeyValuePair<VDiagLayer, HashSet<string>> step in imported.InheritanceWalk(notInheritedWrapper, true, hidden, path))
+                    {
+                        yield return step;
+                    }
+                }
             }
-            return candidates(this).FirstOrDefault(element => element.GetShortName() == shortName)
-                ?? next.Where(layer => layer != null)
-                    .Select(layer => layer.Find(shortName, candidates, notInheritedWrapper, withImports, visited))
-                    .FirstOrDefault(found => found != null);
+            path.Remove(this);
         }
     }
 

@@ -275,7 +275,7 @@ namespace Vector.ODXToolset.ODX201Model
 
         public VTableRow GetTableRow()
         {
-            return Target<VTableRow>(VOdxLinkUtil.GetLayer(this));
+            return Target<VTableRow>((VDiagLayer)null);
         }
 
         public bool IsTableRow()
@@ -305,7 +305,7 @@ namespace Vector.ODXToolset.ODX201Model
         /// <summary>The DOP: an ODX-LINK by ID, an SNREF in the given layer (else the enclosing one) and what it inherits.</summary>
         internal VDopBase GetDopBase(VDiagLayer layer)
         {
-            return Target<VDopBase>(layer ?? VOdxLinkUtil.GetLayer(this));
+            return Target<VDopBase>(layer);
         }
     }
 

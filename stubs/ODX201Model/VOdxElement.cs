@@ -238,7 +238,7 @@ namespace Vector.ODXToolset.ODX201Model
         }
 
         /// <summary>The model object of the child element at that path, as T, or null.</summary>
-        protected T Get<T>(params string[] path) where T : class
+        protected internal T Get<T>(params string[] path) where T : class
         {
             XElement element = Xml;
             foreach (string name in path)
@@ -253,7 +253,7 @@ namespace Vector.ODXToolset.ODX201Model
         }
 
         /// <summary>The items of a wrapper element (or of the element itself with no path), as T.</summary>
-        protected List<T> Items<T>(params string[] path) where T : class
+        protected internal List<T> Items<T>(params string[] path) where T : class
         {
             XElement element = Xml;
             foreach (string name in path)

@@ -74,16 +74,17 @@ namespace Vector.ODXToolset.ODX201Model
         }
 
         /// <summary>
-        /// The target as T: an ODX-LINK by ID, an SNREF by SHORT-NAME among the T of the layer and the
-        /// layers it inherits from.
+        /// The target as T: an ODX-LINK by ID, an SNREF by SHORT-NAME among the T of the layer (without one, of the
+        /// layer that holds the link), what it inherits and what it imports.
         /// </summary>
-        protected T Target<T>(VDiagLayer layer) where T : VQualified
+        protected internal T Target<T>(VDiagLayer layer) where T : VQualified
         {
             if (IsOdxlink())
             {
                 return Target<T>();
             }
-            return layer == null ? null : layer.FindByShortName<T>(GetSnrefShortName());
+            VDiagLayer scope = layer ?? VOdxLinkUtil.GetLayer(this);
+            return scope == null ? null : scope.FindByShortName<T>(GetSnrefShortName());
         }
 
         /// <summary>The target of an SNREF as T, searched among the given elements.</summary>
