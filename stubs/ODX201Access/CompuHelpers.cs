@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+
 using Vector.ODXToolset.ODX201Model;
 
 namespace Vector.ODX201Access
@@ -208,7 +209,7 @@ namespace Vector.ODX201Access
             {
                 return true;
             }
-            int bitLength = OdxValueReader.GetCodedBitLength(diagCodedType);
+            int bitLength = (int)diagCodedType.GetStandardBitLength();
             double number;
             double min;
             double max;
@@ -233,7 +234,7 @@ namespace Vector.ODX201Access
                     OdxValueReader.TryGetCodedRange(dataType, encoding, (uint)bitLength, out min, out max);
                     return double.IsNaN(number) || double.IsInfinity(number) || (number >= min && number <= max);
                 case VDiagCodedType.VDataType.A_BYTEFIELD:
-                    byte[] bytes = OdxValueReader.ParseHex(internalValue);
+                    byte[] bytes = VByteStream.ParseHex(internalValue, false);
                     return bytes != null && (bitLength == 0 || bytes.Length * 8 <= bitLength);
                 case VDiagCodedType.VDataType.A_ASCIISTRING:
                     return bitLength == 0 || internalValue.Length * 8 <= bitLength;

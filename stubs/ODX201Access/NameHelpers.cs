@@ -31,7 +31,7 @@ namespace Vector.ODX201Access
         /// <summary>True for xs:hexBinary text: an even number of hex digits (surrounding white space ignored).</summary>
         public static bool IsHexBinaryString(string text)
         {
-            return OdxValueReader.ParseHex(text) != null;
+            return VByteStream.ParseHex(text, false) != null;
         }
     }
 

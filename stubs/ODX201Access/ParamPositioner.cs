@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+
 using Vector.ODXToolset.ODX201Model;
 
 namespace Vector.ODX201Access
@@ -85,7 +86,7 @@ namespace Vector.ODX201Access
             VDiagCodedType diagCodedType = OdxValueReader.ChildOf<VDiagCodedType>(param);
             if (diagCodedType != null)
             {
-                return OdxValueReader.GetCodedBitLength(diagCodedType);
+                return (int)diagCodedType.GetStandardBitLength();
             }
             return GetDopBitLength(ModelNavigation.Resolve<VDopBase>(param.DopLink(), layer), layer, structuresInProgress);
         }
@@ -99,7 +100,7 @@ namespace Vector.ODX201Access
             VDiagCodedType diagCodedType = OdxValueReader.ChildOf<VDiagCodedType>(dop);
             if (diagCodedType != null)
             {
-                return OdxValueReader.GetCodedBitLength(diagCodedType);
+                return (int)diagCodedType.GetStandardBitLength();
             }
             VBasicStructure structure = dop as VBasicStructure;
             if (structure == null)

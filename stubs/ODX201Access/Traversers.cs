@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+
 using Vector.ODXToolset.ODX201Model;
 
 namespace Vector.ODX201Access
@@ -343,21 +344,6 @@ namespace Vector.ODX201Access
             {
                 WalkParams(dop, new Position(position.Kind, true, position.Row));
             }
-            else if (dop is VField)
-            {
-                WalkTarget(ModelNavigation.Resolve<VDopBase>(ModelNavigation.ChildLink(dop, "BASIC-STRUCTURE-REF", "ENV-DATA-DESC-REF"), layer), inner);
-            }
-            else if (dop is VMux)
-            {
-                foreach (VCase muxCase in ((VMux)dop).CaseCollection())
-                {
-                    WalkTarget(ModelNavigation.Resolve<VDopBase>(muxCase.GetStructureRef(), layer), inner);
-                }
-                foreach (VDefaultCase defaultCase in dop.Children().OfType<VDefaultCase>())
-                {
-                    WalkTarget(ModelNavigation.Resolve<VDopBase>(defaultCase.GetStructureRef(), layer), inner);
-                }
-            }
             else if (dop is VEnvDataDesc)
             {
                 VEnvDataProxyCollection envDatas = ((VEnvDataDesc)dop).EnvDataProxyCollection();
@@ -368,6 +354,13 @@ namespace Vector.ODX201Access
                 foreach (VEnvDataLink envDataRef in envDatas.OfType<VEnvDataLink>())
                 {
                     WalkTarget(ModelNavigation.Resolve<VDopBase>(envDataRef, layer), inner);
+                }
+            }
+            else if (dop is VComplexDop)
+            {
+                foreach (VDopBase target in ((VComplexDop)dop).InnerDops())
+                {
+                    WalkTarget(target, inner);
                 }
             }
         }

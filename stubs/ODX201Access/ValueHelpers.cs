@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+
 using Vector.ODXToolset.ODX201Model;
 
 namespace Vector.ODX201Access
@@ -244,7 +245,7 @@ namespace Vector.ODX201Access
                     number = parsed;
                     return true;
                 case VDiagCodedType.VDataType.A_BYTEFIELD:
-                    bytes = OdxValueReader.ParseHex(value);
+                    bytes = VByteStream.ParseHex(value, false);
                     return bytes != null;
                 case VDiagCodedType.VDataType.A_ASCIISTRING:
                 case VDiagCodedType.VDataType.A_UTF8STRING:
@@ -379,7 +380,7 @@ namespace Vector.ODX201Access
                 case VPhysicalType.VPhysicalDataType.A_UNICODE2STRING:
                     return true;
                 case VPhysicalType.VPhysicalDataType.A_BYTEFIELD:
-                    return OdxValueReader.ParseHex(trimmed) != null;
+                    return VByteStream.ParseHex(trimmed, false) != null;
                 default:
                     return false;
             }
@@ -526,26 +527,6 @@ namespace Vector.ODX201Access
                    double.TryParse(trimmed, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }
 
-        /// <summary>The bytes of hexBinary text (an even number of hex digits), or null.</summary>
-        internal static byte[] ParseHex(string text)
-        {
-            if (text == null)
-            {
-                return null;
-            }
-            string hex = text.Trim();
-            if (hex.Length % 2 != 0 || !hex.All(Uri.IsHexDigit))
-            {
-                return null;
-            }
-            byte[] bytes = new byte[hex.Length / 2];
-            for (int i = 0; i < bytes.Length; i++)
-            {
-                bytes[i] = byte.Parse(hex.Substring(2 * i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            }
-            return bytes;
-        }
-
         /// <summary>The BASE-TYPE-ENCODING text as the model's enum value; UNDEFINED when absent or unknown.</summary>
         internal static VDiagCodedType.VEncoding ParseEncoding(string text)
         {
@@ -612,13 +593,6 @@ namespace Vector.ODX201Access
                 default:
                     return false;
             }
-        }
-
-        /// <summary>The BIT-LENGTH of a STANDARD-LENGTH-TYPE DIAG-CODED-TYPE; 0 for other kinds (their length varies) or none.</summary>
-        internal static int GetCodedBitLength(VDiagCodedType diagCodedType)
-        {
-            VStandardLengthType standardLengthType = diagCodedType as VStandardLengthType;
-            return standardLengthType == null ? 0 : (int)standardLengthType.GetBitLength();
         }
     }
 }

@@ -9,6 +9,16 @@ namespace Vector.ODXToolset.ODX201Model
     [OdxTag(VOdxTagEnum.DOP_BASE)]
     public class VDopBase : VQualified
     {
+        /// <summary>True when the DOP has a PHYSICAL-TYPE (a DATA-OBJECT-PROP or DTC-DOP).</summary>
+        public bool HasPhysicalType()
+        {
+            return Has("PHYSICAL-TYPE");
+        }
+
+        public VPhysicalType GetPhysicalType()
+        {
+            return Get<VPhysicalType>("PHYSICAL-TYPE");
+        }
     }
 
     [OdxElement("DATA-OBJECT-PROP")]
@@ -22,16 +32,6 @@ namespace Vector.ODXToolset.ODX201Model
         public VDiagCodedType GetDiagCodedType()
         {
             return Get<VDiagCodedType>("DIAG-CODED-TYPE");
-        }
-
-        public bool HasPhysicalType()
-        {
-            return Has("PHYSICAL-TYPE");
-        }
-
-        public VPhysicalType GetPhysicalType()
-        {
-            return Get<VPhysicalType>("PHYSICAL-TYPE");
         }
 
         public bool HasCompuMethod()
@@ -67,24 +67,14 @@ namespace Vector.ODXToolset.ODX201Model
         /// <summary>The BIT-LENGTH of a STANDARD-LENGTH-TYPE DIAG-CODED-TYPE; 0 when unknown.</summary>
         public uint GetDopBitLength()
         {
-            VStandardLengthType standardLengthType = GetDiagCodedType() as VStandardLengthType;
-            return standardLengthType == null ? 0 : standardLengthType.GetBitLength();
+            VDiagCodedType diagCodedType = GetDiagCodedType();
+            return diagCodedType == null ? 0 : diagCodedType.GetStandardBitLength();
         }
     }
 
     [OdxElement("DTC-DOP")]
     public class VDtcDop : VDopBase
     {
-        public bool HasPhysicalType()
-        {
-            return Has("PHYSICAL-TYPE");
-        }
-
-        public VPhysicalType GetPhysicalType()
-        {
-            return Get<VPhysicalType>("PHYSICAL-TYPE");
-        }
-
         /// <summary>The DTCs and DTC-REFs of DTCS (empty when absent).</summary>
         public VDtcProxyCollection DtcProxyCollection()
         {
@@ -364,7 +354,7 @@ namespace Vector.ODXToolset.ODX201Model
         {
             VDefaultCase defaultCase = GetDefaultCase();
             return CaseCollection().Select(muxCase => muxCase.GetStructureRef()).Concat(new[] { defaultCase == null ? null : defaultCase.GetStructureRef() })
-                .Select(link => link == null ? null : link.GetStructure()).Where(structure => structure != null);
+                .Select(link => link == null ? null : link.Target<VDopBase>()).Where(dop => dop != null);
         }
     }
 
@@ -374,28 +364,8 @@ namespace Vector.ODXToolset.ODX201Model
     }
 
     [OdxElement("CASE")]
-    public class VCase : VQualified
+    public class VCase : VLimitedElement
     {
-        public bool HasLowerLimit()
-        {
-            return Has("LOWER-LIMIT");
-        }
-
-        public VLimit GetLowerLimit()
-        {
-            return Get<VLimit>("LOWER-LIMIT");
-        }
-
-        public bool HasUpperLimit()
-        {
-            return Has("UPPER-LIMIT");
-        }
-
-        public VLimit GetUpperLimit()
-        {
-            return Get<VLimit>("UPPER-LIMIT");
-        }
-
         public bool HasStructureRef()
         {
             return Has("STRUCTURE-REF");

@@ -1,4 +1,5 @@
 // Stand-in for the ODX model library (Vector.ODXToolset.ODX201Model): FLASH: ECU-MEMs, SESSIONs, DATABLOCKs, IDENT-DESCs.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -61,14 +62,32 @@ namespace Vector.ODXToolset.ODX201Model
         /// </summary>
         public byte[] GetBytes()
         {
-            string digits = text.Length % 2 == 0 ? text : "0" + text;
+            return ParseHex(text, true) ?? new byte[0];
+        }
+
+        /// <summary>
+        /// The bytes of hex digits, big-endian; an odd digit count reads as if led by a 0 where padOdd is set, and
+        /// gives null where not (hexBinary); text that is not hex gives null.
+        /// </summary>
+        internal static byte[] ParseHex(string text, bool padOdd)
+        {
+            if (text == null)
+            {
+                return null;
+            }
+            string digits = text.Trim();
+            if (digits.Length % 2 != 0 && padOdd)
+            {
+                digits = "0" + digits;
+            }
+            if (digits.Length % 2 != 0 || !digits.All(Uri.IsHexDigit))
+            {
+                return null;
+            }
             byte[] bytes = new byte[digits.Length / 2];
             for (int i = 0; i < bytes.Length; i++)
             {
-                if (!byte.TryParse(digits.Substring(2 * i, 2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out bytes[i]))
-                {
-                    return new byte[0];
-                }
+                bytes[i] = byte.Parse(digits.Substring(2 * i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
             }
             return bytes;
         }

@@ -48,6 +48,13 @@ namespace Vector.ODXToolset.ODX201Model
         {
             return Bool("IS-HIGHLOW-BYTE-ORDER", true);
         }
+
+        /// <summary>The BIT-LENGTH of a STANDARD-LENGTH-TYPE; 0 for the other kinds (their length varies).</summary>
+        internal uint GetStandardBitLength()
+        {
+            VStandardLengthType standardLengthType = this as VStandardLengthType;
+            return standardLengthType == null ? 0 : standardLengthType.GetBitLength();
+        }
     }
 
     [OdxElement("DIAG-CODED-TYPE", "STANDARD-LENGTH-TYPE")]
@@ -292,8 +299,11 @@ namespace Vector.ODXToolset.ODX201Model
         }
     }
 
-    /// <summary>An element with a LOWER-LIMIT and an UPPER-LIMIT: COMPU-SCALE, INTERNAL-CONSTR, SCALE-CONSTR.</summary>
-    public class VLimitedElement : VOdxElement
+    /// <summary>
+    /// An element with a LOWER-LIMIT and an UPPER-LIMIT: COMPU-SCALE, INTERNAL-CONSTR, SCALE-CONSTR, and the CASE of a MUX,
+    /// the only one of them with a SHORT-NAME.
+    /// </summary>
+    public class VLimitedElement : VQualified
     {
         public bool HasLowerLimit()
         {
