@@ -9,6 +9,9 @@ using Vector.ODXToolset.ODX201Model;
 
 using Xunit;
 
+// The rules are static instances shared by every check, and some keep state: run the checks one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Vector.ODX201AsamRuleSet.Tests
 {
     /// <summary>Writes small ODX documents to files and checks them as the example host does.</summary>
