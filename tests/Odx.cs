@@ -32,6 +32,13 @@ namespace Vector.ODX201AsamRuleSet.Tests
             return Container("<BASE-VARIANTS><BASE-VARIANT ID=\"BV\"><SHORT-NAME>BV</SHORT-NAME>" + content + "</BASE-VARIANT></BASE-VARIANTS>");
         }
 
+        /// <summary>A PARAM of that xsi:type and SHORT-NAME (and ID, if given) with the given content.</summary>
+        public static string Param(string type, string name, string content, string id = null)
+        {
+            return "<PARAM " + Xsi + " xsi:type=\"" + type + "\"" + (id == null ? "" : " ID=\"" + id + "\"") + "><SHORT-NAME>" + name + "</SHORT-NAME>"
+                   + content + "</PARAM>";
+        }
+
         /// <summary>Checks the documents with every rule of the ASAM rule set.</summary>
         public static IList<Issue> Check(params string[] documents)
         {

@@ -35,12 +35,6 @@ namespace Vector.ODX201AsamRuleSet.Tests
             return "<CASE><SHORT-NAME>" + name + "</SHORT-NAME>" + structureRef + "<LOWER-LIMIT>" + lower + "</LOWER-LIMIT><UPPER-LIMIT>" + upper + "</UPPER-LIMIT></CASE>";
         }
 
-        private static string Param(string type, string name, string content, string id = null)
-        {
-            return "<PARAM " + Odx.Xsi + " xsi:type=\"" + type + "\"" + (id == null ? "" : " ID=\"" + id + "\"") + "><SHORT-NAME>" + name + "</SHORT-NAME>"
-                   + content + "</PARAM>";
-        }
-
         private static string Structures(string id, string parameters, string attributes = "")
         {
             return "<STRUCTURES><STRUCTURE ID=\"" + id + "\"" + attributes + "><SHORT-NAME>" + id + "</SHORT-NAME><PARAMS>" + parameters
@@ -106,13 +100,13 @@ namespace Vector.ODX201AsamRuleSet.Tests
             string dictionary = "<DTC-DOPS><DTC-DOP ID=\"DD\"><SHORT-NAME>DD</SHORT-NAME><PHYSICAL-TYPE BASE-DATA-TYPE=\"" + physicalType + "\"/>"
                                 + "<DTCS/></DTC-DOP></DTC-DOPS><ENV-DATA-DESCS><ENV-DATA-DESC ID=\"ED\"><SHORT-NAME>ED</SHORT-NAME>"
                                 + "<PARAM-SNREF SHORT-NAME=\"" + paramSnref + "\"/><ENV-DATAS/></ENV-DATA-DESC></ENV-DATA-DESCS>" + fields;
-            string parameters = Param("VALUE", "DtcParam", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"DD\"/>")
-                                + Param("VALUE", "Env", "<BYTE-POSITION>2</BYTE-POSITION><DOP-REF ID-REF=\"" + envDop + "\"/>");
+            string parameters = Odx.Param("VALUE", "DtcParam", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"DD\"/>")
+                                + Odx.Param("VALUE", "Env", "<BYTE-POSITION>2</BYTE-POSITION><DOP-REF ID-REF=\"" + envDop + "\"/>");
             if (inStructure)
             {
                 dictionary += Structures("S", parameters) + "<END-OF-PDU-FIELDS><END-OF-PDU-FIELD ID=\"R\"><SHORT-NAME>R</SHORT-NAME>"
                               + "<BASIC-STRUCTURE-REF ID-REF=\"S\"/></END-OF-PDU-FIELD></END-OF-PDU-FIELDS>";
-                parameters = Param("VALUE", "Records", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"R\"/>");
+                parameters = Odx.Param("VALUE", "Records", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"R\"/>");
             }
             string response = "<POS-RESPONSES><POS-RESPONSE ID=\"PR\"><SHORT-NAME>PR</SHORT-NAME><PARAMS>" + parameters + "</PARAMS></POS-RESPONSE></POS-RESPONSES>";
             return Check(dictionary, response);
@@ -176,8 +170,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             string value = "<BYTE-POSITION>0</BYTE-POSITION><PHYSICAL-DEFAULT-VALUE>5</PHYSICAL-DEFAULT-VALUE><DOP-REF ID-REF=\"{0}\"/>";
             Assert.Contains("The PARAM 'Data' of Type VALUE has a PHYSICAL-DEFAULT-VALUE but referenced DOP is not a SimpleData.",
-                            Odx.Details(CheckRequest(Param("VALUE", "Data", string.Format(value, "S"))), "Asam035"));
-            Assert.Empty(Odx.Details(CheckRequest(Param("VALUE", "Data", string.Format(value, "D"))), "Asam035"));
+                            Odx.Details(CheckRequest(Odx.Param("VALUE", "Data", string.Format(value, "S"))), "Asam035"));
+            Assert.Empty(Odx.Details(CheckRequest(Odx.Param("VALUE", "Data", string.Format(value, "D"))), "Asam035"));
         }
 
         [Fact]
@@ -212,7 +206,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             string dictionary = "<TABLES>" + Table("T", Row("ROW1", "1")) + "</TABLES>";
             string response = "<POS-RESPONSES><POS-RESPONSE ID=\"PR\"><SHORT-NAME>PR1</SHORT-NAME><PARAMS>"
-                              + Param("TABLE-KEY", "TK", "<BYTE-POSITION>0</BYTE-POSITION>{0}", "TK1") + "</PARAMS></POS-RESPONSE></POS-RESPONSES>";
+                              + Odx.Param("TABLE-KEY", "TK", "<BYTE-POSITION>0</BYTE-POSITION>{0}", "TK1") + "</PARAMS></POS-RESPONSE></POS-RESPONSES>";
             Assert.Contains("TABLE-KEY 'TK' in POS-RESPONSE 'PR1' does not reference a TABLE",
                             Odx.Details(Check(dictionary, string.Format(response, "<TABLE-ROW-REF ID-REF=\"ROW1\"/>")), "Asam087"));
             Assert.Empty(Odx.Details(Check(dictionary, string.Format(response, "<TABLE-REF ID-REF=\"T\"/>")), "Asam087"));
@@ -221,8 +215,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam089()
         {
-            string tableKey = Param("TABLE-KEY", "TK", "<BYTE-POSITION>0</BYTE-POSITION><TABLE-REF ID-REF=\"T\"/>", "TK9");
-            string tableStruct = Param("TABLE-STRUCT", "TS", "<BYTE-POSITION>1</BYTE-POSITION><TABLE-KEY-REF ID-REF=\"TK9\"/>");
+            string tableKey = Odx.Param("TABLE-KEY", "TK", "<BYTE-POSITION>0</BYTE-POSITION><TABLE-REF ID-REF=\"T\"/>", "TK9");
+            string tableStruct = Odx.Param("TABLE-STRUCT", "TS", "<BYTE-POSITION>1</BYTE-POSITION><TABLE-KEY-REF ID-REF=\"TK9\"/>");
             Assert.Contains("The TABLE-STRUCT 'TS' references no TABLE-KEY within the same REQUEST.",
                             Odx.Details(CheckRequest(tableStruct, tableKey), "Asam089"));
             Assert.Empty(Odx.Details(CheckRequest(tableKey + tableStruct), "Asam089"));
@@ -231,8 +225,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam090()
         {
-            string tableEntry = Param("TABLE-ENTRY", "TE", "<TARGET>KEY</TARGET><TABLE-ROW-REF ID-REF=\"R\"/>");
-            string value = Param("VALUE", "V", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"S\"/>");
+            string tableEntry = Odx.Param("TABLE-ENTRY", "TE", "<TARGET>KEY</TARGET><TABLE-ROW-REF ID-REF=\"R\"/>");
+            string value = Odx.Param("VALUE", "V", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"S\"/>");
             Assert.Contains("VALUE element references the STRUCTURE 'S' containing a TABLE-ENTRY",
                             Odx.Details(CheckRequest(value, tableEntry), "Asam090"));
             Assert.Empty(Odx.Details(CheckRequest(value), "Asam090"));

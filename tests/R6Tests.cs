@@ -18,22 +18,16 @@ namespace Vector.ODX201AsamRuleSet.Tests
                    + "</DATA-OBJECT-PROPS>" + more + "</DIAG-DATA-DICTIONARY-SPEC>";
         }
 
-        /// <summary>A PARAM of that xsi:type and SHORT-NAME with the given content.</summary>
-        private static string Param(string type, string name, string content)
-        {
-            return "<PARAM xsi:type=\"" + type + "\"><SHORT-NAME>" + name + "</SHORT-NAME>" + content + "</PARAM>";
-        }
-
         /// <summary>A CODED-CONST of 8 bits at that BYTE-POSITION.</summary>
         private static string Coded(string name, int bytePosition)
         {
-            return Param("CODED-CONST", name, "<BYTE-POSITION>" + bytePosition + "</BYTE-POSITION><CODED-VALUE>34</CODED-VALUE>" + Coded8);
+            return Odx.Param("CODED-CONST", name, "<BYTE-POSITION>" + bytePosition + "</BYTE-POSITION><CODED-VALUE>34</CODED-VALUE>" + Coded8);
         }
 
         /// <summary>A VALUE at that BYTE-POSITION with a DOP-REF.</summary>
         private static string Value(string name, int bytePosition, string dop)
         {
-            return Param("VALUE", name, "<BYTE-POSITION>" + bytePosition + "</BYTE-POSITION><DOP-REF ID-REF=\"" + dop + "\"/>");
+            return Odx.Param("VALUE", name, "<BYTE-POSITION>" + bytePosition + "</BYTE-POSITION><DOP-REF ID-REF=\"" + dop + "\"/>");
         }
 
         /// <summary>PDUs of one kind (REQUEST, POS-RESPONSE, NEG-RESPONSE) in their wrapper: SHORT-NAME (and ID), PARAMS, SHORT-NAME, PARAMS...</summary>
@@ -97,7 +91,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         public void Asam007()
         {
             string layer = Dops() + "<DIAG-COMMS>" + Service("DS", "", "RQ", "PR") + "</DIAG-COMMS>" + Pdus("REQUEST", "RQ", Coded("SID", 0) + Value("Id", 1, "D16"))
-                           + Pdus("POS-RESPONSE", "PR", Coded("SID", 0) + Param("MATCHING-REQUEST-PARAM", "Echo",
+                           + Pdus("POS-RESPONSE", "PR", Coded("SID", 0) + Odx.Param("MATCHING-REQUEST-PARAM", "Echo",
                                  "<BYTE-POSITION>1</BYTE-POSITION><REQUEST-BYTE-POS>{0}</REQUEST-BYTE-POS><BYTE-LENGTH>2</BYTE-LENGTH>"));
             Assert.Equal(new[] { "MATCHING-REQUEST-PARAM's 'Echo' REQUEST-BYTE-POS (= 2) added to BYTE-LENGTH (= 2) is not less than or equal to the REQUEST's 'RQ' bytelength (= 3)." },
                          Details("Asam007", string.Format(layer, 2)));
@@ -111,7 +105,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
                          + "<BIT-POSITION>{0}</BIT-POSITION><DATA-OBJECT-PROP-REF ID-REF=\"D8\"/></SWITCH-KEY></MUX></MUXS><DYNAMIC-LENGTH-FIELDS>"
                          + "<DYNAMIC-LENGTH-FIELD ID=\"F\"><SHORT-NAME>F</SHORT-NAME><OFFSET>1</OFFSET><DETERMINE-NUMBER-OF-ITEMS><BYTE-POSITION>0</BYTE-POSITION>"
                          + "<BIT-POSITION>{0}</BIT-POSITION><DATA-OBJECT-PROP-REF ID-REF=\"D8\"/></DETERMINE-NUMBER-OF-ITEMS></DYNAMIC-LENGTH-FIELD></DYNAMIC-LENGTH-FIELDS>";
-            string request = Pdus("REQUEST", "RQ", Param("VALUE", "P", "<BYTE-POSITION>0</BYTE-POSITION><BIT-POSITION>{0}</BIT-POSITION><DOP-REF ID-REF=\"D8\"/>"));
+            string request = Pdus("REQUEST", "RQ", Odx.Param("VALUE", "P", "<BYTE-POSITION>0</BYTE-POSITION><BIT-POSITION>{0}</BIT-POSITION><DOP-REF ID-REF=\"D8\"/>"));
             Assert.Equal(new[] { "BITPOSITION is 8", "BITPOSITION is 8", "BITPOSITION is 8" }, Details("Asam010", string.Format(Dops(mux) + request, 8)));
             Assert.Empty(Details("Asam010", string.Format(Dops(mux) + request, 7)));
         }
@@ -224,7 +218,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         /// <summary>A REQUEST "Req1" with a CODED-CONST "SID" and a PARAM of that xsi:type named "Echo".</summary>
         private static string RequestWith(string type)
         {
-            return Dops() + Pdus("REQUEST", "Req1", Coded("SID", 0) + Param(type, "Echo", "<BYTE-POSITION>1</BYTE-POSITION><REQUEST-BYTE-POS>0</REQUEST-BYTE-POS>"
+            return Dops() + Pdus("REQUEST", "Req1", Coded("SID", 0) + Odx.Param(type, "Echo", "<BYTE-POSITION>1</BYTE-POSITION><REQUEST-BYTE-POS>0</REQUEST-BYTE-POS>"
                                                                               + "<BYTE-LENGTH>1</BYTE-LENGTH><DOP-REF ID-REF=\"D8\"/>"));
         }
 
@@ -239,11 +233,11 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam108B_TableRowsAndReferences()
         {
-            string dops = "<STRUCTURES><STRUCTURE ID=\"S\"><SHORT-NAME>S</SHORT-NAME><PARAMS>" + Param("DYNAMIC", "Dyn", "") + "</PARAMS></STRUCTURE></STRUCTURES>"
+            string dops = "<STRUCTURES><STRUCTURE ID=\"S\"><SHORT-NAME>S</SHORT-NAME><PARAMS>" + Odx.Param("DYNAMIC", "Dyn", "") + "</PARAMS></STRUCTURE></STRUCTURES>"
                           + "<TABLES><TABLE ID=\"T\"><SHORT-NAME>T</SHORT-NAME><KEY-DOP-REF ID-REF=\"D8\"/><TABLE-ROW ID=\"TR\"><SHORT-NAME>TR</SHORT-NAME>"
                           + "<KEY>1</KEY><STRUCTURE-REF ID-REF=\"S\"/></TABLE-ROW></TABLE></TABLES>";
-            string request = Pdus("REQUEST", "RQ", Param("TABLE-KEY", "TK", "<BYTE-POSITION>0</BYTE-POSITION><TABLE-REF ID-REF=\"T\"/>")
-                                                   + Param("PHYS-CONST", "PC", "<PHYS-CONSTANT-VALUE>1</PHYS-CONSTANT-VALUE><DOP-REF ID-REF=\"S\"/>"));
+            string request = Pdus("REQUEST", "RQ", Odx.Param("TABLE-KEY", "TK", "<BYTE-POSITION>0</BYTE-POSITION><TABLE-REF ID-REF=\"T\"/>")
+                                                   + Odx.Param("PHYS-CONST", "PC", "<PHYS-CONSTANT-VALUE>1</PHYS-CONSTANT-VALUE><DOP-REF ID-REF=\"S\"/>"));
             Assert.Equal(new[] { "PARAM 'Dyn' of type DYNAMIC in TABLE-ROW 'TR' in REQUEST 'RQ' is not allowed",
                                  "PARAM 'PC' of type PHYS-CONST in REQUEST 'RQ' has invalid reference to a STRUCTURE" },
                          Details("Asam108B", Dops(dops) + request));
@@ -254,7 +248,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             string envData = "<ENV-DATA-DESCS><ENV-DATA-DESC ID=\"ED\"><SHORT-NAME>ED</SHORT-NAME><PARAM-SNREF SHORT-NAME=\"V\"/><ENV-DATAS>"
                              + "<ENV-DATA-REF ID-REF=\"E\"/></ENV-DATAS></ENV-DATA-DESC></ENV-DATA-DESCS><ENV-DATAS><ENV-DATA ID=\"E\"><SHORT-NAME>E</SHORT-NAME>"
-                             + "<PARAMS>" + Param("NRC-CONST", "Nrc", "") + "</PARAMS></ENV-DATA></ENV-DATAS>";
+                             + "<PARAMS>" + Odx.Param("NRC-CONST", "Nrc", "") + "</PARAMS></ENV-DATA></ENV-DATAS>";
             string response = Pdus("POS-RESPONSE", "PR", Value("V", 0, "D8") + Value("Env", 1, "ED"));
             Assert.Equal(new[] { "PARAM 'Nrc' of type NRC-CONST in POS-RESPONSE 'PR' is not allowed" }, Details("Asam108B", Dops(envData) + response));
         }
@@ -305,7 +299,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam118()
         {
-            string reserved = Pdus("REQUEST", "RQ", Param("RESERVED", "Res1", "<BYTE-POSITION>0</BYTE-POSITION><BIT-LENGTH>8</BIT-LENGTH>{0}"));
+            string reserved = Pdus("REQUEST", "RQ", Odx.Param("RESERVED", "Res1", "<BYTE-POSITION>0</BYTE-POSITION><BIT-LENGTH>8</BIT-LENGTH>{0}"));
             Assert.Equal(new[] { "PARAM 'Res1' of type RESERVED has specified DIAG-CODED-TYPE but no CODED-VALUE" }, Details("Asam118", string.Format(reserved, Coded8)));
             Assert.Equal(new[] { "PARAM 'Res1' of type RESERVED has specified CODED-VALUE but no DIAG-CODED-TYPE" },
                          Details("Asam118", string.Format(reserved, "<CODED-VALUE>0</CODED-VALUE>")));
