@@ -19,6 +19,9 @@ namespace Vector.ODX201AsamRuleSet.Tests
     {
         public const string Xsi = "xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"";
 
+        /// <summary>An 8-bit A_UINT32 DIAG-CODED-TYPE of STANDARD-LENGTH-TYPE.</summary>
+        public const string Coded8 = "<DIAG-CODED-TYPE xsi:type=\"STANDARD-LENGTH-TYPE\" BASE-DATA-TYPE=\"A_UINT32\"><BIT-LENGTH>8</BIT-LENGTH></DIAG-CODED-TYPE>";
+
         /// <summary>A DIAG-LAYER-CONTAINER document "DLC" around the given layers.</summary>
         public static string Container(string layers)
         {

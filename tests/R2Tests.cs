@@ -44,7 +44,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         /// <summary>A base variant with one DOP "DOP" of that PHYSICAL-TYPE and a REQUEST holding the given PARAM.</summary>
         private static List<string> ParamDetails(string ruleId, string param, string physicalType)
         {
-            string dop = Dop("DOP", Coded("STANDARD-LENGTH-TYPE", "A_UINT32", "<BIT-LENGTH>8</BIT-LENGTH>") + physicalType);
+            string dop = Dop("DOP", Odx.Coded8 + physicalType);
             string request = "<REQUESTS><REQUEST ID=\"RQ\"><SHORT-NAME>RQ</SHORT-NAME><PARAMS>" + param + "</PARAMS></REQUEST></REQUESTS>";
             return Odx.Details(Odx.Check(Spec("<DATA-OBJECT-PROPS>" + dop + "</DATA-OBJECT-PROPS>", request)), ruleId);
         }
@@ -144,8 +144,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
             string key = "<DATA-OBJECT-PROPS>" + Dop("DOP_Key", "{0}") + "</DATA-OBJECT-PROPS>";
             string minMax = Coded("MIN-MAX-LENGTH-TYPE", "A_BYTEFIELD", "<MAX-LENGTH>2</MAX-LENGTH><MIN-LENGTH>1</MIN-LENGTH>", " TERMINATION=\"END-OF-PDU\"");
             Assert.Contains("SWITCH-KEY of a DATA-OBJECT-PROP is 'MIN-MAX-LENGTH-TYPE'", Odx.Details(Odx.Check(Spec(string.Format(key, minMax) + mux)), "Asam044"));
-            string standard = Coded("STANDARD-LENGTH-TYPE", "A_UINT32", "<BIT-LENGTH>8</BIT-LENGTH>");
-            Assert.Empty(Odx.Details(Odx.Check(Spec(string.Format(key, standard) + mux)), "Asam044"));
+            Assert.Empty(Odx.Details(Odx.Check(Spec(string.Format(key, Odx.Coded8) + mux)), "Asam044"));
         }
 
         [Fact]
@@ -163,14 +162,13 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam059()
         {
-            string uint32 = Coded("STANDARD-LENGTH-TYPE", "A_UINT32", "<BIT-LENGTH>8</BIT-LENGTH>");
             Assert.Contains("DIAG-CODED-TYPE / BASE-DATA-TYPE is 'A_UINT32' but PHYSICAL-TYPE / BASE-DATA-TYPE is 'A_FLOAT64'",
-                            DopDetails("Asam059", Dop("D", Compu("IDENTICAL") + uint32 + Physical("A_FLOAT64"))));
+                            DopDetails("Asam059", Dop("D", Compu("IDENTICAL") + Odx.Coded8 + Physical("A_FLOAT64"))));
             // A string is A_UNICODE2STRING on the physical side: A_ASCIISTRING is no ODX 2.0.1 PHYSICAL-TYPE data type.
             string ascii = Coded("STANDARD-LENGTH-TYPE", "A_ASCIISTRING", "<BIT-LENGTH>32</BIT-LENGTH>");
             Assert.Contains("DIAG-CODED-TYPE / BASE-DATA-TYPE is 'A_ASCIISTRING' but PHYSICAL-TYPE / BASE-DATA-TYPE is 'A_ASCIISTRING'",
                             DopDetails("Asam059", Dop("D", Compu("IDENTICAL") + ascii + Physical("A_ASCIISTRING"))));
-            Assert.Empty(DopDetails("Asam059", Dop("D", Compu("IDENTICAL") + uint32 + Physical("A_UINT32")),
+            Assert.Empty(DopDetails("Asam059", Dop("D", Compu("IDENTICAL") + Odx.Coded8 + Physical("A_UINT32")),
                                     Dop("E", Compu("IDENTICAL") + ascii + Physical("A_UNICODE2STRING"))));
         }
 
@@ -180,16 +178,14 @@ namespace Vector.ODX201AsamRuleSet.Tests
             string bytefield = Coded("STANDARD-LENGTH-TYPE", "A_BYTEFIELD", "<BIT-LENGTH>8</BIT-LENGTH>");
             Assert.Equal(new[] { "DIAG-CODED-TYPE / BASE-DATA-TYPE is 'A_BYTEFIELD'", "PHYSICAL-TYPE / BASE-DATA-TYPE is 'A_UNICODE2STRING'" },
                          DopDetails("Asam060", Dop("D", Compu("LINEAR") + bytefield + Physical("A_UNICODE2STRING"))));
-            string uint32 = Coded("STANDARD-LENGTH-TYPE", "A_UINT32", "<BIT-LENGTH>8</BIT-LENGTH>");
-            Assert.Empty(DopDetails("Asam060", Dop("D", Compu("SCALE-LINEAR") + uint32 + Physical("A_FLOAT64"))));
+            Assert.Empty(DopDetails("Asam060", Dop("D", Compu("SCALE-LINEAR") + Odx.Coded8 + Physical("A_FLOAT64"))));
         }
 
         [Fact]
         public void Asam061()
         {
-            string uint32 = Coded("STANDARD-LENGTH-TYPE", "A_UINT32", "<BIT-LENGTH>8</BIT-LENGTH>");
-            Assert.Contains("PHYSICAL-TYPE / BASE-DATA-TYPE is 'A_UINT32'", DopDetails("Asam061", Dop("D", Compu("TEXTTABLE") + uint32 + Physical("A_UINT32"))));
-            Assert.Empty(DopDetails("Asam061", Dop("D", Compu("TEXTTABLE") + uint32 + Physical("A_UNICODE2STRING"))));
+            Assert.Contains("PHYSICAL-TYPE / BASE-DATA-TYPE is 'A_UINT32'", DopDetails("Asam061", Dop("D", Compu("TEXTTABLE") + Odx.Coded8 + Physical("A_UINT32"))));
+            Assert.Empty(DopDetails("Asam061", Dop("D", Compu("TEXTTABLE") + Odx.Coded8 + Physical("A_UNICODE2STRING"))));
         }
 
         [Fact]
@@ -197,8 +193,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             string unit = "<UNIT-SPEC><UNITS><UNIT ID=\"km_h\"><SHORT-NAME>km_h</SHORT-NAME><DISPLAY-NAME>km/h</DISPLAY-NAME>"
                           + "<FACTOR-SI-TO-UNIT>3.6</FACTOR-SI-TO-UNIT></UNIT></UNITS></UNIT-SPEC>";
-            string dop = "<DATA-OBJECT-PROPS>" + Dop("DOP_Name", Compu("IDENTICAL") + Coded("STANDARD-LENGTH-TYPE", "A_UINT32", "<BIT-LENGTH>8</BIT-LENGTH>")
-                                                    + "{0}<UNIT-REF ID-REF=\"km_h\"/>") + "</DATA-OBJECT-PROPS>";
+            string dop = "<DATA-OBJECT-PROPS>" + Dop("DOP_Name", Compu("IDENTICAL") + Odx.Coded8 + "{0}<UNIT-REF ID-REF=\"km_h\"/>") + "</DATA-OBJECT-PROPS>";
             Assert.Contains("The BASE-DATA-TYPE of the DATA-OBJECT-PROP 'DOP_Name' is not numeric.",
                             Odx.Details(Odx.Check(Spec(string.Format(dop, Physical("A_UNICODE2STRING")) + unit)), "Asam112"));
             Assert.Empty(Odx.Details(Odx.Check(Spec(string.Format(dop, Physical("A_FLOAT32")) + unit)), "Asam112"));

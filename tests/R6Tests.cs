@@ -6,8 +6,6 @@ namespace Vector.ODX201AsamRuleSet.Tests
 {
     public class R6Tests
     {
-        private const string Coded8 = "<DIAG-CODED-TYPE xsi:type=\"STANDARD-LENGTH-TYPE\" BASE-DATA-TYPE=\"A_UINT32\"><BIT-LENGTH>8</BIT-LENGTH></DIAG-CODED-TYPE>";
-
         /// <summary>A DIAG-DATA-DICTIONARY-SPEC with DATA-OBJECT-PROPs "D8" and "D16" (8 and 16 bits), then the given content.</summary>
         private static string Dops(string more = "")
         {
@@ -21,7 +19,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         /// <summary>A CODED-CONST of 8 bits at that BYTE-POSITION.</summary>
         private static string Coded(string name, int bytePosition)
         {
-            return Odx.Param("CODED-CONST", name, "<BYTE-POSITION>" + bytePosition + "</BYTE-POSITION><CODED-VALUE>34</CODED-VALUE>" + Coded8);
+            return Odx.Param("CODED-CONST", name, "<BYTE-POSITION>" + bytePosition + "</BYTE-POSITION><CODED-VALUE>34</CODED-VALUE>" + Odx.Coded8);
         }
 
         /// <summary>A VALUE at that BYTE-POSITION with a DOP-REF.</summary>
@@ -300,10 +298,10 @@ namespace Vector.ODX201AsamRuleSet.Tests
         public void Asam118()
         {
             string reserved = Pdus("REQUEST", "RQ", Odx.Param("RESERVED", "Res1", "<BYTE-POSITION>0</BYTE-POSITION><BIT-LENGTH>8</BIT-LENGTH>{0}"));
-            Assert.Equal(new[] { "PARAM 'Res1' of type RESERVED has specified DIAG-CODED-TYPE but no CODED-VALUE" }, Details("Asam118", string.Format(reserved, Coded8)));
+            Assert.Equal(new[] { "PARAM 'Res1' of type RESERVED has specified DIAG-CODED-TYPE but no CODED-VALUE" }, Details("Asam118", string.Format(reserved, Odx.Coded8)));
             Assert.Equal(new[] { "PARAM 'Res1' of type RESERVED has specified CODED-VALUE but no DIAG-CODED-TYPE" },
                          Details("Asam118", string.Format(reserved, "<CODED-VALUE>0</CODED-VALUE>")));
-            Assert.Empty(Details("Asam118", string.Format(reserved, "<CODED-VALUE>0</CODED-VALUE>" + Coded8)));
+            Assert.Empty(Details("Asam118", string.Format(reserved, "<CODED-VALUE>0</CODED-VALUE>" + Odx.Coded8)));
         }
 
         [Fact]
