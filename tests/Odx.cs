@@ -35,6 +35,12 @@ namespace Vector.ODX201AsamRuleSet.Tests
             return Container("<BASE-VARIANTS><BASE-VARIANT ID=\"BV\"><SHORT-NAME>BV</SHORT-NAME>" + content + "</BASE-VARIANT></BASE-VARIANTS>");
         }
 
+        /// <summary>A base variant whose DIAG-DATA-DICTIONARY-SPEC holds the given content, followed by more layer content.</summary>
+        public static string Spec(string content, string more = "")
+        {
+            return BaseVariant("<DIAG-DATA-DICTIONARY-SPEC>" + content + "</DIAG-DATA-DICTIONARY-SPEC>" + more);
+        }
+
         /// <summary>A PARAM of that xsi:type and SHORT-NAME (and ID, if given) with the given content.</summary>
         public static string Param(string type, string name, string content, string id = null)
         {

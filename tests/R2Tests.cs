@@ -8,12 +8,6 @@ namespace Vector.ODX201AsamRuleSet.Tests
 {
     public class R2Tests
     {
-        /// <summary>A base variant whose DIAG-DATA-DICTIONARY-SPEC holds the given content, followed by more layer content.</summary>
-        private static string Spec(string content, string more = "")
-        {
-            return Odx.BaseVariant("<DIAG-DATA-DICTIONARY-SPEC>" + content + "</DIAG-DATA-DICTIONARY-SPEC>" + more);
-        }
-
         /// <summary>A DATA-OBJECT-PROP with the given ID (also its SHORT-NAME) and content.</summary>
         private static string Dop(string id, string content)
         {
@@ -23,7 +17,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         /// <summary>The issue details of one rule for a base variant holding these DATA-OBJECT-PROPs.</summary>
         private static List<string> DopDetails(string ruleId, params string[] dops)
         {
-            return Odx.Details(Odx.Check(Spec("<DATA-OBJECT-PROPS>" + string.Concat(dops) + "</DATA-OBJECT-PROPS>")), ruleId);
+            return Odx.Details(Odx.Check(Odx.Spec("<DATA-OBJECT-PROPS>" + string.Concat(dops) + "</DATA-OBJECT-PROPS>")), ruleId);
         }
 
         private static string Coded(string kind, string baseDataType, string content = "", string attributes = "")
@@ -46,7 +40,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             string dop = Dop("DOP", Odx.Coded8 + physicalType);
             string request = "<REQUESTS><REQUEST ID=\"RQ\"><SHORT-NAME>RQ</SHORT-NAME><PARAMS>" + param + "</PARAMS></REQUEST></REQUESTS>";
-            return Odx.Details(Odx.Check(Spec("<DATA-OBJECT-PROPS>" + dop + "</DATA-OBJECT-PROPS>", request)), ruleId);
+            return Odx.Details(Odx.Check(Odx.Spec("<DATA-OBJECT-PROPS>" + dop + "</DATA-OBJECT-PROPS>", request)), ruleId);
         }
 
         [Fact]
@@ -112,10 +106,10 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             string dtcDop = "<DTC-DOPS><DTC-DOP ID=\"DTCs\"><SHORT-NAME>DTCs</SHORT-NAME>" + Coded("STANDARD-LENGTH-TYPE", "A_UINT32", "<BIT-LENGTH>24</BIT-LENGTH>")
                             + "{0}" + Compu("IDENTICAL") + "<DTCS/></DTC-DOP></DTC-DOPS>";
-            Issue issue = Assert.Single(Odx.Check(Spec(string.Format(dtcDop, Physical("A_UNICODE2STRING")))), found => found.Id == "Asam038");
+            Issue issue = Assert.Single(Odx.Check(Odx.Spec(string.Format(dtcDop, Physical("A_UNICODE2STRING")))), found => found.Id == "Asam038");
             Assert.Equal("DTC-DOP/PHYSICAL-TYPE/@BASE-DATA-TYPE is A_UNICODE2STRING", issue.Details);
             Assert.EndsWith("/DTC-DOP[SHORT-NAME='DTCs']/PHYSICAL-TYPE", issue.XPath);
-            Assert.Empty(Odx.Details(Odx.Check(Spec(string.Format(dtcDop, Physical("A_UINT32")))), "Asam038"));
+            Assert.Empty(Odx.Details(Odx.Check(Odx.Spec(string.Format(dtcDop, Physical("A_UINT32")))), "Asam038"));
         }
 
         [Fact]
@@ -143,8 +137,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
                          + "<DATA-OBJECT-PROP-REF ID-REF=\"DOP_Key\"/></SWITCH-KEY><CASES/></MUX></MUXS>";
             string key = "<DATA-OBJECT-PROPS>" + Dop("DOP_Key", "{0}") + "</DATA-OBJECT-PROPS>";
             string minMax = Coded("MIN-MAX-LENGTH-TYPE", "A_BYTEFIELD", "<MAX-LENGTH>2</MAX-LENGTH><MIN-LENGTH>1</MIN-LENGTH>", " TERMINATION=\"END-OF-PDU\"");
-            Assert.Contains("SWITCH-KEY of a DATA-OBJECT-PROP is 'MIN-MAX-LENGTH-TYPE'", Odx.Details(Odx.Check(Spec(string.Format(key, minMax) + mux)), "Asam044"));
-            Assert.Empty(Odx.Details(Odx.Check(Spec(string.Format(key, Odx.Coded8) + mux)), "Asam044"));
+            Assert.Contains("SWITCH-KEY of a DATA-OBJECT-PROP is 'MIN-MAX-LENGTH-TYPE'", Odx.Details(Odx.Check(Odx.Spec(string.Format(key, minMax) + mux)), "Asam044"));
+            Assert.Empty(Odx.Details(Odx.Check(Odx.Spec(string.Format(key, Odx.Coded8) + mux)), "Asam044"));
         }
 
         [Fact]
@@ -153,10 +147,10 @@ namespace Vector.ODX201AsamRuleSet.Tests
             string unit = "<UNIT-SPEC><UNITS><UNIT ID=\"km\"><SHORT-NAME>km</SHORT-NAME><DISPLAY-NAME>km</DISPLAY-NAME>{0}</UNIT></UNITS></UNIT-SPEC>";
             string dimension = "<PHYSICAL-DIMENSION-REF ID-REF=\"PD_length\"/>";
             Assert.Equal(new[] { "OFFSET-SI-TO-UNIT is missing" },
-                         Odx.Details(Odx.Check(Spec(string.Format(unit, "<FACTOR-SI-TO-UNIT>1000</FACTOR-SI-TO-UNIT>" + dimension))), "Asam054"));
+                         Odx.Details(Odx.Check(Odx.Spec(string.Format(unit, "<FACTOR-SI-TO-UNIT>1000</FACTOR-SI-TO-UNIT>" + dimension))), "Asam054"));
             Assert.Equal(new[] { "PHYSICAL-DIMENSION-REF and FACTOR-SI-TO-UNIT is missing" },
-                         Odx.Details(Odx.Check(Spec(string.Format(unit, "<OFFSET-SI-TO-UNIT>0</OFFSET-SI-TO-UNIT>"))), "Asam054"));
-            Assert.Empty(Odx.Details(Odx.Check(Spec(string.Format(unit, "<FACTOR-SI-TO-UNIT>1000</FACTOR-SI-TO-UNIT><OFFSET-SI-TO-UNIT>0</OFFSET-SI-TO-UNIT>" + dimension))), "Asam054"));
+                         Odx.Details(Odx.Check(Odx.Spec(string.Format(unit, "<OFFSET-SI-TO-UNIT>0</OFFSET-SI-TO-UNIT>"))), "Asam054"));
+            Assert.Empty(Odx.Details(Odx.Check(Odx.Spec(string.Format(unit, "<FACTOR-SI-TO-UNIT>1000</FACTOR-SI-TO-UNIT><OFFSET-SI-TO-UNIT>0</OFFSET-SI-TO-UNIT>" + dimension))), "Asam054"));
         }
 
         [Fact]
@@ -195,8 +189,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
                           + "<FACTOR-SI-TO-UNIT>3.6</FACTOR-SI-TO-UNIT></UNIT></UNITS></UNIT-SPEC>";
             string dop = "<DATA-OBJECT-PROPS>" + Dop("DOP_Name", Compu("IDENTICAL") + Odx.Coded8 + "{0}<UNIT-REF ID-REF=\"km_h\"/>") + "</DATA-OBJECT-PROPS>";
             Assert.Contains("The BASE-DATA-TYPE of the DATA-OBJECT-PROP 'DOP_Name' is not numeric.",
-                            Odx.Details(Odx.Check(Spec(string.Format(dop, Physical("A_UNICODE2STRING")) + unit)), "Asam112"));
-            Assert.Empty(Odx.Details(Odx.Check(Spec(string.Format(dop, Physical("A_FLOAT32")) + unit)), "Asam112"));
+                            Odx.Details(Odx.Check(Odx.Spec(string.Format(dop, Physical("A_UNICODE2STRING")) + unit)), "Asam112"));
+            Assert.Empty(Odx.Details(Odx.Check(Odx.Spec(string.Format(dop, Physical("A_FLOAT32")) + unit)), "Asam112"));
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         /// <summary>Checks a BASE-VARIANT "BV" whose DIAG-DATA-DICTIONARY-SPEC holds dataDictionary, followed by rest.</summary>
         private static IList<Issue> Check(string dataDictionary, string rest = "")
         {
-            return Odx.Check(Odx.BaseVariant("<DIAG-DATA-DICTIONARY-SPEC>" + dataDictionary + "</DIAG-DATA-DICTIONARY-SPEC>" + rest));
+            return Odx.Check(Odx.Spec(dataDictionary, rest));
         }
 
         /// <summary>DATA-OBJECT-PROPS with one DOP of that physical BASE-DATA-TYPE.</summary>
