@@ -48,6 +48,13 @@ namespace Vector.ODX201AsamRuleSet.Tests
                    + content + "</PARAM>";
         }
 
+        /// <summary>STRUCTURES with one STRUCTURE (ID and SHORT-NAME the id) of these PARAMs.</summary>
+        public static string Structures(string id, string parameters, string attributes = "")
+        {
+            return "<STRUCTURES><STRUCTURE ID=\"" + id + "\"" + attributes + "><SHORT-NAME>" + id + "</SHORT-NAME><PARAMS>" + parameters
+                   + "</PARAMS></STRUCTURE></STRUCTURES>";
+        }
+
         /// <summary>Checks the documents with every rule of the ASAM rule set.</summary>
         public static IList<Issue> Check(params string[] documents)
         {

@@ -35,12 +35,6 @@ namespace Vector.ODX201AsamRuleSet.Tests
             return "<CASE><SHORT-NAME>" + name + "</SHORT-NAME>" + structureRef + "<LOWER-LIMIT>" + lower + "</LOWER-LIMIT><UPPER-LIMIT>" + upper + "</UPPER-LIMIT></CASE>";
         }
 
-        private static string Structures(string id, string parameters, string attributes = "")
-        {
-            return "<STRUCTURES><STRUCTURE ID=\"" + id + "\"" + attributes + "><SHORT-NAME>" + id + "</SHORT-NAME><PARAMS>" + parameters
-                   + "</PARAMS></STRUCTURE></STRUCTURES>";
-        }
-
         private static string Table(string name, string content, string attributes = "")
         {
             return "<TABLE ID=\"" + name + "\"" + attributes + "><SHORT-NAME>" + name + "</SHORT-NAME>" + content + "</TABLE>";
@@ -104,7 +98,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
                                 + Odx.Param("VALUE", "Env", "<BYTE-POSITION>2</BYTE-POSITION><DOP-REF ID-REF=\"" + envDop + "\"/>");
             if (inStructure)
             {
-                dictionary += Structures("S", parameters) + "<END-OF-PDU-FIELDS><END-OF-PDU-FIELD ID=\"R\"><SHORT-NAME>R</SHORT-NAME>"
+                dictionary += Odx.Structures("S", parameters) + "<END-OF-PDU-FIELDS><END-OF-PDU-FIELD ID=\"R\"><SHORT-NAME>R</SHORT-NAME>"
                               + "<BASIC-STRUCTURE-REF ID-REF=\"S\"/></END-OF-PDU-FIELD></END-OF-PDU-FIELDS>";
                 parameters = Odx.Param("VALUE", "Records", "<BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"R\"/>");
             }
@@ -161,7 +155,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         /// <summary>A REQUEST "RQ" with the given PARAMS, after STRUCTURE "S" (holding structureParams) and DOP "D".</summary>
         private static IList<Issue> CheckRequest(string parameters, string structureParams = "")
         {
-            return Check(Dops("D", "A_UINT32") + Structures("S", structureParams),
+            return Check(Dops("D", "A_UINT32") + Odx.Structures("S", structureParams),
                          "<REQUESTS><REQUEST ID=\"RQ\"><SHORT-NAME>RQ</SHORT-NAME><PARAMS>" + parameters + "</PARAMS></REQUEST></REQUESTS>");
         }
 
@@ -273,7 +267,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam129()
         {
-            string dictionary = Structures("S1", "", "{0}") + Dops("D", "A_UINT32")
+            string dictionary = Odx.Structures("S1", "", "{0}") + Dops("D", "A_UINT32")
                                 + Mux("<CASES>" + Case("C1", "1", "1", "<STRUCTURE-REF ID-REF=\"S1\"/>") + "</CASES>");
             Assert.Contains("The referenced STRUCTUREs 'S1' in CASE 'C1' of MUX 'M' IS-VISIBLE attribute is not set to false",
                             Odx.Details(Check(string.Format(dictionary, "")), "Asam129"));

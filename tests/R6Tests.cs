@@ -123,7 +123,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "By IN-PARAM-IF referenced parameter 'Foo' does not exist in the DIAG-SERVICE's 'ReadX' REQUEST" },
                          Details("Asam022", DiagVariable(string.Format(relation, "Foo"))));
             Assert.Empty(Details("Asam022", DiagVariable(string.Format(relation, "SID"))));
-            string structure = Dops("<STRUCTURES><STRUCTURE ID=\"S\"><SHORT-NAME>S</SHORT-NAME><PARAMS>" + Value("Foo", 0, "D8") + "</PARAMS></STRUCTURE></STRUCTURES>");
+            string structure = Dops(Odx.Structures("S", Value("Foo", 0, "D8")));
             Assert.Empty(Details("Asam022", structure + DiagVariable(string.Format(relation, "Foo"), Value("Rec", 1, "S"))));
         }
 
@@ -231,7 +231,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         [Fact]
         public void Asam108B_TableRowsAndReferences()
         {
-            string dops = "<STRUCTURES><STRUCTURE ID=\"S\"><SHORT-NAME>S</SHORT-NAME><PARAMS>" + Odx.Param("DYNAMIC", "Dyn", "") + "</PARAMS></STRUCTURE></STRUCTURES>"
+            string dops = Odx.Structures("S", Odx.Param("DYNAMIC", "Dyn", ""))
                           + "<TABLES><TABLE ID=\"T\"><SHORT-NAME>T</SHORT-NAME><KEY-DOP-REF ID-REF=\"D8\"/><TABLE-ROW ID=\"TR\"><SHORT-NAME>TR</SHORT-NAME>"
                           + "<KEY>1</KEY><STRUCTURE-REF ID-REF=\"S\"/></TABLE-ROW></TABLE></TABLES>";
             string request = Pdus("REQUEST", "RQ", Odx.Param("TABLE-KEY", "TK", "<BYTE-POSITION>0</BYTE-POSITION><TABLE-REF ID-REF=\"T\"/>")
@@ -266,8 +266,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "Referenced parameter 'VIN' does not exist in at least one of the DIAG-SERVICE's 'ReadVIN' POS-RESPONSEs" },
                          Odx.Details(Odx.Check(Matching("", Coded("SID", 0), Coded("SID", 0))), "Asam110"));
             Assert.Empty(Odx.Details(Odx.Check(Matching("", Coded("SID", 0) + Value("VIN", 1, "D16"), Coded("SID", 0))), "Asam110"));
-            string structure = "<STRUCTURES><STRUCTURE ID=\"S\"><SHORT-NAME>S</SHORT-NAME><PARAMS>" + Value("VIN", 0, "D16") + "</PARAMS></STRUCTURE></STRUCTURES>";
-            Assert.Empty(Odx.Details(Odx.Check(Matching("", Value("Rec", 1, "S"), Coded("SID", 0), structure)), "Asam110"));
+            Assert.Empty(Odx.Details(Odx.Check(Matching("", Value("Rec", 1, "S"), Coded("SID", 0), Odx.Structures("S", Value("VIN", 0, "D16")))), "Asam110"));
         }
 
         [Fact]
