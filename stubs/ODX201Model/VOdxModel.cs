@@ -26,11 +26,6 @@ namespace Vector.ODXToolset.ODX201Model
         private readonly Dictionary<string, List<VOdxlink>> linksById = new Dictionary<string, List<VOdxlink>>();
         private readonly List<VOdx> roots = new List<VOdx>();
 
-        public IList<VOdx> Roots
-        {
-            get { return roots; }
-        }
-
         public static VOdxModel Load(IEnumerable<string> fileNames)
         {
             VOdxModel model = new VOdxModel();

@@ -68,14 +68,9 @@ namespace Vector.ODX201Rules
             Level = level;
             Id = id;
             Message = message;
-            Description = description;
-            Implications = implications;
-            CorrectiveAction = correctiveAction;
             Details = details;
             FileName = fileName;
             XPath = xpath;
-            Element = element;
-            ElementContext = elementContext;
         }
 
         public IssueLevel Level { get; }
@@ -84,20 +79,10 @@ namespace Vector.ODX201Rules
 
         public string Message { get; }
 
-        public string Description { get; }
-
-        public string Implications { get; }
-
-        public string CorrectiveAction { get; }
-
         public string Details { get; }
 
         public string FileName { get; }
 
         public string XPath { get; }
-
-        public VOdxElement Element { get; }
-
-        public ElementContext ElementContext { get; }
     }
 }

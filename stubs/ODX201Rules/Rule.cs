@@ -8,10 +8,6 @@ namespace Vector.ODX201Rules
     /// <summary>A check that the host applies to the elements it is registered for.</summary>
     public interface IRule
     {
-        string Id { get; }
-
-        void Apply(Context context);
-
         void RegisterInConfiguration(Configuration configuration);
     }
 
@@ -66,11 +62,8 @@ namespace Vector.ODX201Rules
     {
         public RuleSet(string name, IRule[] rules)
         {
-            Name = name;
             Rules = rules;
         }
-
-        public string Name { get; }
 
         public IRule[] Rules { get; }
     }
