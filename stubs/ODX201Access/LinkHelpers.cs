@@ -1,5 +1,4 @@
 // Stand-in for the model helper library (Vector.ODX201Access): resolving links to DIAG-COMMs, DOPs, TABLEs and PARAMs.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;

@@ -22,8 +22,7 @@ namespace Vector.ODXToolset.ODX201Model
         /// <summary>The layers that the IMPORT-REFs resolve to.</summary>
         internal IEnumerable<VDiagLayer> GetImportedLayers()
         {
-            return Items<VOdxlink>("IMPORT-REFS").Where(link => link.Resolve()).Select(link => link.GetReferencable() as VDiagLayer)
-                .Where(layer => layer != null);
+            return Items<VOdxlink>("IMPORT-REFS").Select(link => link.Target<VDiagLayer>()).Where(layer => layer != null);
         }
 
         /// <summary>
