@@ -112,14 +112,8 @@ namespace Vector.ODX201AsamRuleSet
                 if (posResponseLink.HasPosResponse())
                 {
                     VPosResponse posResponse = posResponseLink.GetPosResponse();
-                    // Find returns only the first MATCHING-REQUEST-PARAM of each response, so any
-                    // further ones in the same response are not checked.
-                    VParam matchingRequestParam = posResponse.ParamCollection().Find(lParam => lParam is VMatchingRequestParam);
-
-                    if (matchingRequestParam != null)
-                    {
-                        matchingRequestParams.Add(matchingRequestParam);
-                    }
+                    // Every MATCHING-REQUEST-PARAM of each response is checked.
+                    matchingRequestParams.AddRange(posResponse.ParamCollection().FindAll(lParam => lParam is VMatchingRequestParam));
                 }
             }
 
@@ -129,12 +123,7 @@ namespace Vector.ODX201AsamRuleSet
                 if (negResponseLink.HasNegResponse())
                 {
                     VNegResponse negResponse = negResponseLink.GetNegResponse();
-                    VParam matchingRequestParam = negResponse.ParamCollection().Find(lParam => lParam is VMatchingRequestParam);
-
-                    if (matchingRequestParam != null)
-                    {
-                        matchingRequestParams.Add(matchingRequestParam);
-                    }
+                    matchingRequestParams.AddRange(negResponse.ParamCollection().FindAll(lParam => lParam is VMatchingRequestParam));
                 }
             }
 

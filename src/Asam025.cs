@@ -78,10 +78,9 @@ namespace Vector.ODX201AsamRuleSet
 						outParamIf = outParamIfLink.GetOutparamif();
 					}
 					VDiagService diagService = diagComm as VDiagService;
-					// If the SNREF resolves to nothing or to a non-VALUE parameter, the service
-					// branch is skipped and, as a DIAG-SERVICE is no SINGLE-ECU-JOB, no issue is
-					// reported.
-					if (diagService != null && outParamIf != null && outParamIf.IsValue())
+					// Every positive response of a DIAG-SERVICE is checked, also when the SNREF
+					// resolves in none of them.
+					if (diagService != null)
 					{
 
 						foreach (VPosResponseLink link in diagService.PosResponseLinkCollection())

@@ -78,8 +78,8 @@ namespace Vector.ODX201AsamRuleSet
                 }
 
                 IOutParamIf outParamIf = null;
-                // Left null when the OUT-PARAM-IF cannot be resolved in the layer; the service
-                // branch then skips its check, while the job branch reports it.
+                // Left null when the OUT-PARAM-IF cannot be resolved in the layer; the job branch
+                // then reports it.
                 if (opIfLink.HasOutparamif(vDiagLayer, diagComm))
                 {
                     outParamIf = opIfLink.GetOutparamif();
@@ -87,9 +87,9 @@ namespace Vector.ODX201AsamRuleSet
 
                 // Check positive responses
                 VDiagService diagService = diagComm as VDiagService;
-                // A service whose OUT-PARAM-IF is missing or is not a VALUE falls through to the
-                // else branch, where the job cast fails and nothing is reported.
-                if (diagService != null && outParamIf != null && outParamIf.IsValue())
+                // Every positive response of a service is checked, also when the OUT-PARAM-IF
+                // resolves in none of them.
+                if (diagService != null)
                 {
                     foreach (VPosResponseLink posResponseLink in diagService.PosResponseLinkCollection())
                     {

@@ -74,9 +74,10 @@ namespace Vector.ODX201AsamRuleSet
                 }
                 int bytePosition = par.HasBytePosition() ? par.BytePosition : par.CalculatedBytePosition;
                 // A missing BIT-POSITION means bit 0. A zero bit length falls back to a table
-                // entry indexed by bit position, which is only defined for positions 0 to 7.
+                // entry indexed by bit position, which is only defined for positions 0 to 7; a
+                // higher position keeps the zero length and GetByteList rejects it.
                 int bitPosition = par.HasBitPosition() ? par.BitPosition : 0;
-                int bitLength = par.BitLength > 0 ? par.BitLength : ReversedSummedByteValues[bitPosition];
+                int bitLength = par.BitLength > 0 || bitPosition > 7 ? par.BitLength : ReversedSummedByteValues[bitPosition];
 
                 List<byte> byteList;
                 // An invalid bit position aborts the whole check for this request, so overlap and

@@ -80,6 +80,7 @@ namespace Vector.ODX201AsamRuleSet
          // check parameter existence
          if (!xIdentDesc.HasOutParamIfSnref()) return;
          VOutParamIfLink xOutParamIfLink = xIdentDesc.GetOutParamIfSnref();
+         if (!xOutParamIfLink.IsOutParamIfSnref()) return;
          if (xIdentDesc.HasDiagCommSnref() && xIdentDesc.GetDiagCommSnref().HasDiagComm(xEcuMemConnector))
          {
             VDiagComm xDiagComm = xIdentDesc.GetDiagCommSnref().GetDiagComm();

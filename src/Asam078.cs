@@ -261,12 +261,16 @@ namespace Vector.ODX201AsamRuleSet
             {
                 list = new List<VFilter>();
                 
+                // A filter without FILTER-START has no range and is left out.
                 foreach (VFilter f in filterCollection)
                 {
-                    list.Add(f);
+                    if (f.HasFilterStart())
+                    {
+                        list.Add(f);
+                    }
                 }
 
-                list = QuickSortFilters(list, 0, filterCollection.Count() - 1);
+                list = QuickSortFilters(list, 0, list.Count - 1);
             }
             return list;
         }

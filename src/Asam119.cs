@@ -47,6 +47,8 @@ namespace Vector.ODX201AsamRuleSet
             // holds the TABLE SEMANTIC, TABLE KEY, TABLE SHORT-NAME and TABLE ROW SHORT-NAME info
             Dictionary<string, Dictionary<string, TableAndTableRowNames>> dynDefVariantKeyToTableInfo = 
                 new Dictionary<string, Dictionary<string, TableAndTableRowNames>>();
+            // Each row is counted once per SEMANTIC, however often its table is linked.
+            HashSet<Tuple<string, VTableRow>> countedRows = new HashSet<Tuple<string, VTableRow>>();
 
             foreach (VDynIdDefModeInfo dynIdDefModeInfo in dynDefinedSpec.DynIdDefModeInfoCollection())
             {
@@ -88,7 +90,7 @@ namespace Vector.ODX201AsamRuleSet
                             }
                         }
 
-                        if (tableRow == null)
+                        if (tableRow == null || !countedRows.Add(Tuple.Create(tableSemantic, tableRow)))
                         {
                             continue;
                         }
@@ -124,9 +126,7 @@ namespace Vector.ODX201AsamRuleSet
                             }
                             else
                             {
-                                // The count goes up for every further hit, even when the same
-                                // table is linked twice. Two links to one table with a single row
-                                // therefore still give a count of 2.
+                                // The count goes up for every further row with this key.
                                 TableAndTableRowNames tableAndTableRowNames = tableRowKeyToTableAndTableRowNames[tableRow.GetKey()];
                                 // The names are joined into one string so that each appears once
                                 // in the message. Because the test is a substring check on the

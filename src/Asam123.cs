@@ -75,8 +75,8 @@ namespace Vector.ODX201AsamRuleSet
 											odxElement.OdxFileInfo.FileName, odxElement.GetXPath(VXPathType.OdxId), odxElement, context.ElementContext);
 					context.Publisher.OnIssue(issue);
 				}
-				else if ( validityResult.Equals(ValueValidationHelper.ValidityResult.NotValid) ||
-						  validityResult.Equals(ValueValidationHelper.ValidityResult.LimitCannotBeEvaluated))
+				// A value outside the DOP's constraints (LimitCannotBeEvaluated) is Asam124's finding.
+				else if ( validityResult.Equals(ValueValidationHelper.ValidityResult.NotValid))
 				{
 					string description =
 						string.Format("Invalid VALUE's '{0}' PHYSICAL-DEFAULT-VALUE '{1}' is not valid although it's of the required DATA-OBJECT-PROP's '{2}' PHYSICAL-DATA-TYPE/BASE-DATA-TYPE",

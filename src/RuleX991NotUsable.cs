@@ -50,11 +50,20 @@ namespace Vector.ODX201AsamRuleSet
                 odxElement is VIdentDesc ||
                 odxElement is VAccessLevel)
             {
+                // The DIAG-COMM-SNREF of an ACCESS-LEVEL or SESSION-DESC is optional; without it
+                // nothing is referenced.
+                VSessionDesc sessionDesc = odxElement as VSessionDesc;
+                VAccessLevel accessLevel = odxElement as VAccessLevel;
+                if ((sessionDesc != null && !sessionDesc.HasDiagCommSnref()) ||
+                    (accessLevel != null && !accessLevel.HasDiagCommSnref()))
+                {
+                    return;
+                }
                 // The second semicolon is an empty statement with no effect.
                 diagComm = GetDiagCommFromSnref(odxElement, diagLayer); ;
-                // A null result covers several cases: no DIAG-COMM-SNREF at all, a missing
-                // ECU-MEM-CONNECTOR or layer, and a short name that does not resolve. All of them
-                // produce the same issue.
+                // A null result covers several cases: no DIAG-COMM-SNREF of a MATCHING-PARAMETER
+                // or IDENT-DESC, a missing ECU-MEM-CONNECTOR or layer, and a short name that does
+                // not resolve. All of them produce the same issue.
                 if (diagComm == null)
                 {
                     string verificationDetail = String.Format(
@@ -364,14 +373,14 @@ namespace Vector.ODX201AsamRuleSet
                     {
                         // Each line below tests one coded type against the physical type it
                         // requires. For example, A_UINT32 with physical FLOAT64 sets invalid,
-                        // while A_UINT32 with UINT32 leaves it false. A coded base type not listed
-                        // here never sets invalid.
+                        // while A_UINT32 with UINT32 leaves it false.
                         bool invalid = false;
                         if (DiagBdt == VDiagCodedType.VDataType.A_INT32 && PhysBdt != VPhysicalType.VPhysicalDataType.INT32) { invalid = true; }
                         if (DiagBdt == VDiagCodedType.VDataType.A_UINT32 && PhysBdt != VPhysicalType.VPhysicalDataType.UINT32) { invalid = true; }
                         if (DiagBdt == VDiagCodedType.VDataType.A_FLOAT32 && PhysBdt != VPhysicalType.VPhysicalDataType.FLOAT32) { invalid = true; }
                         if (DiagBdt == VDiagCodedType.VDataType.A_FLOAT64 && PhysBdt != VPhysicalType.VPhysicalDataType.FLOAT64) { invalid = true; }
                         if (DiagBdt == VDiagCodedType.VDataType.A_BYTEFIELD && PhysBdt != VPhysicalType.VPhysicalDataType.BYTEFIELD) { invalid = true; }
+                        if (DiagBdt == VDiagCodedType.VDataType.A_UNICODE2STRING && PhysBdt != VPhysicalType.VPhysicalDataType.UNICODE2STRING) { invalid = true; }
                         // Both A_ASCIISTRING and A_UTF8STRING require UNICODE2STRING as the
                         // physical type. For example, A_ASCIISTRING with UNICODE2STRING passes,
                         // while A_ASCIISTRING with BYTEFIELD is reported.

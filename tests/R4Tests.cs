@@ -262,6 +262,10 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Contains("Within one DYN-DEFINED-SPEC the TABLE(s) 'T1', 'T2' with SEMANTIC 'DYN-ID' are referenced having mutliple TABLE-ROWs 'R1', 'R7' with KEY '0xF2'",
                             Odx.Details(Check(string.Format(tables, "0xF2"), spec), "Asam119"));
             Assert.Empty(Odx.Details(Check(string.Format(tables, "0xF3"), spec), "Asam119"));
+            string twice = "<DYN-DEFINED-SPEC><DYN-ID-DEF-MODE-INFOS><DYN-ID-DEF-MODE-INFO><DEF-MODE>M</DEF-MODE><SELECTION-TABLE-REFS>"
+                           + "<SELECTION-TABLE-REF ID-REF=\"T1\"/></SELECTION-TABLE-REFS></DYN-ID-DEF-MODE-INFO><DYN-ID-DEF-MODE-INFO><DEF-MODE>N</DEF-MODE>"
+                           + "<SELECTION-TABLE-REFS><SELECTION-TABLE-REF ID-REF=\"T1\"/></SELECTION-TABLE-REFS></DYN-ID-DEF-MODE-INFO></DYN-ID-DEF-MODE-INFOS></DYN-DEFINED-SPEC>";
+            Assert.Empty(Odx.Details(Check(string.Format(tables, "0xF3"), twice), "Asam119"));
         }
 
         [Fact]

@@ -149,6 +149,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Contains("Referenced DIAG-COMM as target of SNREF is not resolveable and not contained in the data pool of the current layer",
                             Odx.Details(Odx.Check(layers, string.Format(flash, "NoSuchService")), "Asam058"));
             Assert.Empty(Odx.Details(Odx.Check(layers, string.Format(flash, "Flash")), "Asam058"));
+            Assert.Empty(Odx.Details(Odx.Check(layers, string.Format(flash, "Flash").Replace("<DIAG-COMM-SNREF SHORT-NAME=\"Flash\"/>", "")), "Asam058"));
             string related = "<RELATED-DIAG-COMM-REFS><RELATED-DIAG-COMM-REF ID-REF=\"DS_{0}\" DOCREF=\"{0}\" DOCTYPE=\"LAYER\"><RELATION-TYPE>x</RELATION-TYPE>"
                              + "</RELATED-DIAG-COMM-REF></RELATED-DIAG-COMM-REFS>";
             string other = Layer("BASE-VARIANT", "BV2", Service("BV2", "", ""));

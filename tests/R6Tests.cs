@@ -169,6 +169,9 @@ namespace Vector.ODX201AsamRuleSet.Tests
             string layer = Matching("", Value("SwVer", 1, "D16"), Coded("SwVer", 0));
             Assert.Equal(new[] { "Referenced parameter 'SwVer' does not exist in the positive response 'PR_B'" },
                          Odx.Details(Odx.Check(layer, string.Format(vehicle, "SwVer", "ReadVIN")), "Asam025"));
+            Assert.Equal(new[] { "Referenced parameter 'NoSuch' does not exist in the positive response 'PR_A'",
+                                 "Referenced parameter 'NoSuch' does not exist in the positive response 'PR_B'" },
+                         Odx.Details(Odx.Check(layer, string.Format(vehicle, "NoSuch", "ReadVIN")), "Asam025"));
             string job = Odx.BaseVariant("<DIAG-COMMS>" + Job(new[] { "JAVA", "" }, "<OUTPUT-PARAM ID=\"OP\"><SHORT-NAME>Res</SHORT-NAME><DOP-BASE-REF ID-REF=\"D8\"/></OUTPUT-PARAM>")
                                          + "</DIAG-COMMS>" + Dops());
             Assert.Equal(new[] { "Referenced parameter 'Result' does not exist at the SINGLE-ECU-JOB 'Job1'" },

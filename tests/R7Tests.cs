@@ -87,6 +87,9 @@ namespace Vector.ODX201AsamRuleSet.Tests
         {
             Assert.Equal(new[] { "Referenced parameter 'SwVer' does not exist in the positive response 'PR2'" },
                          Odx.Details(CheckIdentDesc("ReadSw", "SwVer"), "Asam028"));
+            Assert.Equal(new[] { "Referenced parameter 'NoSuch' does not exist in the positive response 'PR1'",
+                                 "Referenced parameter 'NoSuch' does not exist in the positive response 'PR2'" },
+                         Odx.Details(CheckIdentDesc("ReadSw", "NoSuch"), "Asam028"));
             Assert.Equal(new[] { "Referenced parameter 'SwVer' does not exist at the SINGLE-ECU-JOB 'Job1'" },
                          Odx.Details(CheckIdentDesc("Job1", "SwVer"), "Asam028"));
             string value = "<PARAM xsi:type=\"VALUE\"><SHORT-NAME>SwVer</SHORT-NAME><BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"DOP1\"/></PARAM>";
@@ -125,6 +128,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "IDENT's 'SwVer' IDENT-VALUE/TYPEs and DOP's DOP1' PHYSICAL-TYPE/BASE-DATA-TYPE at IDENT-DESC do not match" },
                          Odx.Details(CheckIdentDesc("ReadSw", "SwVer", string.Format(ownIdent, "A_UINT32")), "Asam070"));
             Assert.Empty(Odx.Details(CheckIdentDesc("ReadSw", "SwVer", string.Format(ownIdent, "A_ASCIISTRING")), "Asam070"));
+            // An OUT-PARAM-IF-SNREF in ODX-LINK form is skipped.
+            Assert.Empty(Odx.Details(CheckIdentDesc("ReadSw", "SwVer\" ID-REF=\"OP1", string.Format(ownIdent, "A_UINT32")), "Asam070"));
         }
 
         [Fact]
@@ -226,6 +231,10 @@ namespace Vector.ODX201AsamRuleSet.Tests
                          Odx.Details(Odx.Check(Datablock(string.Format(block, ""), flashdata)), "Asam078"));
             // A second filter, listed first so that the filters must be sorted, merges with the first and covers S1.
             Assert.Empty(Odx.Details(Odx.Check(Datablock(string.Format(block, Filter("SIZEDEF", "00002000", "4096")), flashdata)), "Asam078"));
+            // A filter without FILTER-START is left out of the ranges.
+            Assert.Equal(new[] { "SEGMENT 'S1' does not correspond to FILTERs in DATABLOCK" },
+                         Odx.Details(Odx.Check(Datablock(string.Format(block, "<FILTER xsi:type=\"ADDRDEF-FILTER\"><FILTER-END>00000FFF</FILTER-END></FILTER>"),
+                                                         flashdata)), "Asam078"));
         }
 
         [Fact]
