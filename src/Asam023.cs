@@ -49,6 +49,10 @@ namespace Vector.ODX201AsamRuleSet
 				return;
 			}
 			VOutParamIfLink outParamIfLink = matchingParameter.GetOutParamIfSnref();
+			if (!outParamIfLink.IsOutParamIfSnref())
+			{
+				return;
+			}
 			// The short name is read before the DIAG-COMM is resolved because both the service and
 			// job branches use it in their messages.
 			string shortname = outParamIfLink.GetAsOutParamIfSnref().GetLink().GetAsSnref().GetShortName();

@@ -55,6 +55,10 @@ namespace Vector.ODX201AsamRuleSet
 				return;
 			}
 			VOutParamIfLink outParamIfLink = matchingComponent.GetOutParamIfSnref();
+			if (!outParamIfLink.IsOutParamIfSnref())
+			{
+				return;
+			}
 			// Taken from the SNREF text itself, so it is available for messages even when the
 			// reference does not resolve.
 			string shortname = outParamIfLink.GetAsOutParamIfSnref().GetLink().GetAsSnref().GetShortName();

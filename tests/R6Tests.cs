@@ -157,6 +157,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "Referenced parameter 'VIN' does not exist in the positive response 'PR_B'" },
                          Odx.Details(Odx.Check(Matching("", Coded("SID", 0) + Value("VIN", 1, "D16"), Coded("SID", 0))), "Asam023"));
             Assert.Empty(Odx.Details(Odx.Check(Matching("", Value("VIN", 1, "D16"), Value("VIN", 1, "D16"))), "Asam023"));
+            // An OUT-PARAM-IF-SNREF in ODX-LINK form is skipped.
+            Assert.Empty(Odx.Details(Odx.Check(Matching("", Coded("SID", 0), Coded("SID", 0)).Replace("SNREF SHORT-NAME=\"VIN\"", "SNREF ID-REF=\"VIN\"")), "Asam023"));
         }
 
         [Fact]
@@ -172,6 +174,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
             Assert.Equal(new[] { "Referenced parameter 'NoSuch' does not exist in the positive response 'PR_A'",
                                  "Referenced parameter 'NoSuch' does not exist in the positive response 'PR_B'" },
                          Odx.Details(Odx.Check(layer, string.Format(vehicle, "NoSuch", "ReadVIN")), "Asam025"));
+            Assert.Empty(Odx.Details(Odx.Check(layer, string.Format(vehicle, "NoSuch\" ID-REF=\"X", "ReadVIN")), "Asam025"));
             string job = Odx.BaseVariant("<DIAG-COMMS>" + Job(new[] { "JAVA", "" }, "<OUTPUT-PARAM ID=\"OP\"><SHORT-NAME>Res</SHORT-NAME><DOP-BASE-REF ID-REF=\"D8\"/></OUTPUT-PARAM>")
                                          + "</DIAG-COMMS>" + Dops());
             Assert.Equal(new[] { "Referenced parameter 'Result' does not exist at the SINGLE-ECU-JOB 'Job1'" },
