@@ -51,13 +51,13 @@ namespace Vector.ODX201AsamRuleSet
             }
             else if (null != diagCommLink)
             {
-                VEcuSharedDataLink ignore;
-                GetDiagCommFromDiagCommRef(parentLayer, diagCommLink, out diagComm, out ignore);
+                VEcuSharedDataLink matchingEcuSharedDataLink;
+                GetDiagCommFromDiagCommRef(parentLayer, diagCommLink, out diagComm, out matchingEcuSharedDataLink);
 
                 // A DIAG-COMM-REF is checked only when it resolves to a DIAG-COMM in
                 // ECU-SHARED-DATA and the current layer links that shared data. In every other
                 // case the rule returns without an issue.
-                if ((null == diagComm) || (null == ignore))
+                if ((null == diagComm) || (null == matchingEcuSharedDataLink))
                     return;
             }
 
@@ -80,17 +80,17 @@ namespace Vector.ODX201AsamRuleSet
                 if (null == comparamSpec)
                     continue;
 
-                bool ruleFullfilled = false;
+                bool ruleFulfilled = false;
 
                 // The presence of any PROTOCOL-SNREF limits the supported protocols to the
                 // referenced ones. Without one, every protocol in the layer hierarchy counts.
                 if (diagComm.HasProtocolLinkCollection())
                 {
-                    CheckSnrefToProtocol(diagComm, ruleFullfilled, comparamSpec, comparam, context);
+                    CheckSnrefToProtocol(diagComm, ruleFulfilled, comparamSpec, comparam, context);
                 }
                 else
                 {
-                    CheckLayerHierarchy(parentLayer, ruleFullfilled, comparam, comparamSpec, diagComm, context);
+                    CheckLayerHierarchy(parentLayer, ruleFulfilled, comparam, comparamSpec, diagComm, context);
                 }
             }
         }
@@ -99,7 +99,7 @@ namespace Vector.ODX201AsamRuleSet
         /// Reports an issue unless one of the PROTOCOL-SNREF targets references the COMPARAM-SPEC.
         /// Links that do not resolve are skipped, so if none resolve, an issue is always raised.
         /// </summary>
-        private void CheckSnrefToProtocol(VDiagComm diagComm, bool ruleFullfilled, VComparamSpec comparamSpec, VComparam comparam, Context context)
+        private void CheckSnrefToProtocol(VDiagComm diagComm, bool ruleFulfilled, VComparamSpec comparamSpec, VComparam comparam, Context context)
         {
             foreach (VProtocolLink protocolLink in diagComm.ProtocolLinkCollection())
             {
@@ -108,14 +108,14 @@ namespace Vector.ODX201AsamRuleSet
 
                 VProtocol protocol = protocolLink.GetProtocol();
 
-                // ruleFullfilled is a by-value parameter. Its result stays local to this method,
+                // ruleFulfilled is a by-value parameter. Its result stays local to this method,
                 // and the caller's variable stays false.
-                ruleFullfilled = IsProtocolReferencingComparamSpec(protocol, comparamSpec);
-                if (ruleFullfilled)
+                ruleFulfilled = IsProtocolReferencingComparamSpec(protocol, comparamSpec);
+                if (ruleFulfilled)
                     break;
             }
 
-            if (false == ruleFullfilled)
+            if (false == ruleFulfilled)
             {
                 string issueDetails = String.Format("COMPARAM-REF references a COMPARAM '{0}' lying in a COMPARAM-SPEC '{1}' that is not referenced by the supported PROTOCOL(s).", comparam.GetShortName(), comparamSpec.GetShortName());
                 Issue issue = new Issue(this.IssueLevel, this.Id, this.Message, this.Description, this.Implications, this.CorrectiveAction, issueDetails, diagComm.OdxFileInfo.FileName, diagComm.GetXPath(VXPathType.FILE_XPATH), diagComm, context.ElementContext);
@@ -183,7 +183,7 @@ namespace Vector.ODX201AsamRuleSet
         /// Searches every protocol visible in the layer's data pool view. If the view is
         /// unavailable, the check is abandoned with no issue.
         /// </summary>
-        private void CheckLayerHierarchy(VDiagLayer diagLayer, bool ruleFullfilled, VComparam comparam, VComparamSpec comparamSpec, VDiagComm diagComm, Context context)
+        private void CheckLayerHierarchy(VDiagLayer diagLayer, bool ruleFulfilled, VComparam comparam, VComparamSpec comparamSpec, VDiagComm diagComm, Context context)
         {
             ODX201Access.IdrefDiagLayerDataPoolView dataPoolView = ODX201Access.IdrefDiagLayerDataPoolViewCache.Instance().GetIdrefDiagLayerDataPoolView(diagLayer);
             if (null == dataPoolView)
@@ -197,12 +197,12 @@ namespace Vector.ODX201AsamRuleSet
                 if (null == protocol)
                     continue;
 
-                ruleFullfilled = IsProtocolReferencingComparamSpec(protocol, comparamSpec);
-                if (ruleFullfilled)
+                ruleFulfilled = IsProtocolReferencingComparamSpec(protocol, comparamSpec);
+                if (ruleFulfilled)
                     break;
             }
 
-            if (false == ruleFullfilled)
+            if (false == ruleFulfilled)
             {
                 string issueDetails = String.Format("COMPARAM-REF references a COMPARAM '{0}' lying in a COMPARAM-SPEC '{1}' that is not referenced by the supported PROTOCOL(s).", comparam.GetShortName(), comparamSpec.GetShortName());
                 Issue issue = new Issue(this.IssueLevel, this.Id, this.Message, this.Description, this.Implications, this.CorrectiveAction, issueDetails, diagComm.OdxFileInfo.FileName, diagComm.GetXPath(VXPathType.FILE_XPATH), diagComm, context.ElementContext);

@@ -49,17 +49,17 @@ namespace Vector.ODX201AsamRuleSet
 
             // An unresolvable DOP link gives null and ends the check quietly. Dangling references
             // are not reported by this rule.
-            VDataObjectProp dataObjectRef = LinkResolveHelper.GetDataObjectPropFromLink(systemElem.GetDataObjectPropLink(), context.ElementContext.DiagLayer);
+            VDataObjectProp dataObjectProp = LinkResolveHelper.GetDataObjectPropFromLink(systemElem.GetDataObjectPropLink(), context.ElementContext.DiagLayer);
 
-            if (dataObjectRef == null)
+            if (dataObjectProp == null)
             {
                 return;
             }
 
             // A DOP without a PHYSICAL-TYPE is accepted, because there is no type to compare.
-            if (dataObjectRef.HasPhysicalType())
+            if (dataObjectProp.HasPhysicalType())
             {
-                VPhysicalType physType = dataObjectRef.GetPhysicalType();
+                VPhysicalType physType = dataObjectProp.GetPhysicalType();
                 VPhysicalType.VPhysicalDataType actualType = physType.GetBaseDataType();
 
                 // Only the A_BYTEFIELD requirement is tested explicitly. Every other requirement

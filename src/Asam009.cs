@@ -32,8 +32,8 @@ namespace Vector.ODX201AsamRuleSet
             // At most one of these casts succeeds, since the rule is registered only for these
             // three node kinds.
             VReserved reservedParam = context.FocusOdxNode as VReserved;
-            VLeadingLengthInfoType leadingLengthDop = context.FocusOdxNode as VLeadingLengthInfoType;
-            VStandardLengthType standardLengthDop = context.FocusOdxNode as VStandardLengthType;
+            VLeadingLengthInfoType leadingLengthType = context.FocusOdxNode as VLeadingLengthInfoType;
+            VStandardLengthType standardLengthType = context.FocusOdxNode as VStandardLengthType;
             // Set bitlength to 1 to avoid inverted logic on check
             uint bitlen = 1;
             if (reservedParam != null)
@@ -42,13 +42,13 @@ namespace Vector.ODX201AsamRuleSet
                 // default of 1, so 0 is reported as an error.
                 bitlen = reservedParam.GetBitLength();
             }
-            if (leadingLengthDop != null)
+            if (leadingLengthType != null)
             {
-                bitlen = leadingLengthDop.GetBitLength();
+                bitlen = leadingLengthType.GetBitLength();
             }
-            if (standardLengthDop != null)
+            if (standardLengthType != null)
             {
-                bitlen = standardLengthDop.GetBitLength();
+                bitlen = standardLengthType.GetBitLength();
             }
             // bitlen is unsigned, so this condition is true only when it equals 0.
             if (bitlen <= 0)

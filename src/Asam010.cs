@@ -30,8 +30,8 @@ namespace Vector.ODX201AsamRuleSet
             context.Publisher.OnDebugInfo(this.Id + " @" + odxElem.GetXPath());
             // The node is cast to all three registered kinds, and only the matching cast is
             // non-null.
-            VDetermineNumberOfItems dynVar = context.FocusOdxNode as VDetermineNumberOfItems;
-            VSwitchKey switchKeyDop = context.FocusOdxNode as VSwitchKey;
+            VDetermineNumberOfItems determineNumberOfItems = context.FocusOdxNode as VDetermineNumberOfItems;
+            VSwitchKey switchKey = context.FocusOdxNode as VSwitchKey;
             VRequest request = context.FocusOdxNode as VRequest;
             // Set bitpos to 1 to avoid inverted logic on check
             uint bitpos = 1;
@@ -60,13 +60,13 @@ namespace Vector.ODX201AsamRuleSet
             {
                 // For SWITCH-KEY or DETERMINE-NUMBER-OF-ITEMS, an absent BIT-POSITION keeps the
                 // default of 1, which is treated as valid.
-                if (switchKeyDop != null && switchKeyDop.HasBitPosition())
+                if (switchKey != null && switchKey.HasBitPosition())
                 {
-                    bitpos = switchKeyDop.GetBitPosition();
+                    bitpos = switchKey.GetBitPosition();
                 }
-                if (dynVar != null && dynVar.HasBitPosition())
+                if (determineNumberOfItems != null && determineNumberOfItems.HasBitPosition())
                 {
-                    bitpos = dynVar.GetBitPosition();
+                    bitpos = determineNumberOfItems.GetBitPosition();
                 }
                 // Valid bit positions are 0 to 7 within a byte.
                 if (bitpos >= 8)

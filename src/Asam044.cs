@@ -24,12 +24,12 @@ namespace Vector.ODX201AsamRuleSet
             VOdxElement focusOdxNode = context.FocusOdxNode;
             context.Publisher.OnDebugInfo(Id + " @" + focusOdxNode.GetXPath(VXPathType.ExternalDataAccessCpp));
 
-            VSwitchKey dop = context.FocusOdxNode as VSwitchKey;
-            if (dop != null)
+            VSwitchKey switchKey = context.FocusOdxNode as VSwitchKey;
+            if (switchKey != null)
             {
                 // If the referenced DOP cannot be resolved, the result is null and no issue is
                 // raised.
-                VDataObjectProp dataObject = MuxManager.GetDataObjectPropFor(dop);
+                VDataObjectProp dataObject = MuxManager.GetDataObjectPropFor(switchKey);
                 if (dataObject != null && dataObject.HasDiagCodedType())
                 {
                     var diagCodedType = dataObject.GetDiagCodedType();

@@ -32,10 +32,10 @@ namespace Vector.ODX201AsamRuleSet
             }
 
             // PARENT-REF 
-            VParentRef refObject = notInheritedDiagComm.GetParent().GetParent() as VParentRef;
+            VParentRef parentRef = notInheritedDiagComm.GetParent().GetParent() as VParentRef;
 
             // find linked DIAG-LAYER 
-            VDiagLayer parentLayer = LinkResolveHelper.GetParentLayerFromParentRef(refObject);
+            VDiagLayer parentLayer = LinkResolveHelper.GetParentLayerFromParentRef(parentRef);
             // Without a resolvable parent layer the SNREF has nothing to be looked up in, so the
             // rule stays silent.
             if (parentLayer == null)

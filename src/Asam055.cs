@@ -28,19 +28,18 @@ namespace Vector.ODX201AsamRuleSet
             context.Publisher.OnRule(this);
             VOdxElement currItem = context.FocusOdxNode;
 
-            VOdxElement focusOdxContainer = context.FocusOdxNode;
-            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", base.Id, focusOdxContainer.GetXPath(VXPathType.LogicalLink)));
-            VDiagLayer value = context.FocusOdxNode as VDiagLayer;
-            if (value != null)
+            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", base.Id, currItem.GetXPath(VXPathType.LogicalLink)));
+            VDiagLayer diagLayer = context.FocusOdxNode as VDiagLayer;
+            if (diagLayer != null)
             {
                 // Only hierarchy elements can hold ECU-SHARED-DATA links; other DIAG-LAYER kinds
                 // are skipped.
-                VHierarchyElement hierarchyElement = value as VHierarchyElement;
+                VHierarchyElement hierarchyElement = diagLayer as VHierarchyElement;
                 if (hierarchyElement != null)
                 {
                     if (hierarchyElement.HasEcuSharedDataLinkCollection())
                     {
-                        InheritedDiagLayerView inheritedDiagLayerView = new InheritedDiagLayerView(value);
+                        InheritedDiagLayerView inheritedDiagLayerView = new InheritedDiagLayerView(diagLayer);
                         // With no inherited layers no import can conflict, so the link loop is
                         // skipped.
                         if (inheritedDiagLayerView.Count() != 0)
@@ -50,7 +49,7 @@ namespace Vector.ODX201AsamRuleSet
                                 // Links without a resolved ECU-SHARED-DATA are ignored.
                                 if (ecuSharedDataLink.HasEcuSharedData() && (inheritedDiagLayerView.Contains(ecuSharedDataLink.GetEcuSharedData())))
                                 {
-                                    string internalDetail = string.Format("DIAG-LAYER '{0}' imports ECU-SHARED-DATA '{1}' although it's in its inheritance hierarchy", value.GetShortName(), ecuSharedDataLink.GetEcuSharedData().GetShortName());
+                                    string internalDetail = string.Format("DIAG-LAYER '{0}' imports ECU-SHARED-DATA '{1}' although it's in its inheritance hierarchy", diagLayer.GetShortName(), ecuSharedDataLink.GetEcuSharedData().GetShortName());
                                     Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, internalDetail, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
                                     context.Publisher.OnIssue(newIssue);
                                     // Only the first conflicting import is reported per layer;

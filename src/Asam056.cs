@@ -31,8 +31,7 @@ namespace Vector.ODX201AsamRuleSet
             context.Publisher.OnRule(this);
             VOdxElement currItem = context.FocusOdxNode;
 
-            VOdxElement focusOdxContainer = context.FocusOdxNode;
-            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", Id, focusOdxContainer.GetXPath(VXPathType.LogicalLink)));
+            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", Id, currItem.GetXPath(VXPathType.LogicalLink)));
 
             // The helper groups the focus node's conflicting elements by SHORT-NAME; null means
             // nothing to report.
@@ -44,16 +43,16 @@ namespace Vector.ODX201AsamRuleSet
             }
             foreach (KeyValuePair<string, List<VOdxElement>> pair in duplicatesList)
             {
-                List<VOdxElement> value = pair.Value;
+                List<VOdxElement> duplicates = pair.Value;
                 // Empty or null groups are skipped; the first element of a group supplies the tag
                 // name and the file used in the issue.
-                if (value != null && value.Count != 0)
+                if (duplicates != null && duplicates.Count != 0)
                 {
-                    string filename = DetermineFilename(currItem, value[0]);
-                    string tagName = VOdxTagEnumMapper.EnumToChar(value[0].GetOdxTag());
+                    string filename = DetermineFilename(currItem, duplicates[0]);
+                    string tagName = VOdxTagEnumMapper.EnumToChar(duplicates[0].GetOdxTag());
                     // Example: three PARAMs named "X" give "PARAM elements with duplicate (3
                     // appearances) SHORT-NAME 'X' within their context.".
-                    string infoText = String.Format("{0} elements with duplicate ({1} appearances) SHORT-NAME '{2}' within their context.", tagName, value.Count, pair.Key);
+                    string infoText = String.Format("{0} elements with duplicate ({1} appearances) SHORT-NAME '{2}' within their context.", tagName, duplicates.Count, pair.Key);
                     Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, infoText, filename, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
                     context.Publisher.OnIssue(newIssue);
                 }

@@ -28,18 +28,17 @@ namespace Vector.ODX201AsamRuleSet
             context.Publisher.OnRule(this);
             VOdxElement currItem = context.FocusOdxNode;
 
-            VOdxElement focusOdxContainer = context.FocusOdxNode;
-            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", base.Id, focusOdxContainer.GetXPath(VXPathType.LogicalLink)));
+            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", base.Id, currItem.GetXPath(VXPathType.LogicalLink)));
 
-            VDataObjectProp value = context.FocusOdxNode as VDataObjectProp;
-           if (value != null)
+            VDataObjectProp dop = context.FocusOdxNode as VDataObjectProp;
+           if (dop != null)
            {
                // No INTERNAL-CONSTR or no SCALE-CONSTRs means nothing to compare.
-               if (!value.HasInternalConstr())
+               if (!dop.HasInternalConstr())
                {
                    return;
                }
-               VInternalConstr internalConstr = value.GetInternalConstr();
+               VInternalConstr internalConstr = dop.GetInternalConstr();
                if (!internalConstr.HasScaleConstrCollection())
                {
                    return;
@@ -48,12 +47,12 @@ namespace Vector.ODX201AsamRuleSet
                VDiagCodedType.VEncoding encoding;               
                // Limits can only be interpreted with a known data type and encoding; when these
                // cannot be resolved the rule stays silent.
-               if (!DataTypeHelper.TryGetDataTypeAndEncoding(value, true, out dataType, out encoding))
+               if (!DataTypeHelper.TryGetDataTypeAndEncoding(dop, true, out dataType, out encoding))
                {
                    return;
                }
                // The bit length bounds the value range the limits are checked against.
-               uint dopbitLength = ModelHelpers.GetDopBitLength(value);
+               uint dopbitLength = ModelHelpers.GetDopBitLength(dop);
                for (int it = 0; it < internalConstr.ScaleConstrCollection().Count(); ++it)
                {
                    VScaleConstr scaleConstr = internalConstr.ScaleConstrCollection()[it];  
@@ -63,14 +62,14 @@ namespace Vector.ODX201AsamRuleSet
                    {
                        // The number is 1-based, e.g. the first SCALE-CONSTR is reported as "No.
                        // 1".
-                       string issueDiscription = string.Format("The DATA-OBJECT-PROP's '{0}' INTERNAL-CONSTR/SCALE-CONSTR No. {1} has an invalid LOWER-LIMIT", value.GetShortName(), it + 1);
-                       Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, issueDiscription, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                       string issueDescription = string.Format("The DATA-OBJECT-PROP's '{0}' INTERNAL-CONSTR/SCALE-CONSTR No. {1} has an invalid LOWER-LIMIT", dop.GetShortName(), it + 1);
+                       Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, issueDescription, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
                        context.Publisher.OnIssue(newIssue);  
                    }
                    if (!ScaleConstrHelper.UpperLimitIsWithinInternalConstr(scaleConstr.GetUpperLimit(), internalConstr, dataType, encoding, dopbitLength))
                    {
-                       string issueDiscription = string.Format("The DATA-OBJECT-PROP's '{0}' INTERNAL-CONSTR/SCALE-CONSTR No. {1} has an invalid UPPER-LIMIT", value.GetShortName(), it + 1);
-                       Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, issueDiscription, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                       string issueDescription = string.Format("The DATA-OBJECT-PROP's '{0}' INTERNAL-CONSTR/SCALE-CONSTR No. {1} has an invalid UPPER-LIMIT", dop.GetShortName(), it + 1);
+                       Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, issueDescription, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
                        context.Publisher.OnIssue(newIssue); 
                    }  
                }

@@ -34,18 +34,18 @@ namespace Vector.ODX201AsamRuleSet
 
             // The rule is registered only for DATABLOCK, but the cast still guards against other
             // nodes.
-            VDatablock straightLayerData = context.FocusOdxNode as VDatablock;
-            if (straightLayerData == null)
+            VDatablock datablock = context.FocusOdxNode as VDatablock;
+            if (datablock == null)
             {
                 return;
             }
 
-            if (!straightLayerData.HasSegmentCollection())
+            if (!datablock.HasSegmentCollection())
             {
                 return;
             }
 
-            VSegmentCollection segmentCollection = straightLayerData.SegmentCollection();
+            VSegmentCollection segmentCollection = datablock.SegmentCollection();
             int count = segmentCollection.Count();
             // At least two segments are needed to form a pair.
             if (count < 2)

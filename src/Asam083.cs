@@ -110,16 +110,16 @@ namespace Vector.ODX201AsamRuleSet
         /// SIZEDEF it is the start plus SIZE - 1. Example: start 0x1000 with SIZE 0x100 gives an
         /// end of 0x10FF.
         /// </summary>
-        private byte[] GetEndAddress(VPhysSegment filter, byte[] startAddr)
+        private byte[] GetEndAddress(VPhysSegment physSegment, byte[] startAddr)
         {
-            var asDef = filter as VAddrdefPhysSegment;
+            var addrDef = physSegment as VAddrdefPhysSegment;
             // An ADDRDEF segment that lacks END-ADDRESS does not match the SIZEDEF branch either,
             // so it falls through to the empty array at the end.
-            if(asDef != null && asDef.HasEndAddress())
+            if(addrDef != null && addrDef.HasEndAddress())
             {
-                return asDef.GetEndAddress().GetBytes();
+                return addrDef.GetEndAddress().GetBytes();
             }
-            var sizeDef = filter as VSizedefPhysSegment;
+            var sizeDef = physSegment as VSizedefPhysSegment;
             if(sizeDef != null)
             {
                 if(sizeDef.GetSize() > 0)
@@ -127,9 +127,9 @@ namespace Vector.ODX201AsamRuleSet
                     // BitConverter yields little-endian bytes on the usual platforms. The array is
                     // reversed so it lines up big-endian with the start address before the two are
                     // added.
-                    var result = BitConverter.GetBytes(sizeDef.GetSize() - 1);
-                    Array.Reverse(result);
-                    return ValueUtil.AddValuesOfByteArrays(result, startAddr);
+                    var sizeArray = BitConverter.GetBytes(sizeDef.GetSize() - 1);
+                    Array.Reverse(sizeArray);
+                    return ValueUtil.AddValuesOfByteArrays(sizeArray, startAddr);
                 }
                 else
                 {

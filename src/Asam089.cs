@@ -47,12 +47,12 @@ namespace Vector.ODX201AsamRuleSet
 					
 					if (tableKey != null)
 					{
-						foreach (var param2 in paramCollection)
+						foreach (var otherParam in paramCollection)
 						{
 							// This is a reference-equality test, so the resolved key must be the
 							// very same parameter object held in this collection. An equal-looking
 							// copy from another list does not match.
-							if (param2 == tableKey)
+							if (otherParam == tableKey)
 							{
 								isTableKeyInSameStruct = true;
 								break;

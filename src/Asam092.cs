@@ -40,8 +40,8 @@ namespace Vector.ODX201AsamRuleSet
                 // Unresolved FLASH-CLASS links are ignored and cannot produce a duplicate.
                 if (link.HasFlashClass())
                 {
-                    var funcClass = link.GetFlashClass();
-                    var name = funcClass.GetShortName();
+                    var flashClass = link.GetFlashClass();
+                    var name = flashClass.GetShortName();
 
                     if (!names.Contains(name))
                     {

@@ -33,16 +33,16 @@ namespace Vector.ODX201AsamRuleSet
 
             foreach (IRowWrapper tabRow in table.RowWrapperCollection())
             {
-                string name;
+                string key;
                 // Inline rows and resolved references are treated alike, so an inline row and a
                 // reference to a row with the same KEY count as a duplicate.
                 if (tabRow.IsTableRow())
                 {
-                    name = tabRow.GetAsTableRow().GetKey();
+                    key = tabRow.GetAsTableRow().GetKey();
                 }
                 else if (tabRow.IsTableRowRef() && tabRow.GetAsTableRowRef().HasTableRow())
                 {
-                    name = tabRow.GetAsTableRowRef().GetTableRow().GetKey();
+                    key = tabRow.GetAsTableRowRef().GetTableRow().GetKey();
                 }
                 else
                 {
@@ -50,13 +50,13 @@ namespace Vector.ODX201AsamRuleSet
                     continue;
                 }
 
-                if (!keys.Contains(name))
+                if (!keys.Contains(key))
                 {
-                    keys.Add(name);
+                    keys.Add(key);
                 }
                 else
                 {
-                    duplicates.Add(name);
+                    duplicates.Add(key);
                 }
             }
 

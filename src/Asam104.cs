@@ -65,11 +65,11 @@ namespace Vector.ODX201AsamRuleSet
 			// the same limit.
 			if (hierarchyElement != null && hierarchyElement.HasEcuSharedDataLinkCollection())
 			{
-				foreach (VEcuSharedDataLink efl in hierarchyElement.EcuSharedDataLinkCollection())
+				foreach (VEcuSharedDataLink ecuSharedDataLink in hierarchyElement.EcuSharedDataLinkCollection())
 				{
-					if (efl.HasEcuSharedData())
+					if (ecuSharedDataLink.HasEcuSharedData())
 					{
-						foreach (IDiagCommProxy diagCommProxy in efl.GetEcuSharedData().DiagCommProxyCollection())
+						foreach (IDiagCommProxy diagCommProxy in ecuSharedDataLink.GetEcuSharedData().DiagCommProxyCollection())
 						{
 							// A proxy gives either a service or a single ECU job; when it gives
 							// neither, null is passed on and ignored.

@@ -58,11 +58,11 @@ namespace Vector.ODX201AsamRuleSet
 			VHierarchyElement hierarchyElement = diagLayer as VHierarchyElement;
 			if (hierarchyElement != null && hierarchyElement.HasEcuSharedDataLinkCollection())
 			{
-				foreach (VEcuSharedDataLink efl in hierarchyElement.EcuSharedDataLinkCollection())
+				foreach (VEcuSharedDataLink ecuSharedDataLink in hierarchyElement.EcuSharedDataLinkCollection())
 				{
-					if (efl.HasEcuSharedData())
+					if (ecuSharedDataLink.HasEcuSharedData())
 					{
-						foreach (IDiagCommProxy diagCommProxy in efl.GetEcuSharedData().DiagCommProxyCollection())
+						foreach (IDiagCommProxy diagCommProxy in ecuSharedDataLink.GetEcuSharedData().DiagCommProxyCollection())
 						{
 							VDiagComm diagComm = (VDiagComm)diagCommProxy.GetAsDiagService() ?? diagCommProxy.GetAsSingleEcuJob();
 							AddDiagCommToList(diagComm, defaultFaultReadList);

@@ -61,9 +61,9 @@ namespace Vector.ODX201AsamRuleSet
 				{
 					String specificMessage = "SESSION '" + session.GetShortName() +
 						"' references DATABLOCK '" + datablock.GetShortName() + "' at least twice.";
-					Issue issue1 = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, specificMessage,
+					Issue issue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, specificMessage,
 						odxElement.OdxFileInfo.FileName, odxElement.GetXPath(VXPathType.FullPath), odxElement, context.ElementContext);
-					context.Publisher.OnIssue(issue1);
+					context.Publisher.OnIssue(issue);
 				}
 				else
 				{

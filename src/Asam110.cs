@@ -55,8 +55,8 @@ namespace Vector.ODX201AsamRuleSet
             VOdxElement lFocusOdxNode = context.FocusOdxNode;
 			context.Publisher.OnDebugInfo(Id + " @" + lFocusOdxNode.GetXPath());
 
-			VMatchingParameter lDiagCodedType = context.FocusOdxNode as VMatchingParameter;
-			if (lDiagCodedType == null) { return; }
+			VMatchingParameter lMatchingParameter = context.FocusOdxNode as VMatchingParameter;
+			if (lMatchingParameter == null) { return; }
 
 			// The rule is evaluated against a BASE-VARIANT; on an ECU-VARIANT, the base variant is
 			// taken from its parent references instead.
@@ -78,15 +78,15 @@ namespace Vector.ODX201AsamRuleSet
 				if (lBaseVariant == null) { return; }
 			}
 
-			if (!lDiagCodedType.HasDiagCommSnref()) { return; }
+			if (!lMatchingParameter.HasDiagCommSnref()) { return; }
 			// The DIAG-COMM SNREF is resolved in the base variant; an unresolved reference is not
 			// reported by this rule.
-			if (!lDiagCodedType.GetDiagCommSnref().HasDiagComm(lBaseVariant)) { return; }
-			VDiagComm lDiagComm = lDiagCodedType.GetDiagCommSnref().GetDiagComm();
+			if (!lMatchingParameter.GetDiagCommSnref().HasDiagComm(lBaseVariant)) { return; }
+			VDiagComm lDiagComm = lMatchingParameter.GetDiagCommSnref().GetDiagComm();
 			
 			
-			if (!lDiagCodedType.HasOutParamIfSnref()) { return; }
-			VOutParamIfLink lOutParamIfLink = lDiagCodedType.GetOutParamIfSnref();
+			if (!lMatchingParameter.HasOutParamIfSnref()) { return; }
+			VOutParamIfLink lOutParamIfLink = lMatchingParameter.GetOutParamIfSnref();
 
 			// The validator receives the focus node's own layer, while the DIAG-COMM was resolved
 			// in the base variant.
