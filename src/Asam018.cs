@@ -122,12 +122,11 @@ namespace Vector.ODX201AsamRuleSet
                if (notInheritedDtcShortnames == null
                   || (!notInheritedDtcShortnames.Contains(dtc.GetShortName()))) // because a rule for DTCs covers inherited dtc, too
                {
-                  // The trouble code is cast to uint before hashing, so inline and referenced DTCs
-                  // with the same code collide regardless of source.
-                  if (troubleCodes.Contains((uint)dtc.GetTroubleCode()))
-                     duplicates.Add((uint)dtc.GetTroubleCode());
+                  // Inline and referenced DTCs with the same code collide regardless of source.
+                  if (troubleCodes.Contains(dtc.GetTroubleCode()))
+                     duplicates.Add(dtc.GetTroubleCode());
 
-                  troubleCodes.Add((uint)dtc.GetTroubleCode());
+                  troubleCodes.Add(dtc.GetTroubleCode());
                }
             }
          }

@@ -54,7 +54,7 @@ namespace Vector.ODX201AsamRuleSet
 				if (diagComm != null)
 				{
 					// A DIAG-COMM whose owner is not a DIAG-LAYER is skipped without an issue.
-					VDiagLayer layer = diagComm.GetLayer() as VDiagLayer;
+					VDiagLayer layer = diagComm.GetLayer();
 					if (layer != null)
 					{
 						if (commrelation.GetInParamIfSnrefOutParamIfSnrefChoice().IsInParamIfSnref())

@@ -71,7 +71,7 @@ namespace Vector.ODX201AsamRuleSet
 					VDiagComm diagComm = choice.GetAsDiagCommRef().GetDiagComm();
 					// SNREFs are resolved in the DIAG-COMM's own layer, not in the layer being
 					// validated.
-					VDiagLayer layer = diagComm.GetLayer() as VDiagLayer;
+					VDiagLayer layer = diagComm.GetLayer();
 					if (layer == null)
 					{
 						return;

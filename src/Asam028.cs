@@ -71,7 +71,7 @@ namespace Vector.ODX201AsamRuleSet
             if (identDesc.HasDiagCommSnref() && identDesc.GetDiagCommSnref().HasDiagComm(connector))
             {
                 VDiagComm diagComm = identDesc.GetDiagCommSnref().GetDiagComm();
-                VDiagLayer vDiagLayer = VOdxLinkUtil.GetLayer(diagComm) as VDiagLayer;
+                VDiagLayer vDiagLayer = VOdxLinkUtil.GetLayer(diagComm);
                 if (vDiagLayer == null)
                 {
                     return;

@@ -52,7 +52,7 @@ namespace Vector.ODX201AsamRuleSet
             }
 
             VOdxElement matchingElement = odxLink.GetReferencable().GetOdxElement();
-            VDiagLayer matchingElementParentLayer = VOdxLinkUtil.GetLayer(matchingElement) as VDiagLayer;
+            VDiagLayer matchingElementParentLayer = VOdxLinkUtil.GetLayer(matchingElement);
             // Targets that belong to no diag layer are not checked.
             if (matchingElementParentLayer == null)
             {

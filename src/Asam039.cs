@@ -35,15 +35,11 @@ namespace Vector.ODX201AsamRuleSet
                 if (layer is VProtocol) return;
             }
 
-            // This cast assumes every VDiagLayer is VQualified. A layer that is not would throw
-            // here rather than be reported.
-            string tmp = string.Format("DIAG-LAYER '{0}' has no PROTOCOL in its inheritance hierarchy", ((VQualified)diagLayer).GetShortName());
-            {
-                var issue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction,
-                        tmp, focusOdxNode.OdxFileInfo.FileName, focusOdxNode.GetXPath(VXPathType.ExternalDataAccessCpp),
-                        focusOdxNode, context.ElementContext);
-                context.Publisher.OnIssue(issue);
-            }
+            string tmp = string.Format("DIAG-LAYER '{0}' has no PROTOCOL in its inheritance hierarchy", diagLayer.GetShortName());
+            var issue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction,
+                    tmp, focusOdxNode.OdxFileInfo.FileName, focusOdxNode.GetXPath(VXPathType.ExternalDataAccessCpp),
+                    focusOdxNode, context.ElementContext);
+            context.Publisher.OnIssue(issue);
         }
 
         /// <summary>

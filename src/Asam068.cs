@@ -47,7 +47,7 @@ namespace Vector.ODX201AsamRuleSet
          {
             VDiagComm xDiagComm = xIdentDesc.GetDiagCommSnref().GetDiagComm();
 
-            VDiagLayer xDiagLayer = (VOdxLinkUtil.GetLayer(xDiagComm) as VDiagLayer);
+            VDiagLayer xDiagLayer = VOdxLinkUtil.GetLayer(xDiagComm);
             if (xDiagLayer == null) return;
 
             IOutParamIf xOutParamIf = null;

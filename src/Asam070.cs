@@ -84,7 +84,7 @@ namespace Vector.ODX201AsamRuleSet
          if (xIdentDesc.HasDiagCommSnref() && xIdentDesc.GetDiagCommSnref().HasDiagComm(xEcuMemConnector))
          {
             VDiagComm xDiagComm = xIdentDesc.GetDiagCommSnref().GetDiagComm();
-            VDiagLayer xDiagLayer = (VOdxLinkUtil.GetLayer(xDiagComm) as VDiagLayer);
+            VDiagLayer xDiagLayer = VOdxLinkUtil.GetLayer(xDiagComm);
             if (xDiagLayer == null) return;
 
             IOutParamIf xOutParamIf = null;

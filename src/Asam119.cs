@@ -61,7 +61,7 @@ namespace Vector.ODX201AsamRuleSet
                 {
                     // Links that do not resolve to a table in the current diag layer are skipped,
                     // so they never add to a count.
-                    VTable table = LinkResolveHelper.GetTableFromLink(tableLink, context.ElementContext.DiagLayer) as VTable;
+                    VTable table = LinkResolveHelper.GetTableFromLink(tableLink, context.ElementContext.DiagLayer);
                     if (table == null)
                     {
                         continue;

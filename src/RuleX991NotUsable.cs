@@ -59,8 +59,7 @@ namespace Vector.ODX201AsamRuleSet
                 {
                     return;
                 }
-                // The second semicolon is an empty statement with no effect.
-                diagComm = GetDiagCommFromSnref(odxElement, diagLayer); ;
+                diagComm = GetDiagCommFromSnref(odxElement, diagLayer);
                 // A null result covers several cases: no DIAG-COMM-SNREF of a MATCHING-PARAMETER
                 // or IDENT-DESC, a missing ECU-MEM-CONNECTOR or layer, and a short name that does
                 // not resolve. All of them produce the same issue.
@@ -109,7 +108,7 @@ namespace Vector.ODX201AsamRuleSet
             // Finds the layer that defines the referenced DIAG-COMM. It can differ from the
             // current layer when the link points into another layer, and only that case needs the
             // data pool test below.
-            VDiagLayer defLayer = VOdxLinkUtil.GetLayer(diagComm) as VDiagLayer; // the layer that actually contains the
+            VDiagLayer defLayer = VOdxLinkUtil.GetLayer(diagComm); // the layer that actually contains the
                                                                                  // diag-comm element referenced
 
             if (defLayer == null)
