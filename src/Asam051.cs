@@ -46,11 +46,11 @@ namespace Vector.ODX201AsamRuleSet
             }
 
             HashSet<string> notUniqueParams = new HashSet<string>();
-            // unilist holds one occupancy mask per request byte, indexed by byte position. It
+            // occupancyMasks holds one occupancy mask per request byte, indexed by byte position. It
             // grows as parameters reach further positions.
-            List<byte> unilist = new List<byte>();
+            List<byte> occupancyMasks = new List<byte>();
             // Init first byte
-            unilist.Insert(0, 0x00);
+            occupancyMasks.Insert(0, 0x00);
 
             ParamPositioner positioner = new ParamPositioner(request.ParamCollection(),
                                                              context.ElementContext.DiagLayer, false);
@@ -95,17 +95,17 @@ namespace Vector.ODX201AsamRuleSet
                 int bytesToUpdateCount = byteList.Count;
                 // The list is extended to at least bytePosition + byteList.Count entries, so the
                 // indexing below stays within range.
-                unilist = AdjustByteList(bytePosition, bytesToUpdateCount, unilist);
+                occupancyMasks = AdjustByteList(bytePosition, bytesToUpdateCount, occupancyMasks);
                 for (int i = 0; i < byteList.Count; i++)
                 {
                     // test for overlapping
-                    if ((unilist[i + bytePosition] & byteList[i]) != 0)
+                    if ((occupancyMasks[i + bytePosition] & byteList[i]) != 0)
                     {
                         notUniqueParams.Add(param.GetShortName());
                     }
                     // Bytes are written in list order starting at bytePosition; GetByteList puts
                     // the partially filled high byte first.
-                    unilist[i + bytePosition] |= byteList[i];
+                    occupancyMasks[i + bytePosition] |= byteList[i];
                 }
             }
 
@@ -125,11 +125,11 @@ namespace Vector.ODX201AsamRuleSet
             {
                 // check for gaps
 
-                for (int i = 0; i < unilist.Count; i++)
+                for (int i = 0; i < occupancyMasks.Count; i++)
                 {
-                    int lastByte = unilist.Count - 1;
+                    int lastByte = occupancyMasks.Count - 1;
                     // Every byte except the last must be fully covered, i.e. equal to 0xFF.
-                    if ((unilist[i] != 0xFF) && (i != lastByte))
+                    if ((occupancyMasks[i] != 0xFF) && (i != lastByte))
                     {
                         string debugInfo = string.Format("Request '{0}' has a gap in BYTE at BYTE-POSITION '{1}'", request.GetShortName(), i);
                         Issue issue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction,
@@ -144,7 +144,7 @@ namespace Vector.ODX201AsamRuleSet
                     {
                         // The last byte may be partially filled, but only with a contiguous run
                         // from the top bit, such as 0xC0.
-                        if (!ReversedSummedByteValues.Contains(unilist[i]))
+                        if (!ReversedSummedByteValues.Contains(occupancyMasks[i]))
                         {
                             string debugInfo = string.Format("Request '{0}' has a gap in BYTE at BYTE-POSITION '{1}'", request.GetShortName(), i);
                             Issue issue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction,
@@ -234,7 +234,7 @@ namespace Vector.ODX201AsamRuleSet
             {
                 for (int i = byteList.Count; i < bytePos + byteLength; i++)
                 {
-                    byteList.Insert(i, (byte)0);
+                    byteList.Insert(i, 0);
                 }
             }
             return byteList;

@@ -30,8 +30,7 @@ namespace Vector.ODX201AsamRuleSet
             context.Publisher.OnRule(this);
             VOdxElement currItem = context.FocusOdxNode;
 
-            VOdxElement focusOdxContainer = context.FocusOdxNode;
-            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", Id, focusOdxContainer.GetXPath(VXPathType.LogicalLink)));
+            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", Id, currItem.GetXPath(VXPathType.LogicalLink)));
 
             VCompuMethod compuMethod = context.FocusOdxNode as VCompuMethod;
             if (compuMethod == null)

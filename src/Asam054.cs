@@ -26,63 +26,60 @@ namespace Vector.ODX201AsamRuleSet
             context.Publisher.OnRule(this);
             VOdxElement currItem = context.FocusOdxNode;
 
-            VOdxElement focusOdxContainer = context.FocusOdxNode;
-            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", base.Id, focusOdxContainer.GetXPath(VXPathType.LogicalLink)));
+            context.Publisher.OnDebugInfo(String.Format("{0} @{1}", base.Id, currItem.GetXPath(VXPathType.LogicalLink)));
 
-            VUnit value = context.FocusOdxNode as VUnit;
+            VUnit unit = context.FocusOdxNode as VUnit;
             // A UNIT with none of the three elements passes.
-            if (value != null)
+            if (unit != null)
             {
                 // Each present element triggers a check of the other two; the first block that
                 // finds a gap publishes and returns, so a UNIT yields at most one issue.
-                if (value.HasPhysicalDimensionRef())
+                if (unit.HasPhysicalDimensionRef())
                 {
-                    string checkElement = "";
-                    if (!value.HasFactorSiToUnit())
+                    string missingElements = "";
+                    if (!unit.HasFactorSiToUnit())
                     {
-                        checkElement += "FACTOR-SI-TO-UNIT";
+                        missingElements += "FACTOR-SI-TO-UNIT";
                     }
-                    if (!value.HasOffsetSiToUnit())
+                    if (!unit.HasOffsetSiToUnit())
                     {
                         // Joins two missing names, e.g. "FACTOR-SI-TO-UNIT and OFFSET-SI-TO-UNIT
                         // is missing".
-                        if (string.IsNullOrEmpty(checkElement) != true)
+                        if (string.IsNullOrEmpty(missingElements) != true)
                         {
-                            checkElement += " and ";
+                            missingElements += " and ";
                         }
-                        checkElement += "OFFSET-SI-TO-UNIT";
+                        missingElements += "OFFSET-SI-TO-UNIT";
                     }
-                    if (string.IsNullOrEmpty(checkElement) != true)
+                    if (string.IsNullOrEmpty(missingElements) != true)
                     {
-                        checkElement += " is missing";
-                        string internalDetail = checkElement;
-                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, internalDetail, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                        missingElements += " is missing";
+                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, missingElements, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
                         context.Publisher.OnIssue(newIssue);
                         return;
                     }                    
                 }
                 // Reached only when PHYSICAL-DIMENSION-REF is absent or both companions exist, so
                 // here PHYSICAL-DIMENSION-REF is always reported as missing if it is absent.
-                if (value.HasFactorSiToUnit())
+                if (unit.HasFactorSiToUnit())
                 {
-                    string checkElement = "";
-                    if (!value.HasPhysicalDimensionRef())
+                    string missingElements = "";
+                    if (!unit.HasPhysicalDimensionRef())
                     {
-                        checkElement += "PHYSICAL-DIMENSION-REF";
+                        missingElements += "PHYSICAL-DIMENSION-REF";
                     }
-                    if (!value.HasOffsetSiToUnit())
+                    if (!unit.HasOffsetSiToUnit())
                     {
-                        if (string.IsNullOrEmpty(checkElement) != true)
+                        if (string.IsNullOrEmpty(missingElements) != true)
                         {
-                            checkElement += " and ";
+                            missingElements += " and ";
                         }
-                        checkElement += "OFFSET-SI-TO-UNIT";
+                        missingElements += "OFFSET-SI-TO-UNIT";
                     }
-                    if (string.IsNullOrEmpty(checkElement) != true)
+                    if (string.IsNullOrEmpty(missingElements) != true)
                     {
-                        checkElement += " is missing";
-                        string internalDetail = checkElement;
-                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, internalDetail, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                        missingElements += " is missing";
+                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, missingElements, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
                         context.Publisher.OnIssue(newIssue);
                         return;
                     }
@@ -90,26 +87,25 @@ namespace Vector.ODX201AsamRuleSet
                 // Reached only when neither earlier block found a gap; a UNIT holding only
                 // OFFSET-SI-TO-UNIT gets "PHYSICAL-DIMENSION-REF and FACTOR-SI-TO-UNIT is
                 // missing".
-                if (value.HasOffsetSiToUnit())
+                if (unit.HasOffsetSiToUnit())
                 {
-                    string checkElement = "";
-                    if (!value.HasPhysicalDimensionRef())
+                    string missingElements = "";
+                    if (!unit.HasPhysicalDimensionRef())
                     {
-                        checkElement += "PHYSICAL-DIMENSION-REF";
+                        missingElements += "PHYSICAL-DIMENSION-REF";
                     }
-                    if (!value.HasFactorSiToUnit())
+                    if (!unit.HasFactorSiToUnit())
                     {
-                        if (string.IsNullOrEmpty(checkElement) != true)
+                        if (string.IsNullOrEmpty(missingElements) != true)
                         {
-                            checkElement += " and ";
+                            missingElements += " and ";
                         }
-                        checkElement += "FACTOR-SI-TO-UNIT";
+                        missingElements += "FACTOR-SI-TO-UNIT";
                     }
-                    if (string.IsNullOrEmpty(checkElement) != true)
+                    if (string.IsNullOrEmpty(missingElements) != true)
                     {
-                        checkElement += " is missing";
-                        string internalDetail = checkElement;
-                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, internalDetail, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
+                        missingElements += " is missing";
+                        Issue newIssue = new Issue(IssueLevel, Id, Message, Description, Implications, CorrectiveAction, missingElements, currItem.OdxFileInfo.FileName, currItem.GetXPath(VXPathType.LogicalLink), currItem, context.ElementContext);
                         context.Publisher.OnIssue(newIssue);
                         return;
                     }

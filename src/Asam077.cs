@@ -33,18 +33,18 @@ namespace Vector.ODX201AsamRuleSet
             // ODX Checker Debug Info
             context.Publisher.OnDebugInfo(Id + " @" + odxNode.GetXPath(VXPathType.AnyPathShort));
             
-            VDatablock straightLayerData = context.FocusOdxNode as VDatablock;
-            if (straightLayerData == null)
+            VDatablock datablock = context.FocusOdxNode as VDatablock;
+            if (datablock == null)
             {
                 return;
             }
 
-            if (!straightLayerData.HasFilterCollection())
+            if (!datablock.HasFilterCollection())
             {
                 return;
             }
 
-            VFilterCollection filterCollection = straightLayerData.FilterCollection();
+            VFilterCollection filterCollection = datablock.FilterCollection();
             int count = filterCollection.Count();
             if (count < 2)
             {
@@ -129,8 +129,7 @@ namespace Vector.ODX201AsamRuleSet
                 {
                     byte[] sizeArray = BitConverter.GetBytes(sizeDefFilter.GetFilterSize() - 1);
                     Array.Reverse(sizeArray);
-                    byte[] result = ValueUtil.AddValuesOfByteArrays(sizeArray, startAddr);
-                    return result;
+                    return ValueUtil.AddValuesOfByteArrays(sizeArray, startAddr);
                 }
                 // A size of zero collapses the range to its start address.
                 return startAddr;

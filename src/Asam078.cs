@@ -34,27 +34,27 @@ namespace Vector.ODX201AsamRuleSet
             // ODX Checker Debug Info
             context.Publisher.OnDebugInfo(Id + " @" + odxNode.GetXPath(VXPathType.AnyPathShort));
 
-            VDatablock straightLayerData = context.FocusOdxNode as VDatablock;
-            if (straightLayerData == null)
+            VDatablock datablock = context.FocusOdxNode as VDatablock;
+            if (datablock == null)
             {
                 return;
             }
 
-            if (!straightLayerData.HasFilterCollection())
+            if (!datablock.HasFilterCollection())
             {
                 return;
             }
             // An empty collection is treated like a missing one, because nothing can be compared.
-            if (straightLayerData.FilterCollection().Count() == 0)
+            if (datablock.FilterCollection().Count() == 0)
             {
                 return;
             }
 
-            if (!straightLayerData.HasSegmentCollection())
+            if (!datablock.HasSegmentCollection())
             {
                 return;
             }
-            if (straightLayerData.SegmentCollection().Count() == 0)
+            if (datablock.SegmentCollection().Count() == 0)
             {
                 return;
             }
@@ -63,11 +63,11 @@ namespace Vector.ODX201AsamRuleSet
             VFlashdata flashData = null;
             // The data format is only known through the referenced flash data. Without it the
             // block is skipped instead of being reported.
-            if (straightLayerData.HasFlashdataRef())
+            if (datablock.HasFlashdataRef())
             {
-                if (straightLayerData.GetFlashdataRef().HasFlashdata())
+                if (datablock.GetFlashdataRef().HasFlashdata())
                 {
-                    flashData = straightLayerData.GetFlashdataRef().GetFlashdata();
+                    flashData = datablock.GetFlashdataRef().GetFlashdata();
                 }
             }
            
@@ -87,7 +87,7 @@ namespace Vector.ODX201AsamRuleSet
             }
 
             // sort filters by start address
-            List<VFilter> sortedFilters = GetSortedFilters(straightLayerData.FilterCollection());
+            List<VFilter> sortedFilters = GetSortedFilters(datablock.FilterCollection());
             // GetSortedFilters returns null for an empty collection, so both outcomes end the
             // check.
             if (sortedFilters == null || sortedFilters.Count == 0)
@@ -132,7 +132,7 @@ namespace Vector.ODX201AsamRuleSet
             }
 
             // check for every segment if it lies within an interval
-            foreach (VSegment segment in straightLayerData.SegmentCollection())
+            foreach (VSegment segment in datablock.SegmentCollection())
             {
                 // cache source of interest
                 byte[] segStartAddress = segment.GetSourceStartAddress().GetBytes();
@@ -211,8 +211,7 @@ namespace Vector.ODX201AsamRuleSet
                 {
                     byte[] sizeArray = BitConverter.GetBytes(sizeDefFilter.GetFilterSize() - 1);
                     Array.Reverse(sizeArray);
-                    byte[] result = ValueUtil.AddValuesOfByteArrays(sizeArray, startAddr);
-                    return result;
+                    return ValueUtil.AddValuesOfByteArrays(sizeArray, startAddr);
                 }
                 return startAddr;
             }
@@ -288,7 +287,7 @@ namespace Vector.ODX201AsamRuleSet
             // returned j is a split point and not the pivot's final slot.
             if (i < j)
             {
-                var q = PartitionScaleConstraints(list, i, j);
+                var q = PartitionFilters(list, i, j);
                 list = QuickSortFilters(list, i, q);
                 list = QuickSortFilters(list, q + 1, j);
             }
@@ -303,7 +302,7 @@ namespace Vector.ODX201AsamRuleSet
         /// <param name="p">The p.</param>
         /// <param name="r">The r.</param>
         /// <returns></returns>
-        private static int PartitionScaleConstraints(List<VFilter> list, int p, int r)
+        private static int PartitionFilters(List<VFilter> list, int p, int r)
         {
             // The first element is the pivot. With equal start addresses the order among them is
             // not kept.

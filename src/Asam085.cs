@@ -55,10 +55,9 @@ namespace Vector.ODX201AsamRuleSet
             {
                 return;
             }
-            var o = ol.GetReferencable();
             // Any referenced object that is not exactly of the DATA-OBJECT-PROP kind fails this
             // cast and is reported.
-            var dop = o as VDataObjectProp;
+            var dop = ol.GetReferencable() as VDataObjectProp;
             if (dop == null)
             {
                 string additionalInfo = string.Format("The KEY-DOP of the Table '{0}' doesn`t refer a simple DATA-OBJECT-PROP", table.GetShortName());
