@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Vector.ODX201AsamRuleSet.Tests
 {
-    public class R3Tests
+    public class CompuMethodTests
     {
         /// <summary>
         /// A DATA-OBJECT-PROP "D" with the given COMPU-METHOD content, an 8-bit DIAG-CODED-TYPE and a PHYSICAL-TYPE of

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vector.ODX201AsamRuleSet.Tests
 {
-    public class R4Tests
+    public class DataDictionaryTests
     {
         /// <summary>Checks a BASE-VARIANT "BV" whose DIAG-DATA-DICTIONARY-SPEC holds dataDictionary, followed by rest.</summary>
         private static IList<Issue> Check(string dataDictionary, string rest = "")

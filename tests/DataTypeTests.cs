@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vector.ODX201AsamRuleSet.Tests
 {
-    public class R2Tests
+    public class DataTypeTests
     {
         /// <summary>A DATA-OBJECT-PROP with the given ID (also its SHORT-NAME) and content.</summary>
         private static string Dop(string id, string content)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vector.ODX201AsamRuleSet.Tests
 {
-    public class R7Tests
+    public class FlashTests
     {
         /// <summary>A FLASH document "FL" with ECU-MEM "M1" holding the given content, then the given ECU-MEM-CONNECTORS.</summary>
         private static string Flash(string ecuMem, string connectors = "")
@@ -74,8 +74,8 @@ namespace Vector.ODX201AsamRuleSet.Tests
                         + "</POS-RESPONSE-REFS></DIAG-SERVICE><SINGLE-ECU-JOB ID=\"J1\"><SHORT-NAME>Job1</SHORT-NAME><OUTPUT-PARAMS>"
                         + "<OUTPUT-PARAM ID=\"OP1\"><SHORT-NAME>Out</SHORT-NAME><DOP-BASE-REF ID-REF=\"" + dop + "\"/></OUTPUT-PARAM></OUTPUT-PARAMS>"
                         + "</SINGLE-ECU-JOB></DIAG-COMMS><REQUESTS><REQUEST ID=\"RQ1\"><SHORT-NAME>RQ1</SHORT-NAME><PARAMS><PARAM xsi:type=\"CODED-CONST\">"
-                        + "<SHORT-NAME>Sid</SHORT-NAME><BYTE-POSITION>0</BYTE-POSITION><CODED-VALUE>34</CODED-VALUE><DIAG-CODED-TYPE"
-                        + " xsi:type=\"STANDARD-LENGTH-TYPE\" BASE-DATA-TYPE=\"A_UINT32\"><BIT-LENGTH>8</BIT-LENGTH></DIAG-CODED-TYPE></PARAM></PARAMS>"
+                        + "<SHORT-NAME>Sid</SHORT-NAME><BYTE-POSITION>0</BYTE-POSITION><CODED-VALUE>34</CODED-VALUE>" + Odx.Coded8
+                        + "</PARAM></PARAMS>"
                         + "</REQUEST></REQUESTS><POS-RESPONSES><POS-RESPONSE ID=\"PR1\"><SHORT-NAME>PR1</SHORT-NAME><PARAMS><PARAM xsi:type=\"VALUE\">"
                         + "<SHORT-NAME>SwVer</SHORT-NAME><BYTE-POSITION>0</BYTE-POSITION><DOP-REF ID-REF=\"" + dop + "\"/></PARAM></PARAMS></POS-RESPONSE>"
                         + "<POS-RESPONSE ID=\"PR2\"><SHORT-NAME>PR2</SHORT-NAME><PARAMS>" + pr2 + "</PARAMS></POS-RESPONSE></POS-RESPONSES>";

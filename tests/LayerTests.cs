@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Vector.ODX201AsamRuleSet.Tests
 {
-    public class R5Tests
+    public class LayerTests
     {
         private const string ComparamSpec = "<ODX " + Odx.Xsi + " MODEL-VERSION=\"2.0.1\"><COMPARAM-SPEC ID=\"CPS_B\"><SHORT-NAME>CPS_B</SHORT-NAME>"
                                             + "<COMPARAMS><COMPARAM ID=\"CP_T1\"><SHORT-NAME>CP_T1</SHORT-NAME></COMPARAM></COMPARAMS></COMPARAM-SPEC></ODX>";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Vector.ODX201AsamRuleSet.Tests
 {
-    public class R1Tests
+    public class NameAndReferenceTests
     {
         /// <summary>A BASE-VARIANT "BV" with one DIAG-SERVICE of that SHORT-NAME and extra content.</summary>
         private static string Service(string shortName, string content = "")
@@ -116,7 +116,7 @@ namespace Vector.ODX201AsamRuleSet.Tests
         public void Asam056()
         {
             string param = "<PARAM xsi:type=\"CODED-CONST\"><SHORT-NAME>X</SHORT-NAME><BYTE-POSITION>0</BYTE-POSITION><CODED-VALUE>1</CODED-VALUE>"
-                           + "<DIAG-CODED-TYPE xsi:type=\"STANDARD-LENGTH-TYPE\" BASE-DATA-TYPE=\"A_UINT32\"><BIT-LENGTH>8</BIT-LENGTH></DIAG-CODED-TYPE></PARAM>";
+                           + Odx.Coded8 + "</PARAM>";
             string request = "<REQUESTS><REQUEST ID=\"R1\"><SHORT-NAME>R1</SHORT-NAME><PARAMS>{0}{1}</PARAMS></REQUEST></REQUESTS>";
             Assert.Equal(new[] { "CODED-CONST elements with duplicate (2 appearances) SHORT-NAME 'X' within their context." },
                          Details("Asam056", Odx.BaseVariant(string.Format(request, param, param))));

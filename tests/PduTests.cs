@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Vector.ODX201AsamRuleSet.Tests
 {
-    public class R6Tests
+    public class PduTests
     {
         /// <summary>A DIAG-DATA-DICTIONARY-SPEC with DATA-OBJECT-PROPs "D8" and "D16" (8 and 16 bits), then the given content.</summary>
         private static string Dops(string more = "")

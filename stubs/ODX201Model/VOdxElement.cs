@@ -161,8 +161,7 @@ namespace Vector.ODXToolset.ODX201Model
 
         public override string ToString()
         {
-            string shortName = Text("SHORT-NAME");
-            return shortName ?? Xml.Name.LocalName;
+            return Text("SHORT-NAME") ?? Xml.Name.LocalName;
         }
 
         internal T GetAncestor<T>() where T : class

@@ -69,8 +69,7 @@ namespace Vector.ODXToolset.ODX201Model
             {
                 element.Name = element.Name.LocalName;
             }
-            VOdxFileInfo fileInfo = new VOdxFileInfo(fileName);
-            roots.Add((VOdx)Create(document.Root, null, fileInfo));
+            roots.Add((VOdx)Create(document.Root, null, new VOdxFileInfo(fileName)));
         }
 
         private VOdxElement Create(XElement xml, VOdxElement parent, VOdxFileInfo fileInfo)
